@@ -1,0 +1,43 @@
+using System;
+using System.Linq;
+using Microsoft.Win32;
+
+namespace jallaza.project.jyq.operation
+{
+    class Program
+    {
+        static void Main(string[] args)
+        {
+            // The switch is read from args[1], not args[0]; with zero or one argument nothing
+            // happens.
+            if (args.Count() > 1)
+            {
+                string isOrOff = args[1];
+
+                // bool.Parse accepts only "true"/"false" (any case) and throws on anything else.
+                if (bool.Parse(isOrOff))
+                {
+                    // 写入键值JingYeQian="敬业签程序的全路径"
+                    string s = Environment.CurrentDirectory + "\\敬业签.exe";
+
+                    // HKLM Run applies to all users; writing it needs administrator rights.
+                    RegistryKey currentUser = Registry.LocalMachine;
+                    RegistryKey run = currentUser.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run");
+                    run.SetValue("JingYeQian", s);
+                    run.Close();
+                    currentUser.Close();
+                }
+                else
+                {
+                    // 删除键值JingYeQian
+                    RegistryKey currentUser = Registry.LocalMachine;
+                    RegistryKey run = currentUser.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run");
+                    // false suppresses the exception when the value is absent.
+                    run.DeleteValue("JingYeQian", false);
+                    run.Close();
+                    currentUser.Close();
+                }
+            }
+        }
+    }
+}
