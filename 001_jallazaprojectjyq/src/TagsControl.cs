@@ -107,6 +107,10 @@ namespace jallaza.project.jyq
                 }
                 TagControl tag = listTags[i];
                 tag.Location = new Point(tag.Location.X, y);
+                if (tag.IsSelect && (m_timerAnim == null || !m_timerAnim.Enabled))
+                {
+                    m_labelSel.Bounds = new Rectangle(0, y, m_labelSel.Width, tag.Height);
+                }
                 Rectangle rect = new Rectangle(0, y, tag.Width, tag.Height);
                 Color colorBk = FormSkin.s_colorTagDefault;
                 if (tag.IsSelect)
@@ -263,6 +267,11 @@ namespace jallaza.project.jyq
                 ModelData.modelMain.data[i].tag.select = false;
             }
             ModelData.modelMain.data[index].tag.select = true;
+            if (tags[1] != null)
+            {
+                m_labelSel.Show();
+                initTimer(m_labelSel.Location.Y, tags[1].Location.Y, m_labelSel.Height, tags[1].Height);
+            }
             FormFactory.getMainForm().mainEditor.setData(ModelData.modelMain.data[index].data);
             ModelData.modelMain.setDataToFile(2);
         }

@@ -41,14 +41,17 @@ namespace jallaza.project.jyq.JyqControls
             Cursor = Cursors.Hand;
         }
         /// <summary>
-        /// The getter returns null so the base class does not paint the image itself; OnPaint draws
-        /// base.BackgroundImage. Setting a new image also asks any running animation to finish.
+        /// The getter returns the image shown: the animation image while one runs, else the image
+        /// last set, untinted, or a blank one before any is set, so callers can compare it;
+        /// OnPaint draws base.BackgroundImage. Setting a new image also asks any running
+        /// animation to finish.
         /// </summary>
+        static readonly Image s_imgNone = new Bitmap(1, 1);
         public override Image BackgroundImage
         {
             get
             {
-                return null;
+                return m_imgAnimation ?? m_bgImg ?? s_imgNone;
             }
             set
             {

@@ -514,6 +514,7 @@ namespace jallaza.project.jyq.JyqControls
                     // The callback keeps its own type and temp id, so a later button click that
                     // changes the form's fields does not redirect this flow.
                     FormLogin.CInterWB callBack = new FormLogin.CInterWB(this,this.m_oauthType, this.m_oauthTmpId);
+                    this.initTimer();
                     FormFactory.showWebBrowserDialog("https://web.memo-app.example/oauth/jump?oauthType=" + CServFun.getOauthName(this.m_oauthType) + "&from=pc&type=login&clientId=" + this.m_oauthTmpId, callBack);
                     return;
                 }
@@ -536,6 +537,7 @@ namespace jallaza.project.jyq.JyqControls
                 if (!string.IsNullOrEmpty(this.m_oauthTmpId))
                 {
                     FormLogin.CInterWB callBack = new FormLogin.CInterWB(this, this.m_oauthType, this.m_oauthTmpId);
+                    this.initTimer();
                     FormFactory.showWebBrowserDialog("https://web.memo-app.example/oauth/jump?oauthType=wx&from=pc&type=login&clientId=" + this.m_oauthTmpId, callBack);
                 }
                 else

@@ -16,12 +16,12 @@ namespace jallaza.project.jyq.JyqControls
          */
         public static Dictionary<string, CImgSkin> dicSkinImag = new Dictionary<string, CImgSkin>()
         {            
-            {"pinkrose",new CImgSkin(Color.FromArgb(-1023842),Color.FromArgb(-878145),Color.FromArgb(-166224),Resources.pinkrose_bg,Resources.pinkrose)},
-            {"pinkrose2",new CImgSkin(Color.FromArgb(-1023842),Color.FromArgb(-878145),Color.FromArgb(-166224),Resources.pinkrose2_bg,Resources.pinkrose2)},
-            {"orangerose",new CImgSkin(Color.FromArgb(-677038),Color.FromArgb(-1128812),Color.FromArgb(-347298),Resources.orangerose_bg,Resources.orangerose)},
-            {"cyanrose",new CImgSkin(Color.FromArgb(-12203056),Color.FromArgb(-9839392),Color.FromArgb(-11544869),Resources.cyanrose_bg,Resources.cyanrose)},
-            {"blueflower",new CImgSkin(Color.FromArgb(-9721884),Color.FromArgb(-6699534),Color.FromArgb(-8473624),Resources.bulefolwers_bg,Resources.blueflower)},
-            {"purplerose",new CImgSkin(Color.FromArgb(-4421140),Color.FromArgb(-2508041),Color.FromArgb(-3696651),Resources.purplerose_bg,Resources.purplerose)}
+            {"pinkrose",new CImgSkin(Color.FromArgb(-1023842),Color.FromArgb(-878145),Color.FromArgb(-166224),Properties.Resources.pinkrose_bg,Properties.Resources.pinkrose)},
+            {"pinkrose2",new CImgSkin(Color.FromArgb(-1023842),Color.FromArgb(-878145),Color.FromArgb(-166224),Properties.Resources.pinkrose2_bg,Properties.Resources.pinkrose2)},
+            {"orangerose",new CImgSkin(Color.FromArgb(-677038),Color.FromArgb(-1128812),Color.FromArgb(-347298),Properties.Resources.orangerose_bg,Properties.Resources.orangerose)},
+            {"cyanrose",new CImgSkin(Color.FromArgb(-12203056),Color.FromArgb(-9839392),Color.FromArgb(-11544869),Properties.Resources.cyanrose_bg,Properties.Resources.cyanrose)},
+            {"blueflower",new CImgSkin(Color.FromArgb(-9721884),Color.FromArgb(-6699534),Color.FromArgb(-8473624),Properties.Resources.bulefolwers_bg,Properties.Resources.blueflower)},
+            {"purplerose",new CImgSkin(Color.FromArgb(-4421140),Color.FromArgb(-2508041),Color.FromArgb(-3696651),Properties.Resources.purplerose_bg,Properties.Resources.purplerose)}
         };
         /**
          * 纯色皮肤配色

@@ -9,6 +9,6 @@ namespace jallaza.project.jyq.Models
     {
         public int count;/*总条数*/
         public string tIdLast;/*最后的序号*/
-        public List<CTimeLogS> data;
+        public List<BLL.CTimeAxisItem> data;
     }
 }

@@ -18,6 +18,13 @@ namespace jallaza.project.jyq.Tools
     public class CHttp
     {
         /// <summary>
+        /// 提醒设置的操作类型
+        /// </summary>
+        public enum eActionType
+        {
+            delete = 3
+        }
+        /// <summary>
         /// 1 , 远端地址
         /// </summary>
         public static string s_Server = "https://windows.notes-service.example/";

@@ -1,0 +1,80 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using jallaza.project.jyq.Models;
+
+namespace jallaza.project.jyq.Tools
+{
+    /// <summary>
+    /// 后台上传线程：保存到本地文件，登录时再上传到服务器（ModelMain.Upload）。
+    /// 上传中再次 start 时，本次完成后再上传一次
+    /// </summary>
+    public class CTreadUpLoad
+    {
+        // 还未上传到服务器的行 id（界面上标红）
+        public static List<string> s_AltItemIds = new List<string>();
+
+        static Thread s_thread;
+        static bool s_bAgain;
+        static object s_lock = new object();
+
+        public static void start()
+        {
+            lock (s_lock)
+            {
+                if (s_thread != null)
+                {
+                    s_bAgain = true;
+                    return;
+                }
+                s_thread = new Thread(run);
+                s_thread.IsBackground = true;
+                s_thread.Start();
+            }
+        }
+
+        /// <summary>
+        /// 等正在进行的上传结束，不再继续排队的上传
+        /// </summary>
+        public static void stop()
+        {
+            Thread thread;
+            lock (s_lock)
+            {
+                s_bAgain = false;
+                thread = s_thread;
+            }
+            if (thread != null && thread != Thread.CurrentThread)
+            {
+                thread.Join();
+            }
+        }
+
+        static void run()
+        {
+            while (true)
+            {
+                try
+                {
+                    if (ModelData.modelMain != null)
+                    {
+                        ModelData.modelMain.Upload();
+                    }
+                }
+                catch (Exception e)
+                {
+                    Log.Debug("CTreadUpLoad", e.Message + "  " + e.StackTrace);
+                }
+                lock (s_lock)
+                {
+                    if (!s_bAgain)
+                    {
+                        s_thread = null;
+                        return;
+                    }
+                    s_bAgain = false;
+                }
+            }
+        }
+    }
+}
