@@ -23,11 +23,29 @@ namespace jallaza.project.jyq.Tests
             }
         }
 
+        // Mono keeps a registry key's values from the first time a process opens it, so the value
+        // the helper wrote from its own process is read back in a new application domain.
         static object readValue()
+        {
+            System.AppDomainSetup setup = new System.AppDomainSetup();
+            setup.ApplicationBase = System.AppDomain.CurrentDomain.BaseDirectory;
+            System.AppDomain domain = System.AppDomain.CreateDomain("registry", null, setup);
+            try
+            {
+                domain.DoCallBack(readValueInDomain);
+                return domain.GetData("value");
+            }
+            finally
+            {
+                System.AppDomain.Unload(domain);
+            }
+        }
+
+        static void readValueInDomain()
         {
             using (RegistryKey run = Registry.LocalMachine.CreateSubKey(RunKey))
             {
-                return run.GetValue("JingYeQian");
+                System.AppDomain.CurrentDomain.SetData("value", run.GetValue("JingYeQian"));
             }
         }
 

@@ -808,8 +808,8 @@ namespace jallaza.project.jyq {
                         var par = (MainEditorControl)this.Parent;
                         ModelData.modelMain.listAlterIds.Add(ModelData.modelMain.data[data.indexMain].data.listLines[data.indexSub].id);
                         ModelData.modelMain.listAlterIds.Add(par.data.listLines[this.IndexInParent].id);
-                        // The source line has no text left. The fresh id in the else branch is
-                        // given to the line at this control's index.
+                        // The source line has no text left. In the else branch its server id is
+                        // deleted and the source line gets a fresh id.
                         if (string.IsNullOrEmpty(ModelData.modelMain.data[data.indexMain].data.listLines[data.indexSub].text)) {//源没有字符了
                             var itId = ModelData.modelMain.data[data.indexMain].data.listLines[data.indexSub].id;
                             if (CCommon.isTempId(itId)) {
@@ -819,7 +819,7 @@ namespace jallaza.project.jyq {
                                 }
                             } else {//无论如何，行都没有字符了,清除id
                                 ModelData.modelMain.listDelIds.Add(itId);
-                                par.data.listLines[this.IndexInParent].id = CCommon.CreateId();
+                                ModelData.modelMain.data[data.indexMain].data.listLines[data.indexSub].id = CCommon.CreateId();
                             }
                         }
                         // The dropped text is now the whole line, so this line was empty before
@@ -1220,8 +1220,7 @@ namespace jallaza.project.jyq {
 
         private void contextMenuStrip_timer_Opening(object sender, CancelEventArgs e) {
             var par = (MainEditorControl)this.Parent;
-            // Index 0 always gets the time label, because the test requires an index above 0.
-            if ((this.IndexInParent > 0) && (this.IndexInParent < par.data.listLines.Count()) &&
+            if ((this.IndexInParent >= 0) && (this.IndexInParent < par.data.listLines.Count()) &&
                 (par.data.listLines[this.IndexInParent].remindSetting != null) && !string.IsNullOrEmpty(par.data.listLines[this.IndexInParent].remindSetting.connectWifiIds)) {
                 ToolStripMenuItem_clear.Text = "清除WiFi";
             } else {

@@ -360,7 +360,7 @@ namespace jallaza.project.jyq
                     break;
                 }
             }
-            if (index > 0)
+            if (index >= 0)
             {
                 // 上下级children 重叠部分处理
                 int indexCenter = index + 1;
@@ -428,7 +428,7 @@ namespace jallaza.project.jyq
                     break;
                 }
             }
-            if (index > 0)
+            if (index >= 0)
             {
                 // The previous non-empty line is recorded as altered at most once.
                 if (!ModelData.modelMain.listAlterIds.Contains(data.listLines[index].id))
@@ -488,6 +488,12 @@ namespace jallaza.project.jyq
             this.delLine(nOri, false);
 
             // 存在空行未插入的情况
+            if (nDest > data.listLines.Count())
+            {
+                // 末尾的空行已删掉，移到最后，所有行控件重新填充
+                nDest = data.listLines.Count();
+                listCtrLine.ForEach(m => m.IndexInParent = -1);
+            }
             data.listLines.Insert(nDest, dataMove);
             // The moved line and the non-empty line before its new place both get new nextId links
             // and are recorded as altered.
@@ -532,7 +538,7 @@ namespace jallaza.project.jyq
         /// <param name="index"></param>
         private void altNextId(int index)
         {
-            int nNext = index - 1;
+            int nNext = index + 1;
             if (nNext >= 0)
             {
                 for (; nNext < data.listLines.Count(); nNext++)
@@ -547,7 +553,7 @@ namespace jallaza.project.jyq
                 data.listLines[index].nextId = strNext;
                 if (strNext == "-1")
                 {
-                    data.listLines.RemoveRange(nNext + 1, data.listLines.Count() - nNext);
+                    data.listLines.RemoveRange(index + 1, data.listLines.Count() - index - 1);
                 }
             }
         }
@@ -569,7 +575,7 @@ namespace jallaza.project.jyq
                     break;
                 }
             }
-            if (index1 > 0)
+            if (index1 >= 0)
             {
                 data.listLines[index1].nextId = dataDel.nextId;
                 ModelData.modelMain.addAlterContent(data.listLines[index1].id);

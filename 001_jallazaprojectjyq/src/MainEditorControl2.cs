@@ -107,7 +107,7 @@ namespace jallaza.project.jyq
                     {
                         if (data.dataIndex > 0)
                         {
-                            nDisTop -= data.listLines[data.dataIndex - 1].height;
+                            nDisTop -= getHeight(data.listLines[data.dataIndex - 1]);
 
                             data.dataIndex--;
                             bChg = true;

@@ -79,9 +79,10 @@ namespace jallaza.project.jyq
                     foreach (var item in listCtrLine)
                     {
                         nTempHei += item.Height;
-                        if (item.IndexInParent >= 0)
+                        if (item.IndexInParent >= 0 && item.IndexInParent < data.listLines.Count())
                         {
                             nHei += nTempHei;
+                            nTempHei = 0;
                             nLastIndexInParent = item.IndexInParent;
                         }
                     }

@@ -12,7 +12,7 @@ namespace jallaza.project.jyq
     /// 主窗口：上面是工具栏，左边是分类，中间是编辑区（面板显示在编辑区上面）。
     /// 无边框，由工具栏和编辑区的空白处拖动，由四边改变大小。
     /// </summary>
-    public class MainForm : Form, IChangeSkin
+    public class MainForm : Form, IChangeSkin, IMessageFilter
     {
         public static int tagsWidth = 42;
         public static int toolsHeight = 42;
@@ -55,7 +55,8 @@ namespace jallaza.project.jyq
             this.Padding = new Padding(EDGE);
             this.KeyPreview = true;
             this.DoubleBuffered = true;
-            this.MinimumSize = CWidgetScale.getScaleSize(new Size(300 + tagsWidth + EDGE * 2, 300));
+            // 工具栏最窄 300（“更多”加 6 个固定按钮）
+            this.MinimumSize = CWidgetScale.getScaleSize(new Size(300 + EDGE * 2, 300));
             Rectangle rtScreen = Screen.PrimaryScreen.WorkingArea;
             this.Size = CWidgetScale.getScaleSize(new Size(400, 640));
             this.Location = new Point(rtScreen.Right - this.Width - 60, rtScreen.Top + 60);
@@ -98,6 +99,7 @@ namespace jallaza.project.jyq
             m_timer = new Timer();
             m_timer.Interval = 100;
             m_timer.Tick += new EventHandler(timer_Tick);
+            Application.AddMessageFilter(this);
         }
 
         /// <summary>
@@ -107,6 +109,9 @@ namespace jallaza.project.jyq
         {
             toolsCtr = new ToolsControl();
             toolsCtr.Dock = DockStyle.Fill;
+            toolsCtr.MouseDown += new MouseEventHandler(panelTop_MouseDown);
+            toolsCtr.MouseMove += new MouseEventHandler(panelTop_MouseMove);
+            toolsCtr.MouseUp += new MouseEventHandler(panelTop_MouseUp);
             panelTop.Controls.Add(toolsCtr);
 
             TagsControl.scaleOnce();
@@ -200,6 +205,15 @@ namespace jallaza.project.jyq
                     break;
                 case 1288:  // 合并结束
                     toolsCtr.updateCloudState();
+                    // 其他终端删除的行，去掉它们的提醒
+                    lock (CTreadUpdate.s_delItemIds)
+                    {
+                        foreach (string id in CTreadUpdate.s_delItemIds)
+                        {
+                            FormFactory.s_CMsg.removeById(id);
+                        }
+                        CTreadUpdate.s_delItemIds.Clear();
+                    }
                     break;
                 case 1295:  // 识别网址
                     mainEditor.hyperlinkDistinguish(ModelData.setting.hyperlinkDistinguish);
@@ -219,12 +233,15 @@ namespace jallaza.project.jyq
                     break;
                 case 1310:  // 皮肤改变
                     ModelData.setting.alterBackColor();
+                    FormFactory.s_FormSkin.reSel();
                     break;
                 case 1311:  // 窗口置顶
                     this.TopMost = ModelData.setting.windowTop;
                     break;
                 case 1312:  // 开机启动
                     ModelData.setting.alterautoStart();
+                    // 重新读取设置：开机启动取注册表中的状态，设置面板随之更新
+                    CSetting.updateSetting(1);
                     break;
                 case 1315:  // 窗口贴图：不进任务栏，也不能最小化
                     this.ShowInTaskbar = !ModelData.setting.desktopKeep && this.Visible;
@@ -256,20 +273,23 @@ namespace jallaza.project.jyq
                     break;
                 case CWin32Msg.WM_UPLOAD_RIGHT_COUNTT:
                     toolsCtr.updateCloudState();
+                    // 上传后还未上传的行（CTreadUpLoad.s_AltItemIds）重新标红
+                    mainEditor.updateOutdate();
                     break;
                 case CWin32Msg.WM_UPDATE_OP_LIST_TIME:
-                    mainEditor.invalidLine(wParam - mainEditor.data.dataIndex);
+                    mainEditor.invalidLine(wParam);
                     break;
                 case CWin32Msg.WM_REPLACE_ALARM:
                     {
                         ModelTagAndData tagData = ModelData.modelMain.data[wParam];
                         DataLine line = tagData.data.listLines[lParam];
                         FormFactory.s_CMsg.removeById(line.id, false);
-                        mainEditor.reminderAltered(line, tagData.tag.id, tagData.tag.text, false);
+                        mainEditor.reminderAltered(line, tagData.tag.id, tagData.tag.text, true);
                     }
                     break;
                 case CWin32Msg.WM_UPDATE_EXPORT_DATA:
                     mainEditor.update();
+                    ModelData.modelMain.saveFileAndServ();
                     break;
             }
         }
@@ -445,6 +465,21 @@ namespace jallaza.project.jyq
             }
         }
 
+        /// <summary>
+        /// 在“更多”下拉框以外按下鼠标时收起它（没有窗口管理器时它收不到 Deactivate）
+        /// </summary>
+        public bool PreFilterMessage(ref Message m)
+        {
+            const int WM_LBUTTONDOWN = 0x201;
+            const int WM_RBUTTONDOWN = 0x204;
+            if ((m.Msg == WM_LBUTTONDOWN || m.Msg == WM_RBUTTONDOWN) && toolsCtr != null && toolsCtr.m_toolsSubControl.Visible
+                && !toolsCtr.m_toolsSubControl.Bounds.Contains(Control.MousePosition))
+            {
+                toolsCtr.m_toolsSubControl.Hide();
+            }
+            return false;
+        }
+
         private void timer_Tick(object sender, EventArgs e)
         {
             // 按住 Ctrl 时编辑行里的网址显示为手形
@@ -453,7 +488,10 @@ namespace jallaza.project.jyq
                 m_dtLastControlCmd = DateTime.Now;
             }
             updateSide();
+            string dbg = this.Enabled + " " + (Form.ActiveForm == null ? "-" : Form.ActiveForm.GetType().Name) + " " + Application.OpenForms.Count + " " + panelTop.Enabled + " " + mainEditor.Enabled + " cap=" + this.Capture;
+            if (dbg != m_dbg) { m_dbg = dbg; Console.WriteLine("WDBG " + dbg); }
         }
+        string m_dbg;
 
         /// <summary>
         /// 贴边隐藏（bLockSide）：窗口靠在屏幕上、左、右边时，鼠标离开后缩进屏幕外只留一条边，
@@ -545,6 +583,8 @@ namespace jallaza.project.jyq
             showSide();
             this.ShowInTaskbar = ModelData.setting == null || !ModelData.setting.desktopKeep;
             this.Show();
+            // 重新显示后按钮的上下次序要重排（藏起的按钮叠在可见按钮下面）
+            toolsCtr.forceResize();
             if (this.WindowState == FormWindowState.Minimized)
             {
                 this.WindowState = FormWindowState.Normal;

@@ -89,14 +89,13 @@ namespace SyncServer
             return item;
         }
 
-        static List<object> changes(List<NoteItem> list, int since, bool full)
+        static List<JObject> changes(List<NoteItem> list, int since, bool full, string idName)
         {
-            return list.Where(m => m.ver > since && !(full && m.del)).Select(m => (object)new
+            return list.Where(m => m.ver > since && !(full && m.del)).Select(m => new JObject
             {
-                classId = m.id,
-                cId = m.id,
-                actionType = m.del ? 3 : (m.createVer > since ? 1 : 2),
-                detail = m.detail
+                [idName] = m.id,
+                ["actionType"] = m.del ? 3 : (m.createVer > since ? 1 : 2),
+                ["detail"] = m.detail
             }).ToList();
         }
 
@@ -170,11 +169,11 @@ namespace SyncServer
                 line.detail = new JObject
                 {
                     ["classId"] = classId,
-                    ["content"] = c["content"],
-                    ["nextId"] = mapId(n, (string)c["nextId"]),
-                    ["lineFeed"] = c["lineFeed"],
-                    ["isCompleted"] = c["isCompleted"],
-                    ["isRemind"] = c["isRemind"],
+                    ["content"] = (string)c["content"] ?? string.Empty,
+                    ["nextId"] = mapId(n, (string)c["nextId"] ?? "-1"),
+                    ["lineFeed"] = (int?)c["lineFeed"] ?? 0,
+                    ["isCompleted"] = (int?)c["isCompleted"] ?? 0,
+                    ["isRemind"] = (bool?)c["isRemind"] ?? false,
                     ["remindSetting"] = c["remindSetting"],
                     ["completeList"] = c["completeList"]
                 };
@@ -211,8 +210,8 @@ namespace SyncServer
                     isClearAllTimeAxis = clears.Any(m => m.isClearAllTimeAxis)
                 } : null,
                 syncUserWifiResult = wifi,
-                syncContentResult = new { datas = changes(n.lines, sinceData, full) },
-                syncClassResult = new { datas = changes(n.classes, sinceData, full) }
+                syncContentResult = new { datas = changes(n.lines, sinceData, full, "cId") },
+                syncClassResult = new { datas = changes(n.classes, sinceData, full, "classId") }
             };
         }
 

@@ -107,7 +107,6 @@ namespace SyncServer
         public string dataFile;
         public int port;
         HttpListener m_listener;
-        Thread m_thread;
 
         public Server(int port, string dataFile)
         {
@@ -163,25 +162,30 @@ namespace SyncServer
             m_listener = new HttpListener();
             m_listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             m_listener.Start();
-            m_thread = new Thread(loop);
-            m_thread.IsBackground = true;
-            m_thread.Start();
+            Thread thread = new Thread(loop);
+            thread.IsBackground = true;
+            thread.Start();
         }
 
         public void stop()
         {
-            m_listener.Stop();
-            m_listener.Close();
+            HttpListener listener = m_listener;
+            m_listener = null;
+            if (listener != null)
+            {
+                listener.Close();
+            }
         }
 
         void loop()
         {
-            while (m_listener.IsListening)
+            HttpListener listener = m_listener;
+            while (listener.IsListening)
             {
                 HttpListenerContext ctx;
                 try
                 {
-                    ctx = m_listener.GetContext();
+                    ctx = listener.GetContext();
                 }
                 catch (Exception)
                 {

@@ -29,13 +29,14 @@ namespace jallaza.project.jyq.Bussiness
 
         #region 调度
         /// <summary>
-        /// 重新读取所有提醒。已经到时的由 CMsg.init 显示，这里只把其中的重要事项交给重复提醒
+        /// 重新读取所有提醒，已经到时的马上发出（CMsg.init 时不响铃），其中的重要事项交给重复提醒
         /// </summary>
         public void init()
         {
             m_list.Clear();
             m_cAlarmUrgent.clear();
             DateTime dtNow = DateTime.Now;
+            List<CRemindEvent> listDue = new List<CRemindEvent>();
             if (ModelData.modelMain != null)
             {
                 foreach (ModelTagAndData tag in ModelData.modelMain.data)
@@ -43,12 +44,20 @@ namespace jallaza.project.jyq.Bussiness
                     foreach (DataLine line in tag.data.listLines)
                     {
                         Add(line, tag.tag.id, tag.tag.text);
-                        if (isTimeRemind(line) && line.remindSetting.remindRType == 1 && getAlarmTime(line) <= dtNow)
+                        if (isTimeRemind(line) && getAlarmTime(line) <= dtNow.AddMilliseconds(500))
                         {
-                            m_cAlarmUrgent.add(line.id, dtNow);
+                            listDue.Add(new CRemindEvent() { id = line.id, idClass = tag.tag.id, text = line.text, textClass = tag.tag.text, dtClock = getAlarmTime(line) });
+                            if (line.remindSetting.remindRType == 1)
+                            {
+                                m_cAlarmUrgent.add(line.id, dtNow);
+                            }
                         }
                     }
                 }
+            }
+            if (listDue.Count() > 0 && eventAlarm != null)
+            {
+                eventAlarm(listDue.OrderBy(m => m.dtClock).ToList());
             }
             if (m_timer == null)
             {

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using jallaza.project.jyq.Models;
@@ -59,7 +60,7 @@ namespace jallaza.project.jyq.Core
         }
 
         /// <summary>
-        /// 服务器内容转为本地一行：空为 ""，换行（网页、手机端可输入）换成空格
+        /// 服务器内容转为本地一行的文本：空为 ""，换行（各终端写法不同）换成本机文本框的换行
         /// </summary>
         public static string servToLocalFormat(string serverContent)
         {
@@ -67,7 +68,7 @@ namespace jallaza.project.jyq.Core
             {
                 return string.Empty;
             }
-            return serverContent.Replace("\r\n", " ").Replace('\n', ' ').Replace('\r', ' ');
+            return serverContent.Replace("\r\n", "\n").Replace("\n", Environment.NewLine);
         }
     }
 }

@@ -19,7 +19,7 @@ namespace jallaza.project.jyq.JyqControls
             m_labelTip.ForeColor = Color.FromArgb(170, 170, 170);
             m_labelTip.BackColor = Color.White;
             m_labelTip.Cursor = Cursors.IBeam;
-            m_labelTip.Click += (s, e) => m_TextBox.Focus();
+            m_labelTip.MouseDown += (s, e) => m_TextBox.Focus();
             this.Controls.Add(m_labelTip);
             m_labelTip.BringToFront();
             m_TextBox.TextChanged += textBox_TextChanged;

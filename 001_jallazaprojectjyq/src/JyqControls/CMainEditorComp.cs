@@ -54,6 +54,10 @@ namespace jallaza.project.jyq.JyqControls
         /// </summary>
         public void loadNext()
         {
+            if (data == null)
+            {
+                return;
+            }
             CCompleteData subData = getNextData();
             DataMainEditor dataOrg = new DataMainEditor();
             if (data != null)
@@ -63,6 +67,11 @@ namespace jallaza.project.jyq.JyqControls
             dataOrg.listLines.AddRange(subData.datas.ConvertAll(m => m.toDataLine()));
             m_listClassIds.AddRange(subData.datas.ConvertAll(m => m.classId));
             listDataDes.Add(Tuple.Create(subData.index, subData.datas.Count()));
+            if (subData.datas.Count > 0)
+            {
+                dataOrg.dataIndex = data.dataIndex;
+                setData(dataOrg);
+            }
         }
         private CCompleteData getNextData(bool bFront = false)
         {

@@ -204,10 +204,12 @@ namespace jallaza.project.jyq.JyqControls
         private void ToolStripMenuItem_complete_Click(object sender, EventArgs e)
         {
             ModelData.modelMain.completeReminder(m_classifyid, m_id,false);
+            FormLogDateLine.updateRemind();
         }
         private void ToolStripMenuItem_del_Click(object sender, EventArgs e)
         {
             CUpdateWinAndServ.delItem(m_classifyid,m_id);
+            FormLogDateLine.updateRemind();
         }
         /// <summary>
         /// Enables Locate only when the captured class id still exists in the main model and that

@@ -1,60 +1,58 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace jallaza.project.jyq.JyqControls
 {
     /// <summary>
-    /// CComboBox 的下拉列表，显示在所属控件下面，选中后发 eveSel(key, text)
+    /// CComboBox 的下拉列表：显示在所属控件下面的无边框窗口，选中后发 eveSel(key, text)，失去焦点时隐藏
     /// </summary>
-    public class CMenu : ToolStripDropDown
+    public class CMenu : CForm
     {
         Control m_owner;
+        ListBox m_list;
+        List<string> m_keys = new List<string>();
         public event Action<string, string> eveSel;
 
         public CMenu(Control owner)
         {
             m_owner = owner;
-            this.AutoSize = false;
-            this.Padding = new Padding(1);
+            m_list = new ListBox();
+            m_list.Dock = DockStyle.Fill;
+            m_list.IntegralHeight = false;
+            m_list.BorderStyle = BorderStyle.FixedSingle;
+            m_list.MouseClick += list_MouseClick;
+            this.Controls.Add(m_list);
+            this.Deactivate += (s, e) => this.Hide();
         }
 
         public void setData(Dictionary<string, string> data)
         {
-            this.Items.Clear();
-            foreach (var kv in data)
-            {
-                ToolStripMenuItem it = new ToolStripMenuItem(kv.Value);
-                it.Tag = kv.Key;
-                it.AutoSize = false;
-                it.Size = new Size(Width - 2, 22);
-                this.Items.Add(it);
-            }
-            this.Height = data.Count * 22 + 4;
-        }
-
-        protected override void OnSizeChanged(EventArgs e)
-        {
-            base.OnSizeChanged(e);
-            foreach (ToolStripItem it in this.Items)
-            {
-                it.Width = Width - 2;
-            }
+            m_keys = data.Keys.ToList();
+            m_list.Items.Clear();
+            m_list.Items.AddRange(data.Values.ToArray());
         }
 
         public new void Show()
         {
-            base.Show(m_owner, new Point(0, m_owner.Height));
+            m_list.Font = m_owner.Font;
+            this.Size = new Size(m_owner.Width, m_list.ItemHeight * m_keys.Count() + 4);
+            this.Location = m_owner.PointToScreen(new Point(0, m_owner.Height));
+            this.TopLevel = true;
+            this.TopMost = true;
+            base.Show();
+            this.Activate();
         }
 
-        protected override void OnItemClicked(ToolStripItemClickedEventArgs e)
+        void list_MouseClick(object sender, MouseEventArgs e)
         {
-            base.OnItemClicked(e);
-            this.Close();
-            if (eveSel != null)
+            int index = m_list.IndexFromPoint(e.Location);
+            this.Hide();
+            if (index >= 0 && index < m_keys.Count() && eveSel != null)
             {
-                eveSel((string)e.ClickedItem.Tag, e.ClickedItem.Text);
+                eveSel(m_keys[index], (string)m_list.Items[index]);
             }
         }
     }

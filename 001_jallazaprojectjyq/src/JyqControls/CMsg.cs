@@ -260,7 +260,7 @@ namespace jallaza.project.jyq.JyqControls
                
                     g.MeasureString(s1, this.Font, 
                         new SizeF(this.Width - m_padding.Left-m_padding.Right-CWidgetScale.getScale(20),
-                        Font.GetHeight() +  1), StringFormat.GenericTypographic,out int c, out int l);
+                        Font.GetHeight() * 1.5f), StringFormat.GenericTypographic,out int c, out int l);
                     s1 = Text.Substring(x1,c);
                     // This only applies on the fourth line while text still remains. It cuts the
                     // last getScale(2) characters and appends "..." to show the text goes on.
@@ -405,7 +405,7 @@ namespace jallaza.project.jyq.JyqControls
                             DateTime delayMin = mins< 24*60? DateTime.Now: dtToday;
                             if( mins == 60*24*7)
                             {
-                                delayMin.AddDays((((int)dtReal.DayOfWeek- (int)delayMin.DayOfWeek - 7)%7));
+                                delayMin = delayMin.AddDays((((int)dtReal.DayOfWeek- (int)delayMin.DayOfWeek - 7)%7));
                             }
                             // A snooze choice is enabled only when the snoozed time falls before
                             // the next regular alarm, so a snooze never jumps past it. Example:
@@ -532,6 +532,8 @@ namespace jallaza.project.jyq.JyqControls
                     Invalidate();
                     CMsgData.saveToFile(m_data);
                 }
+                else if (index < m_index)
+                    m_index--;
 
                 FormFactory.getMainForm().toolsCtr.logoControl.msgCount = m_data.Count();
                 this.Invalidate();

@@ -24,6 +24,19 @@ namespace jallaza.project.jyq.JyqControls
             this.ScrollBars = RichTextBoxScrollBars.None;
         }
 
+        // 和 Windows 一样，多行时不按字体自动调整高度（高度由行控件按行数设置）
+        public override bool AutoSize
+        {
+            get
+            {
+                return base.AutoSize;
+            }
+            set
+            {
+                base.AutoSize = value && !this.Multiline;
+            }
+        }
+
         // 完成的行保持完成的颜色
         public override Color ForeColor
         {
@@ -48,6 +61,35 @@ namespace jallaza.project.jyq.JyqControls
                 this.CreateHandle();
             }
             return base.GetLineFromCharIndex(index);
+        }
+
+        /// <summary>
+        /// 和 Windows 一样，最后一个字符之后的位置返回最后一个字符的索引
+        /// </summary>
+        public override int GetCharIndexFromPosition(Point pt)
+        {
+            int index = base.GetCharIndexFromPosition(pt);
+            return (index >= this.TextLength && this.TextLength > 0) ? this.TextLength - 1 : index;
+        }
+
+        /// <summary>
+        /// Ctrl+Shift+A 是选中所有行（上级 ProcessCmdKey 处理），不再全选本行文本；
+        /// 没有选中文本时 Ctrl+C 不改剪贴板（保留复制的多行）
+        /// </summary>
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            if (e.KeyData == (Keys.Control | Keys.Shift | Keys.A)
+                || (e.KeyData == (Keys.Control | Keys.C) && this.SelectionLength == 0))
+            {
+                e.Handled = true;
+            }
+            base.OnKeyDown(e);
+        }
+
+        protected override void OnBackColorChanged(System.EventArgs e)
+        {
+            base.OnBackColorChanged(e);
+            markLinks();
         }
 
         public void setComplete(bool completed, Color textColor)
@@ -109,7 +151,8 @@ namespace jallaza.project.jyq.JyqControls
             foreach (KeyValuePair<int, int> item in dicLink)
             {
                 this.Select(item.Key, item.Value);
-                this.SelectionColor = s_colorLink;
+                // 选中行的背景也是蓝色，网址用文字颜色
+                this.SelectionColor = (this.BackColor == s_colorLink) ? this.ForeColor : s_colorLink;
                 this.SelectionFont = fontLink;
             }
             m_bMarked = dicLink.Count > 0;

@@ -42,11 +42,12 @@ namespace jallaza.project.jyq.JyqControls
         }
         /// <summary>
         /// The getter returns the image shown: the animation image while one runs, else the image
-        /// last set, untinted, or a blank one before any is set, so callers can compare it;
-        /// OnPaint draws base.BackgroundImage. Setting a new image also asks any running
-        /// animation to finish.
+        /// last set, untinted, or a blank one before any is set, so callers can compare it.
+        /// OnPaint draws m_imgShow, which the base class does not hold, so it paints no image
+        /// itself. Setting a new image also asks any running animation to finish.
         /// </summary>
         static readonly Image s_imgNone = new Bitmap(1, 1);
+        Image m_imgShow;
         public override Image BackgroundImage
         {
             get
@@ -55,7 +56,8 @@ namespace jallaza.project.jyq.JyqControls
             }
             set
             {
-                base.BackgroundImage = value;
+                m_imgShow = value;
+                Invalidate();
                 m_bgImg = value;
                 if (m_colorIcon != Color.White)
                 {
@@ -68,7 +70,8 @@ namespace jallaza.project.jyq.JyqControls
         }
         public void resetIcon()
         {
-            base.BackgroundImage = m_bgImg;
+            m_imgShow = m_bgImg;
+            Invalidate();
             m_colorIcon = Color.White;
             m_bgSuccImg = Resources.Resource1.tools_cloud_success;
         }
@@ -79,7 +82,8 @@ namespace jallaza.project.jyq.JyqControls
         public void altIconColor(Color color)
         {
             m_colorIcon = color;
-            base.BackgroundImage = altIconColor(color, m_bgImg);
+            m_imgShow = altIconColor(color, m_bgImg);
+            Invalidate();
             m_bgSuccImg = altIconColor(color, Resources.Resource1.tools_cloud_success);
         }
         /// <summary>
@@ -221,8 +225,8 @@ namespace jallaza.project.jyq.JyqControls
         {
             Graphics g = e.Graphics;
             g.SmoothingMode = SmoothingMode.HighQuality;
-            Image imgBg = base.BackgroundImage;
-            if (base.BackgroundImage != null)
+            Image imgBg = m_imgShow;
+            if (m_imgShow != null)
             {
                 if (m_disableStyle)
                 {

@@ -52,10 +52,10 @@ namespace jallaza.project.jyq.JyqControls
                     setDt(cRetMainContentTimer.remindRealDateTime,this.dtCtrStart);
                     setDt(cRetMainContentTimer.remindEndTime,this.dtCtrEnd);
                     this.dtCtrEnd.Enabled = cRetMainContentTimer.remindCycleType==0?false:true;
-                    this.textBoxRepeatInterval.Text = cRetMainContentTimer.remindCycleInterval.ToString();
                     this.cbRepeat.SelectedValue = cRetMainContentTimer.remindCycleType;
 
                     repeate_itmeChanged(this.cbRepeat.SelectedValue.ToString());
+                    this.textBoxRepeatInterval.Text = cRetMainContentTimer.remindCycleInterval.ToString();
 
                     this.m_CTimeSel.setValue(cRetMainContentTimer.remindCycleSpecific);
                     this.radioEveComm.Checked = cRetMainContentTimer.remindRType == 1;
@@ -307,7 +307,8 @@ namespace jallaza.project.jyq.JyqControls
             if (this.Parent != FormFactory.getMainForm().mainEditor
                 && this.Parent != FormFactory.getMainForm().panelCenter)
             {
-                this.Parent.Hide();
+                // 隐藏内容即以 OK 关闭对话框（CFormDialog.ctr_VisibleChanged），直接隐藏模态窗体在 Mono 下主窗口会一直不可用
+                this.Hide();
             }
             else
             {

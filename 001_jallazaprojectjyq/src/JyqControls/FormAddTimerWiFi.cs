@@ -8,7 +8,7 @@ using jallaza.project.jyq.Models;
 namespace jallaza.project.jyq.JyqControls
 {
     /// <summary>
-    /// 提醒框的 WiFi 页：账号的 WiFi 列表（可多选），连接时或断开时提醒
+    /// 提醒框的 WiFi 页：账号的 WiFi 列表，连接时或断开时提醒
     /// </summary>
     public class FormAddTimerWiFi : UserControl
     {
@@ -55,10 +55,10 @@ namespace jallaza.project.jyq.JyqControls
                 line.Tag = wifi.wifiId;
                 line.Location = new Point(0, m_listLines.Count() * line.Height);
                 line.radio.Text = string.IsNullOrEmpty(wifi.alias) ? wifi.name : wifi.alias;
+                line.Width = m_panelList.ClientSize.Width;
                 line.radio.AutoSize = true;
-                line.radio.AutoCheck = false;
                 line.radio.Checked = listSel.Contains(wifi.wifiId);
-                line.radio.Click += (s, e) => line.radio.Checked = !line.radio.Checked;
+                line.radio.CheckedChanged += radio_CheckedChanged;
                 line.label.Text = wifi.name;
                 m_panelList.Controls.Add(line);
                 m_listLines.Add(line);
@@ -66,6 +66,18 @@ namespace jallaza.project.jyq.JyqControls
             if (m_listLines.Count() == 0)
             {
                 m_panelList.Controls.Add(new Label() { Text = "还没有WiFi，请先添加", AutoSize = true, Location = new Point(5, 10) });
+            }
+        }
+
+        // 每行在自己的容器里，选中一个时取消其它行
+        void radio_CheckedChanged(object sender, EventArgs e)
+        {
+            if (((RadioButton)sender).Checked)
+            {
+                foreach (LineWiFi line in m_listLines.Where(m => m.radio != sender))
+                {
+                    line.radio.Checked = false;
+                }
             }
         }
 

@@ -148,16 +148,16 @@ namespace jallaza.project.jyq.JyqControls
             // 网页控件不能显示页面时，可在系统浏览器中授权，再点“已完成授权”
             Panel bottom = new Panel();
             bottom.Dock = DockStyle.Bottom;
-            bottom.Height = CWidgetScale.getScale(40);
+            bottom.Height = CWidgetScale.getScale(56);
             LinkLabel link = new LinkLabel();
-            link.Text = "在浏览器中打开授权页面";
-            link.AutoSize = true;
-            link.Location = new Point(CWidgetScale.getScale(10), CWidgetScale.getScale(12));
+            link.Text = "在浏览器中打开授权页面：" + url;
+            link.UseMnemonic = false;
+            link.Bounds = new Rectangle(CWidgetScale.getScale(10), CWidgetScale.getScale(6), dlg.ClientSize.Width - CWidgetScale.getScale(130), CWidgetScale.getScale(46));
             link.LinkClicked += (s, e) => System.Diagnostics.Process.Start(url);
             Button done = new Button();
             done.Text = "已完成授权";
             done.Size = new Size(CWidgetScale.getScale(100), CWidgetScale.getScale(28));
-            done.Location = new Point(dlg.ClientSize.Width - done.Width - CWidgetScale.getScale(10), CWidgetScale.getScale(6));
+            done.Location = new Point(dlg.ClientSize.Width - done.Width - CWidgetScale.getScale(10), CWidgetScale.getScale(14));
             done.Click += (s, e) => callback.doFinish();
             bottom.Controls.Add(link);
             bottom.Controls.Add(done);

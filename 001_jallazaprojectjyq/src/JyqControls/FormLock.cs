@@ -63,15 +63,33 @@ namespace jallaza.project.jyq.JyqControls
 
         public override void ctr_show()
         {
-            // 盖住整个主窗口
-            if (this.Parent != null)
+            // 盖住工具栏以下的整个窗口（分类栏和编辑区），工具栏上显示锁定的图标
+            MainForm mainForm = FormFactory.getMainForm();
+            if (mainForm != null && this.Parent != mainForm)
             {
-                this.Bounds = this.Parent.ClientRectangle;
+                mainForm.Controls.Add(this);
+                this.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             }
+            this.SetBounds(0, 0, 0, 0);
             this.BringToFront();
             m_labelErr.Visible = false;
             m_inputPwd.setText(string.Empty);
             m_inputPwd.Focus();
+        }
+
+        protected override void SetBoundsCore(int x, int y, int width, int height, BoundsSpecified specified)
+        {
+            MainForm mainForm = FormFactory.getMainForm();
+            if (mainForm != null && this.Parent == mainForm)
+            {
+                int nTop = mainForm.toolsCtr.Parent.Bottom;
+                x = mainForm.Padding.Left;
+                y = nTop;
+                width = mainForm.ClientSize.Width - mainForm.Padding.Horizontal;
+                height = mainForm.ClientSize.Height - nTop - mainForm.Padding.Bottom;
+                specified = BoundsSpecified.All;
+            }
+            base.SetBoundsCore(x, y, width, height, specified);
         }
 
         private void ctr_Resize(object sender, EventArgs e)

@@ -48,6 +48,7 @@ namespace jallaza.project.jyq.JyqControls
             m_buttonReverse = new CLabel();
             m_buttonReverse.Text = "倒序";
             m_buttonReverse.Size = new Size(60, 28);
+            m_buttonReverse.setWhiteBlack();
             m_buttonReverse.Click += new EventHandler(buttonReverse_Click);
             this.Controls.Add(m_buttonReverse);
 
@@ -73,10 +74,14 @@ namespace jallaza.project.jyq.JyqControls
             this.Resize += new EventHandler(ctr_Resize);
             ModelData.setting.setBackColor(this);
             CWidgetScale.scaleWidget(this, false, 1);
+            ctr_Resize(null, null);
         }
 
         public override void ctr_show()
         {
+            // 铺满编辑区
+            this.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+            this.Bounds = this.Parent.ClientRectangle;
             showView(m_nView);
         }
 
@@ -185,13 +190,24 @@ namespace jallaza.project.jyq.JyqControls
             listRemind = listRemind.OrderBy(m => m.Item1).ToList();
             DataMainEditor data = new DataMainEditor();
             data.listLines.AddRange(listRemind.ConvertAll(m => m.Item2));
-            m_editorByTime.setDataIndex(0);
             m_editorByTime.setDataWithClass(data, listRemind.ConvertAll(m => m.Item3));
             if (m_bReverse)
             {
                 m_editorByTime.orderReverse();
             }
             showEmpty(listRemind.Count == 0, "当前无任何提醒事项");
+        }
+
+        /// <summary>
+        /// 提醒改变（完成、删除）后，正在显示的提醒列表重新生成
+        /// </summary>
+        public static void updateRemind()
+        {
+            FormLogDateLine form = FormFactory.s_FormLogDateLine;
+            if (form != null && form.Visible && form.m_nView == VIEW_REMIND)
+            {
+                form.showRemind();
+            }
         }
 
         private void buttonReverse_Click(object sender, EventArgs e)
@@ -284,7 +300,7 @@ namespace jallaza.project.jyq.JyqControls
 
         private int getHistoryWidth()
         {
-            return m_panelHistory.ClientSize.Width - SystemInformation.VerticalScrollBarWidth;
+            return Math.Max(CWidgetScale.getScale(200), m_panelHistory.ClientSize.Width - SystemInformation.VerticalScrollBarWidth);
         }
 
         private void layoutHistory()

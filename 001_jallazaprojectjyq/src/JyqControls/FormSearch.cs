@@ -48,6 +48,9 @@ namespace jallaza.project.jyq.JyqControls
 
         public override void ctr_show()
         {
+            // 铺满编辑区
+            this.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+            this.Bounds = this.Parent.ClientRectangle;
             search(m_input.Text);
             m_input.Focus();
         }

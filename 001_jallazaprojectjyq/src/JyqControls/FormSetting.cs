@@ -80,8 +80,8 @@ namespace jallaza.project.jyq.JyqControls
             m_cbDesktopKeep = addCheck("贴在桌面", m_marginLeft + 120);
             nextRow();
             addLabel("新建一条：", m_marginLeft);
-            m_rbEnter = addRadio("Enter", m_marginLeft + 75);
-            m_rbCtrlEnter = addRadio("Ctrl+Enter", m_marginLeft + 145);
+            m_rbEnter = addRadio("Enter", m_marginLeft + 75, 65);
+            m_rbCtrlEnter = addRadio("Ctrl+Enter", m_marginLeft + 145, 100);
             nextRow();
             addLabel("字体大小：", m_marginLeft);
             m_cbFontSize = addCombo(s_dicFontSize, m_marginLeft + 75, 80);
@@ -193,10 +193,10 @@ namespace jallaza.project.jyq.JyqControls
             return cb;
         }
 
-        private RadioButton addRadio(string strText, int x)
+        private RadioButton addRadio(string strText, int x, int width)
         {
             RadioButton rb = new RadioButton();
-            rb.AutoSize = true;
+            rb.Width = width;
             rb.BackColor = Color.Transparent;
             rb.Location = new Point(x, m_nY);
             rb.Text = strText;

@@ -58,9 +58,12 @@ namespace jallaza.project.jyq.JyqControls
 
         public override void ctr_show()
         {
+            // 铺满编辑区
+            this.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+            this.Bounds = this.Parent.ClientRectangle;
             CRetUserInfo info = ModelData.userConf.cRetUserInfo;
-            m_labelName.Text = ModelData.appConf.lastLoginName;
-            m_labelInfo.Text = "用户ID：" + info.userId;
+            m_labelName.Text = string.IsNullOrEmpty(info.userName) ? ModelData.appConf.lastLoginName : info.userName;
+            m_labelInfo.Text = "用户ID：" + info.userId + "\n\n锁屏密码：" + (string.IsNullOrEmpty(info.lockScreenPassword) ? "未设置" : "已设置");
             Image imgOld = m_pictureAvatar.Image;
             m_pictureAvatar.Image = getAvatar();
             if (imgOld != null)
@@ -79,24 +82,31 @@ namespace jallaza.project.jyq.JyqControls
         }
 
         /// <summary>
-        /// 同步时保存的头像文件（avatar.*）裁成圆形；没有时返回 null
+        /// 同步时保存的头像文件（avatar.*，没有时下载）裁成圆形；账户没有头像时返回 null
         /// </summary>
         private static Image getAvatar()
         {
+            string strUrl = ModelData.userConf.cRetUserInfo.avatar;
+            if (string.IsNullOrEmpty(strUrl))
+            {
+                return null;
+            }
             try
             {
                 string strPath = CSerialize.getPath();
-                if (Directory.Exists(strPath))
+                Func<string> getFile = () => Directory.Exists(strPath) ? Directory.GetFiles(strPath, "avatar.*").OrderByDescending(m => File.GetLastWriteTime(m)).FirstOrDefault() : null;
+                if (getFile() == null)
                 {
-                    string strFile = Directory.GetFiles(strPath, "avatar.*").FirstOrDefault();
-                    if (strFile != null)
+                    CHttp.SaveImageFromWeb(strUrl, strPath, "avatar");
+                }
+                string strFile = getFile();
+                if (strFile != null)
+                {
+                    using (Image img = Image.FromStream(new MemoryStream(File.ReadAllBytes(strFile))))
                     {
-                        using (Image img = Image.FromStream(new MemoryStream(File.ReadAllBytes(strFile))))
-                        {
-                            int nSide = Math.Min(img.Width, img.Height);
-                            Rectangle rect = new Rectangle((img.Width - nSide) / 2, (img.Height - nSide) / 2, nSide, nSide);
-                            return CDraw.CutEllipse(img, rect, s_sizeAvatar);
-                        }
+                        int nSide = Math.Min(img.Width, img.Height);
+                        Rectangle rect = new Rectangle((img.Width - nSide) / 2, (img.Height - nSide) / 2, nSide, nSide);
+                        return CDraw.CutEllipse(img, rect, s_sizeAvatar);
                     }
                 }
             }

@@ -151,7 +151,7 @@ namespace jallaza.project.jyq.JyqControls
                     // Measures the remaining text in a box one line tall, so nCharacterFitted is
                     // the number of characters that fit on the next wrapped line. The width
                     // available is the one the control has at the time of assignment.
-                    g.MeasureString(szText.Substring(nCurIndex, szText.Length - nCurIndex), m_fontText, new Size(this.Width - EditorLineControl.m_padding.Left - EditorLineControl.m_padding.Right - m_leftEdgeWidth - CLineSearch.m_paddingText.Left - CLineSearch.m_paddingText.Right, (int)m_fontText.GetHeight() + 1), StringFormat.GenericTypographic, out int nCharacterFitted, out int nLinesFilled);
+                    g.MeasureString(szText.Substring(nCurIndex, szText.Length - nCurIndex), m_fontText, new Size(this.Width - EditorLineControl.m_padding.Left - EditorLineControl.m_padding.Right - m_leftEdgeWidth - CLineSearch.m_paddingText.Left - CLineSearch.m_paddingText.Right, m_fontText.Height * 3 / 2), StringFormat.GenericTypographic, out int nCharacterFitted, out int nLinesFilled);
                     m_listText.Add(szText.Substring(nCurIndex, nCharacterFitted));
                     nCurIndex += nCharacterFitted;
                 }

@@ -23,6 +23,7 @@ namespace jallaza.project.jyq.JyqControls
         private bool m_bSelect = false;
         private Color m_colorBack = Color.Empty;
         private TextBox m_textEdit;
+        private bool m_bEditing = false;
         private bool m_bDown = false;
         private bool m_bDrag = false;
         private Point m_ptDown;
@@ -169,6 +170,7 @@ namespace jallaza.project.jyq.JyqControls
             m_textEdit.Text = this.Text;
             m_textEdit.Width = CWidgetScale.getScale(150);
             m_textEdit.Location = parent == this ? Point.Empty : parent.PointToClient(this.PointToScreen(Point.Empty));
+            m_bEditing = true;
             m_textEdit.Show();
             m_textEdit.BringToFront();
             m_textEdit.SelectAll();
@@ -178,7 +180,7 @@ namespace jallaza.project.jyq.JyqControls
             {
                 this.BeginInvoke(new Action(() =>
                 {
-                    if (m_textEdit.Visible)
+                    if (m_bEditing)
                     {
                         m_textEdit.Focus();
                     }
@@ -189,7 +191,7 @@ namespace jallaza.project.jyq.JyqControls
 
         public bool isEditing()
         {
-            return m_textEdit != null && m_textEdit.Visible;
+            return m_bEditing;
         }
 
         private void relayoutParent()
@@ -199,6 +201,10 @@ namespace jallaza.project.jyq.JyqControls
             {
                 tags.resizeComponents();
                 tags.Invalidate();
+                if (FormFactory.getMainForm() != null)
+                {
+                    tags.assureAllShow();
+                }
             }
         }
 
@@ -235,7 +241,8 @@ namespace jallaza.project.jyq.JyqControls
             {
                 return;
             }
-            string strText = m_textEdit.Text.Replace("\r", "").Replace("\n", "").Trim();
+            m_bEditing = false;
+            string strText = m_textEdit.Text.Trim();
             m_textEdit.Hide();
             hideColors();
             if (strText.Length > 0)
@@ -244,7 +251,7 @@ namespace jallaza.project.jyq.JyqControls
             }
             this.Size = this.MinimumSize;
             int index = getIndex();
-            if (index >= 0 && index < ModelData.modelMain.data.Count)
+            if (index >= 0)
             {
                 ModelData.modelMain.data[index].tag.text = this.Text;
             }

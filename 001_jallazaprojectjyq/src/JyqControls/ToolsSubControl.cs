@@ -40,11 +40,21 @@ namespace jallaza.project.jyq.JyqControls
                 item.BackgroundImageLayout = ImageLayout.Center;
                 item.Size = new Size(32, MainForm.toolsHeight);
                 item.Location = new Point(0, MainForm.toolsHeight * i);
-                item.Click += listData[i].Item3;
                 item.Click += new EventHandler(item_Click);
+                item.Click += listData[i].Item3;
                 m_toolTip.SetToolTip(item, listData[i].Item1);
                 listCtr.Add(item);
                 this.Controls.Add(item);
+            }
+        }
+
+        // 下拉框窗体跟随内容的大小（显示的行数）
+        protected override void OnSizeChanged(EventArgs e)
+        {
+            base.OnSizeChanged(e);
+            if (this.Parent != null)
+            {
+                this.Parent.Size = this.Size;
             }
         }
 

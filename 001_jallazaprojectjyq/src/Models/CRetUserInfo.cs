@@ -6,6 +6,7 @@ namespace jallaza.project.jyq.Models
     public class CRetUserInfo
     {
         public string userId;
+        public string userName;
         public string avatar;
         public string lockScreenPassword;
     }

@@ -401,6 +401,7 @@ namespace jallaza.project.jyq.Models
                         }
                         else
                         {
+                            form.BackgroundImage = null;
                             form.BackColor = FormSkin.listColorSolid[skinProperty].colorWinBack;
                             form.ForeColor = Color.Black;
                         }
@@ -486,7 +487,7 @@ namespace jallaza.project.jyq.Models
 
         public void initBackColor()
         {
-            alterBackColor(skinProperty);
+            alterBackColor();
         }
 
         //求提醒声音的路径

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using jallaza.project.jyq.Bussiness;
 using jallaza.project.jyq.Core;
-using jallaza.project.jyq.Tools;
 
 namespace jallaza.project.jyq.Models
 {
@@ -39,12 +37,11 @@ namespace jallaza.project.jyq.Models
         }
 
         /// <summary>
-        /// 同步下来的提醒设置，之后通知主线程重新设置这一行的提醒
+        /// 同步下来的提醒设置。合并结束后主线程重新读取全部提醒（WM_MAIN_RIGHT_COUNTT）
         /// </summary>
         public void setRemindSetting(CRetMainContent item, int tagIndex, int lineIndex)
         {
             remindSetting = (item.detail != null && item.detail.isRemind) ? item.detail.remindSetting : null;
-            CWin32Msg.sendMsgToMainTread(CWin32Msg.WM_REPLACE_ALARM, tagIndex, lineIndex);
         }
 
         bool isRemindActive()

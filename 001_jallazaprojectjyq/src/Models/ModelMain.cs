@@ -259,6 +259,7 @@ namespace jallaza.project.jyq.Models
                 // 保存更改数据
                 if ((type & 4) == 4)
                 {
+                    initUpAltIds();
                     CMainUpLoadParam upData = toUParam();
 
                     ModelMainSaveAlter sd = new ModelMainSaveAlter();
@@ -606,7 +607,7 @@ namespace jallaza.project.jyq.Models
                                         }
                                     }
                                     // 处理重新排序 后面数据可能还未加载
-                                    string nextId = (j < data[i].data.listLines.Count() - 1) ? data[i].data.listLines[j + 1].id : "-1";
+                                    string nextId = (j + item.detail.lineFeed < data[i].data.listLines.Count() - 1) ? data[i].data.listLines[j + item.detail.lineFeed + 1].id : "-1";
                                     if (item.detail.nextId != nextId)
                                     {
                                         listNeedSortInTag.Add(new Tuple<string, string>(item.cId, item.detail.nextId));

@@ -10,7 +10,7 @@ namespace jallaza.project.jyq.Properties
     {
         private static Bitmap bg(string name)
         {
-            return Resource1.get(name, 400, 800, "", Color.FromArgb(236, 236, 236));
+            return Resource1.get(name, 400, 800, "", Color.FromArgb(150, 150, 150));
         }
         private static Bitmap icon(string name)
         {

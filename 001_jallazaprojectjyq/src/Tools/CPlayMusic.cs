@@ -95,15 +95,14 @@ namespace jallaza.project.jyq.Tools
                 {
                     if (strFileName.Substring(strFileName.Length - 4, 4).ToLower() == ".wav")
                     {
-                        playWav(strFileName, volume, (nDuration>0)?true:false);
+                        playWav(strFileName, volume, nDuration >= 0);
                     }
                     else
                     {
                         //默认都是mp3
-                        playMp3(strFileName, volume, (nDuration > 0) ? true : false);
+                        playMp3(strFileName, volume, nDuration >= 0);
                     }
-                    // A positive duration loops the sound and stops it after nDuration seconds. A
-                    // duration of 0 plays it once rather than forever.
+                    // The sound loops; a positive duration stops it after nDuration seconds.
                     if (nDuration > 0)
                     {
                         //按时长关闭
@@ -152,8 +151,8 @@ namespace jallaza.project.jyq.Tools
         /// </summary>
         public static void VolumeUp()
         {
-            // Only the key-down is sent here. VolumeDown and Mute also send key-up.
             keybd_event(VK_VOLUME_UP, MapVirtualKey(VK_VOLUME_UP, 0), KEYEVENTF_EXTENDEDKEY, 0);
+            keybd_event(VK_VOLUME_UP, MapVirtualKey(VK_VOLUME_UP, 0), KEYEVENTF_EXTENDEDKEY | KEYEVENTF_KEYUP, 0);
         }
         /// <summary>
         /// 减少

@@ -56,14 +56,15 @@ namespace jallaza.project.jyq.Tools
             {
                 try
                 {
-                    if (ModelData.modelMain != null)
-                    {
-                        ModelData.modelMain.Upload();
-                    }
+                    ModelData.modelMain.Upload();
                 }
                 catch (Exception e)
                 {
+                    // 连不上服务器：未上传的行标红，云图标显示未连接
                     Log.Debug("CTreadUpLoad", e.Message + "  " + e.StackTrace);
+                    s_AltItemIds.Clear();
+                    s_AltItemIds.AddRange(ModelData.modelMain.cIdsUpdate.listAlterIds);
+                    CWin32Msg.sendMsgToMainTread(CWin32Msg.WM_UPLOAD_RIGHT_COUNTT);
                 }
                 lock (s_lock)
                 {
