@@ -261,6 +261,10 @@ namespace jallaza.project.jyq
                     break;
                 case CWin32Msg.WM_MAIN_SYNC_USER_WIFI_ALTERED:
                     mainEditor.invalidAllLine();
+                    if (FormFactory.s_FormAddTimer != null)
+                    {
+                        FormFactory.s_FormAddTimer.ctrChild().updateWifiList();
+                    }
                     break;
                 case CWin32Msg.WM_MAIN_UPDATE_RIGHT_CONT:
                 case CWin32Msg.WM_UPDATE_MAIN_DATA:
@@ -488,10 +492,7 @@ namespace jallaza.project.jyq
                 m_dtLastControlCmd = DateTime.Now;
             }
             updateSide();
-            string dbg = this.Enabled + " " + (Form.ActiveForm == null ? "-" : Form.ActiveForm.GetType().Name) + " " + Application.OpenForms.Count + " " + panelTop.Enabled + " " + mainEditor.Enabled + " cap=" + this.Capture;
-            if (dbg != m_dbg) { m_dbg = dbg; Console.WriteLine("WDBG " + dbg); }
         }
-        string m_dbg;
 
         /// <summary>
         /// 贴边隐藏（bLockSide）：窗口靠在屏幕上、左、右边时，鼠标离开后缩进屏幕外只留一条边，

@@ -86,6 +86,8 @@ namespace jallaza.project.jyq.Bussiness
         public void Add(DataLine item, string idClass, string textClass)
         {
             m_list.RemoveAll(m => m.item.id == item.id);
+            // 传进来的可能是副本，用数据里的那一行（之后改的文字也能显示）
+            item = (ModelData.modelMain == null ? null : ModelData.modelMain.getLineItem(idClass, item.id)) ?? item;
             if (!isTimeRemind(item))
             {
                 return;
@@ -137,6 +139,7 @@ namespace jallaza.project.jyq.Bussiness
                         m_cAlarmUrgent.add(it.item.id, dtNow);
                     }
                     it.dtClock = getNextTime(it.item.remindSetting, dtNow);
+                    CUpdateWinNoMain.updateRemind(it.item.id);
                 }
                 m_list.RemoveAll(m => m.dtClock == DateTime.MinValue);
                 if (eventAlarm != null)

@@ -25,6 +25,21 @@ namespace jallaza.project.jyq.Bussiness
             }
         }
 
+        // 到时的提醒在主编辑框里显示为过期
+        public static void updateRemind(string id)
+        {
+            MainForm form = FormFactory.getMainForm();
+            if (form == null || form.mainEditor.data == null)
+            {
+                return;
+            }
+            int index = form.mainEditor.data.listLines.FindIndex(m => m.id == id);
+            if (index != -1)
+            {
+                form.mainEditor.updateRemind(index, form.mainEditor.data.listLines[index].remindSetting);
+            }
+        }
+
         // 一行的提醒变了：面板里去掉旧的，重新加入提醒调度
         public static void reminderChanged(DataLine item, string idClass, string textClass)
         {

@@ -71,7 +71,6 @@ namespace jallaza.project.jyq.JyqControls
         public FormSetting()
         {
             this.SuspendLayout();
-            this.Font = new Font("微软雅黑", 12f, FontStyle.Regular, GraphicsUnit.Pixel);
             addHeader("常规设置");
             m_cbWindowTop = addCheck("窗口置顶", m_marginLeft);
             m_cbAutoStart = addCheck("开机启动", m_marginLeft + 120);
@@ -122,7 +121,7 @@ namespace jallaza.project.jyq.JyqControls
             m_labelSoundPath = addLabel("", m_marginLeft + 75);
             m_labelSoundPath.AutoSize = false;
             m_labelSoundPath.AutoEllipsis = true;
-            m_labelSoundPath.Width = 190;
+            m_labelSoundPath.Size = new Size(190, 20);
             m_labelSoundPath.ForeColor = Color.Gray;
             nextRow();
             addLabel("声音时长：", m_marginLeft);

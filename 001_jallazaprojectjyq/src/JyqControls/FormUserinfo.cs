@@ -38,6 +38,7 @@ namespace jallaza.project.jyq.JyqControls
             m_labelInfo.AutoSize = false;
             m_labelInfo.BackColor = Color.Transparent;
             m_labelInfo.Size = new Size(260, 120);
+            m_labelInfo.TextAlign = ContentAlignment.TopCenter;
 
             m_buttonLogout = new CLabel();
             m_buttonLogout.Text = "退出登录";
@@ -122,6 +123,7 @@ namespace jallaza.project.jyq.JyqControls
         /// </summary>
         private void buttonLogout_Click(object sender, EventArgs e)
         {
+            CTreadUpLoad.stop();
             CTreadUpdate.stop();
             CAppConf.CInfoNoLogin item = ModelData.appConf.listInfoNoLogin.Find(m => m.userName == ModelData.appConf.lastLoginName);
             if (item != null)
@@ -136,6 +138,12 @@ namespace jallaza.project.jyq.JyqControls
             this.Hide();
             ToolsControl.reloadApp();
             FormFactory.s_showLogin = true;
+            FormFactory.getMainForm().mainEditor.Enabled = false;
+            // 重新建立登录面板，显示保存的账号的当前状态
+            if (FormFactory.s_FormLogin != null)
+            {
+                FormFactory.s_FormLogin.Dispose();
+            }
             FormFactory.showForm<FormLogin>(ref FormFactory.s_FormLogin);
         }
     }

@@ -971,6 +971,7 @@ namespace jallaza.project.jyq.Models
                 if (retSync != null && retSync.result)
                 {
                     this.bTagAlter = false;
+                    cIdsUpdate.listDelClassifyIds.Clear();
                     // An unchanged version leaves the temporary ids and the pending lists
                     // untouched. The method then returns false even though the result was
                     // successful.
