@@ -1,3 +1,4 @@
+using System;
 using System.Windows.Forms;
 
 namespace jallaza.project.jyq.JyqControls
@@ -19,7 +20,25 @@ namespace jallaza.project.jyq.JyqControls
         {
             bool bFocus = this.Focused;
             base.SetVisibleCore(value);
-            if (!value && bFocus && this.Parent != null)
+            if (!value && bFocus)
+            {
+                giveFocusOn();
+            }
+        }
+
+        // 隐藏的按钮不留焦点（焦点事件可能在隐藏之后才到）
+        protected override void OnGotFocus(EventArgs e)
+        {
+            base.OnGotFocus(e);
+            if (!this.Visible)
+            {
+                giveFocusOn();
+            }
+        }
+
+        void giveFocusOn()
+        {
+            if (this.Parent != null)
             {
                 this.Parent.SelectNextControl(this, true, true, true, true);
             }
