@@ -608,6 +608,7 @@ namespace jallaza.project.jyq
             {
                 ModelData.modelMain.setMemToFile();
             }
+            ModelData.appConf.save();
             notifyIcon.Visible = false;
             Application.Exit();
         }

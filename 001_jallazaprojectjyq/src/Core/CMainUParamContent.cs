@@ -48,9 +48,12 @@ namespace jallaza.project.jyq.Core
             {
                 this.completeList = dicComplete[line.id];
             }
-            else if (line.completedList != null)
+            else if (line.completedList != null && line.completedList.Count > 0)
             {
+                // 完成记录移到待上传列表，上传成功后从中删除
                 this.completeList = line.completedList.ToList();
+                dicComplete[line.id] = this.completeList;
+                line.completedList.Clear();
             }
         }
 

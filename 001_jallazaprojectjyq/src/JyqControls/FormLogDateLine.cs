@@ -53,7 +53,7 @@ namespace jallaza.project.jyq.JyqControls
             this.Controls.Add(m_buttonReverse);
 
             m_comboClass = new CComboBox();
-            m_comboClass.Size = new Size(90, 28);
+            m_comboClass.Size = new Size(120, 28);
             m_comboClass.itmeChanged += new Action<string>(comboClass_itmeChanged);
             this.Controls.Add(m_comboClass);
 

@@ -193,6 +193,10 @@ namespace jallaza.project.jyq.Models
                     {
                         ret.listAlterIds.Add(content1.cId);
                     }
+                    if (content1.completeList != null && content1.completeList.Count > 0)
+                    {
+                        ret.cIdsUpdate.dicComplete[content1.cId] = content1.completeList;
+                    }
                 }
             }
             return ret;
@@ -1121,7 +1125,7 @@ namespace jallaza.project.jyq.Models
                         mainUParam.classId = tag.id;
                         mainUParam.name = tag.text;
                         mainUParam.backColor = CSerialize.colorToString(tag.bgColor);
-                        mainUParam.sort = i + 1;
+                        mainUParam.sort = tag.order = i + 1;
                         if (CCommon.isTempId(tag.id))
                         {
                             mainUParam.clientId = tag.id;

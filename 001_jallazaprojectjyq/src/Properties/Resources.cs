@@ -10,11 +10,11 @@ namespace jallaza.project.jyq.Properties
     {
         private static Bitmap bg(string name)
         {
-            return Resource1.get(name, 400, 800, "", Color.FromArgb(150, 150, 150));
+            return Resource1.get(name, 400, 800, Color.FromArgb(150, 150, 150));
         }
         private static Bitmap icon(string name)
         {
-            return Resource1.get(name, 77, 52, name.Substring(0, 1).ToUpper());
+            return Resource1.get(name, 77, 52);
         }
 
         public static Bitmap pinkrose_bg { get { return bg("pinkrose_bg"); } }
