@@ -1,5 +1,5 @@
 using System.Diagnostics;
-using System.IO;
+using System.Linq;
 using Microsoft.Win32;
 using Xunit;
 
@@ -11,7 +11,7 @@ namespace jallaza.project.jyq.Tests
 
         static int runHelper(params string[] args)
         {
-            string exe = Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "jallaza.project.jyq.operation.exe");
+            string exe = System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "jallaza.project.jyq.operation.exe");
             ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + exe + "\" " + string.Join(" ", args));
             psi.UseShellExecute = false;
             psi.RedirectStandardError = true;
@@ -23,17 +23,17 @@ namespace jallaza.project.jyq.Tests
             }
         }
 
-        // Mono keeps a registry key's values from the first time a process opens it, so the value
-        // the helper wrote from its own process is read back in a new application domain.
-        static object readValue()
+        // Mono keeps a registry key's values from the first time a process opens it, so what the
+        // helper wrote from its own process is read back in a new application domain.
+        static string[] readValues()
         {
             System.AppDomainSetup setup = new System.AppDomainSetup();
             setup.ApplicationBase = System.AppDomain.CurrentDomain.BaseDirectory;
             System.AppDomain domain = System.AppDomain.CreateDomain("registry", null, setup);
             try
             {
-                domain.DoCallBack(readValueInDomain);
-                return domain.GetData("value");
+                domain.DoCallBack(readValuesInDomain);
+                return (string[])domain.GetData("values");
             }
             finally
             {
@@ -41,31 +41,33 @@ namespace jallaza.project.jyq.Tests
             }
         }
 
-        static void readValueInDomain()
+        static void readValuesInDomain()
         {
             using (RegistryKey run = Registry.LocalMachine.CreateSubKey(RunKey))
             {
-                System.AppDomain.CurrentDomain.SetData("value", run.GetValue("JingYeQian"));
+                System.AppDomain.CurrentDomain.SetData("values", run.GetValueNames().Select(m => m + "=" + run.GetValue(m)).ToArray());
             }
         }
 
         [Fact]
         public void AutoStartTrueWritesTheValueAndFalseRemovesIt()
         {
-            Assert.Equal(0, runHelper("autoStart", "true"));
-            Assert.EndsWith(".exe", (string)readValue());
             Assert.Equal(0, runHelper("autoStart", "false"));
-            Assert.Null(readValue());
+            string[] before = readValues();
+            Assert.Equal(0, runHelper("autoStart", "true"));
+            Assert.EndsWith(".exe", readValues().Except(before).Single());
+            Assert.Equal(0, runHelper("autoStart", "false"));
+            Assert.Equal(before, readValues());
         }
 
         [Fact]
         public void FewerThanTwoArgumentsDoNothingAndABadSwitchFails()
         {
             Assert.Equal(0, runHelper("autoStart", "true"));
+            string[] written = readValues();
             Assert.Equal(0, runHelper("autoStart"));
-            Assert.NotNull(readValue());
             Assert.NotEqual(0, runHelper("autoStart", "yes"));
-            Assert.NotNull(readValue());
+            Assert.Equal(written, readValues());
             Assert.Equal(0, runHelper("autoStart", "false"));
         }
     }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Threading;
 using jallaza.project.jyq.Models;
 
 namespace jallaza.project.jyq.Tools
@@ -14,23 +13,11 @@ namespace jallaza.project.jyq.Tools
         // 还未上传到服务器的行 id（界面上标红）
         public static List<string> s_AltItemIds = new List<string>();
 
-        static Thread s_thread;
-        static bool s_bAgain;
-        static object s_lock = new object();
+        static CQueuedThread s_thread = new CQueuedThread(run);
 
         public static void start()
         {
-            lock (s_lock)
-            {
-                if (s_thread != null)
-                {
-                    s_bAgain = true;
-                    return;
-                }
-                s_thread = new Thread(run);
-                s_thread.IsBackground = true;
-                s_thread.Start();
-            }
+            s_thread.start();
         }
 
         /// <summary>
@@ -38,43 +25,22 @@ namespace jallaza.project.jyq.Tools
         /// </summary>
         public static void stop()
         {
-            Thread thread;
-            lock (s_lock)
-            {
-                s_bAgain = false;
-                thread = s_thread;
-            }
-            if (thread != null && thread != Thread.CurrentThread)
-            {
-                thread.Join();
-            }
+            s_thread.stop();
         }
 
         static void run()
         {
-            while (true)
+            try
             {
-                try
-                {
-                    ModelData.modelMain.Upload();
-                }
-                catch (Exception e)
-                {
-                    // 连不上服务器：未上传的行标红，云图标显示未连接
-                    Log.Debug("CTreadUpLoad", e.Message + "  " + e.StackTrace);
-                    s_AltItemIds.Clear();
-                    s_AltItemIds.AddRange(ModelData.modelMain.cIdsUpdate.listAlterIds);
-                    CWin32Msg.sendMsgToMainTread(CWin32Msg.WM_UPLOAD_RIGHT_COUNTT);
-                }
-                lock (s_lock)
-                {
-                    if (!s_bAgain)
-                    {
-                        s_thread = null;
-                        return;
-                    }
-                    s_bAgain = false;
-                }
+                ModelData.modelMain.Upload();
+            }
+            catch (Exception e)
+            {
+                // 连不上服务器：未上传的行标红，云图标显示未连接
+                Log.Debug("CTreadUpLoad", e.Message + "  " + e.StackTrace);
+                s_AltItemIds.Clear();
+                s_AltItemIds.AddRange(ModelData.modelMain.cIdsUpdate.listAlterIds);
+                CWin32Msg.sendMsgToMainTread(CWin32Msg.WM_UPLOAD_RIGHT_COUNTT);
             }
         }
     }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Threading;
 using jallaza.project.jyq.Models;
 
 namespace jallaza.project.jyq.Tools
@@ -14,9 +13,7 @@ namespace jallaza.project.jyq.Tools
         // 合并时被其他终端删除的行 id，主线程取走后清空
         public static List<string> s_delItemIds = new List<string>();
 
-        static Thread s_thread;
-        static bool s_bAgain;
-        static object s_lock = new object();
+        static CQueuedThread s_thread = new CQueuedThread(run);
 
         /// <summary>
         /// 在主线程调用
@@ -24,17 +21,7 @@ namespace jallaza.project.jyq.Tools
         public static void start()
         {
             ModelMain.startUpdateTimer();
-            lock (s_lock)
-            {
-                if (s_thread != null)
-                {
-                    s_bAgain = true;
-                    return;
-                }
-                s_thread = new Thread(run);
-                s_thread.IsBackground = true;
-                s_thread.Start();
-            }
+            s_thread.start();
         }
 
         /// <summary>
@@ -42,42 +29,21 @@ namespace jallaza.project.jyq.Tools
         /// </summary>
         public static void stop()
         {
-            Thread thread;
-            lock (s_lock)
-            {
-                s_bAgain = false;
-                thread = s_thread;
-            }
-            if (thread != null && thread != Thread.CurrentThread)
-            {
-                thread.Join();
-            }
+            s_thread.stop();
         }
 
         static void run()
         {
-            while (true)
+            try
             {
-                try
+                if (ModelData.modelMain != null)
                 {
-                    if (ModelData.modelMain != null)
-                    {
-                        ModelData.modelMain.updateSync();
-                    }
+                    ModelData.modelMain.updateSync();
                 }
-                catch (Exception e)
-                {
-                    Log.Debug("CTreadUpdate", e.Message + "  " + e.StackTrace);
-                }
-                lock (s_lock)
-                {
-                    if (!s_bAgain)
-                    {
-                        s_thread = null;
-                        return;
-                    }
-                    s_bAgain = false;
-                }
+            }
+            catch (Exception e)
+            {
+                Log.Debug("CTreadUpdate", e.Message + "  " + e.StackTrace);
             }
         }
     }
