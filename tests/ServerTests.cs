@@ -66,11 +66,13 @@ namespace jallaza.project.jyq.Tests
 
     public class ServerTests : IDisposable
     {
+        TestApp m_app = new TestApp();
         ServerFixture m_fx = new ServerFixture();
 
         public void Dispose()
         {
             m_fx.Dispose();
+            m_app.Dispose();
         }
 
         [Fact]

@@ -13,6 +13,7 @@ namespace jallaza.project.jyq.Tests
 {
     public class SettingsTests : IDisposable
     {
+        TestApp m_app = new TestApp();
         MainForm m_form;
         List<int[]> m_msgs;
 
@@ -24,16 +25,11 @@ namespace jallaza.project.jyq.Tests
             m_form = new MainForm();
             new FormFactory(m_form);
             m_msgs = (List<int[]>)typeof(CWin32Msg).GetField("s_listWait", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            m_msgs.Clear();
         }
 
         public void Dispose()
         {
-            m_msgs.Clear();
-            FormFactory.s_FormSkin = null;
-            FormFactory.s_FormSetting = null;
-            new FormFactory(null);
-            m_form.Dispose();
+            m_app.Dispose();
         }
 
         static CSetting copy(CSetting setting, Action<CSetting> alter)

@@ -12,17 +12,14 @@ namespace jallaza.project.jyq.Tests
 {
     public class SyncTests : IDisposable
     {
+        // 没有主窗体：消息不投递，也不询问
+        TestApp m_app = new TestApp();
         ServerFixture m_fx = new ServerFixture();
-
-        public SyncTests()
-        {
-            // 没有主窗体：消息不投递，也不询问
-            new JyqControls.FormFactory(null);
-        }
 
         public void Dispose()
         {
             m_fx.Dispose();
+            m_app.Dispose();
         }
 
         // One tag; "" is a spacer line. Ids are L0, L1 ... in order.

@@ -8,8 +8,15 @@ using Xunit;
 
 namespace jallaza.project.jyq.Tests
 {
-    public class TagsTests
+    public class TagsTests : System.IDisposable
     {
+        TestApp m_app = new TestApp();
+
+        public void Dispose()
+        {
+            m_app.Dispose();
+        }
+
         // 分类栏和模型（分类名 names）；保存在单独的用户目录
         static TagsControl makeTags(params string[] names)
         {
@@ -76,15 +83,7 @@ namespace jallaza.project.jyq.Tests
             MainForm form = new MainForm();
             form.mainEditor.data = new DataMainEditor();
             new FormFactory(form);
-            try
-            {
-                tag.drag(5, yTo);
-            }
-            finally
-            {
-                new FormFactory(null);
-                form.Dispose();
-            }
+            tag.drag(5, yTo);
 
             Assert.Equal("b,c,a,d,e", order(tags));
             Assert.Equal(-1, tags.m_dragOnIndex);
@@ -189,35 +188,26 @@ namespace jallaza.project.jyq.Tests
         public void TheAddButtonAppendsASelectedTabInEditModeAndTheColourPaletteRecoloursIt()
         {
             MainForm form = new MainForm();
-            try
-            {
-                TagsControl tags = inMainForm(form, "a", "b");
-                click((Control)typeof(TagsControl).GetField("button_add", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tags));
+            TagsControl tags = inMainForm(form, "a", "b");
+            click((Control)typeof(TagsControl).GetField("button_add", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tags));
 
-                Assert.Equal("a,b," + ModelTag.getTempText(25), order(tags));
-                TagControl tag = tags.listTags[2];
-                Assert.True(tag.IsSelect && tags.data[2].select && ModelData.modelMain.data[2].tag.select);
-                Assert.False(tags.listTags[0].IsSelect);
-                Assert.True(tag.isEditing());
+            Assert.Equal("a,b," + ModelTag.getTempText(25), order(tags));
+            TagControl tag = tags.listTags[2];
+            Assert.True(tag.IsSelect && tags.data[2].select && ModelData.modelMain.data[2].tag.select);
+            Assert.False(tags.listTags[0].IsSelect);
+            Assert.True(tag.isEditing());
 
-                FormTagColors colors = FormFactory.s_FormTagColors;
-                Assert.Same(tag, colors.m_tag);
-                CRButtonSolidColor swatch = colors.Controls.OfType<CRButtonSolidColor>().Last();
-                click(swatch);
-                Assert.Equal(swatch.getBackColor(), tag.getBackColor());
-                Assert.Equal(swatch.getBackColor(), ModelData.modelMain.data[2].tag.bgColor);
+            FormTagColors colors = FormFactory.s_FormTagColors;
+            Assert.Same(tag, colors.m_tag);
+            CRButtonSolidColor swatch = colors.Controls.OfType<CRButtonSolidColor>().Last();
+            click(swatch);
+            Assert.Equal(swatch.getBackColor(), tag.getBackColor());
+            Assert.Equal(swatch.getBackColor(), ModelData.modelMain.data[2].tag.bgColor);
 
-                pressEnter(form.Controls.OfType<TextBox>().Single());
-                Assert.False(tag.isEditing());
-                Assert.Null(colors.m_tag);
-                Assert.True(ModelData.modelMain.bTagAlter);
-            }
-            finally
-            {
-                new FormFactory(null);
-                FormFactory.s_FormTagColors = null;
-                form.Dispose();
-            }
+            pressEnter(form.Controls.OfType<TextBox>().Single());
+            Assert.False(tag.isEditing());
+            Assert.Null(colors.m_tag);
+            Assert.True(ModelData.modelMain.bTagAlter);
         }
 
         [Fact]

@@ -15,17 +15,14 @@ namespace jallaza.project.jyq.Tests
 {
     public class ThirdPartyTests : IDisposable
     {
+        TestApp m_app = new TestApp();
         ServerFixture m_fx = new ServerFixture();
-        List<Form> m_formsBefore = Application.OpenForms.Cast<Form>().ToList();
 
         public void Dispose()
         {
-            foreach (Form f in Application.OpenForms.Cast<Form>().Except(m_formsBefore).ToList())
-            {
-                f.Close();
-            }
             Environment.SetEnvironmentVariable("JYQ_SERVER", null);
             m_fx.Dispose();
+            m_app.Dispose();
         }
 
         static string allText(Control c)

@@ -180,7 +180,7 @@ namespace SyncServer
         void loop()
         {
             HttpListener listener = m_listener;
-            while (listener.IsListening)
+            while (listener != null && listener.IsListening)
             {
                 HttpListenerContext ctx;
                 try
