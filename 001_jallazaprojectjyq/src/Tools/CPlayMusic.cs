@@ -151,8 +151,8 @@ namespace jallaza.project.jyq.Tools
         /// </summary>
         public static void VolumeUp()
         {
+            // Only the key-down is sent here. VolumeDown and Mute also send key-up.
             keybd_event(VK_VOLUME_UP, MapVirtualKey(VK_VOLUME_UP, 0), KEYEVENTF_EXTENDEDKEY, 0);
-            keybd_event(VK_VOLUME_UP, MapVirtualKey(VK_VOLUME_UP, 0), KEYEVENTF_EXTENDEDKEY | KEYEVENTF_KEYUP, 0);
         }
         /// <summary>
         /// 减少
