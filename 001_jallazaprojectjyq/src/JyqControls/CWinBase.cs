@@ -1,5 +1,8 @@
 using System;
+using System.Drawing;
 using System.Windows.Forms;
+using jallaza.project.jyq.Models;
+using jallaza.project.jyq.Tools;
 
 namespace jallaza.project.jyq.JyqControls
 {
@@ -23,6 +26,23 @@ namespace jallaza.project.jyq.JyqControls
         // 显示后调用，子类在这里设置焦点等
         public virtual void ctr_show()
         {
+        }
+
+        // 面板建好后：默认大小、皮肤颜色、缩放，再按大小布局一次
+        protected void initPanel(EventHandler ctrResize)
+        {
+            this.Size = new Size(300, 600);
+            this.Resize += ctrResize;
+            ModelData.setting.setBackColor(this);
+            CWidgetScale.scaleWidget(this, false, 1);
+            ctrResize(null, null);
+        }
+
+        // 铺满编辑区
+        protected void fillParent()
+        {
+            this.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+            this.Bounds = this.Parent.ClientRectangle;
         }
 
         internal void onShow()

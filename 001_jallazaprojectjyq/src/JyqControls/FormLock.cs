@@ -54,11 +54,7 @@ namespace jallaza.project.jyq.JyqControls
             this.Controls.Add(m_inputPwd);
             this.Controls.Add(m_buttonUnlock);
             this.Controls.Add(m_labelErr);
-            this.Size = new Size(300, 600);
-            this.Resize += new EventHandler(ctr_Resize);
-            ModelData.setting.setBackColor(this);
-            CWidgetScale.scaleWidget(this, false, 1);
-            ctr_Resize(null, null);
+            initPanel(ctr_Resize);
         }
 
         public override void ctr_show()

@@ -70,18 +70,12 @@ namespace jallaza.project.jyq.JyqControls
             m_labelEmpty.Location = new Point(20, 60);
             this.Controls.Add(m_labelEmpty);
 
-            this.Size = new Size(300, 600);
-            this.Resize += new EventHandler(ctr_Resize);
-            ModelData.setting.setBackColor(this);
-            CWidgetScale.scaleWidget(this, false, 1);
-            ctr_Resize(null, null);
+            initPanel(ctr_Resize);
         }
 
         public override void ctr_show()
         {
-            // 铺满编辑区
-            this.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-            this.Bounds = this.Parent.ClientRectangle;
+            fillParent();
             showView(m_nView);
         }
 

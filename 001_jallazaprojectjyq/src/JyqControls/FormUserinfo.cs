@@ -50,18 +50,12 @@ namespace jallaza.project.jyq.JyqControls
             this.Controls.Add(m_labelName);
             this.Controls.Add(m_labelInfo);
             this.Controls.Add(m_buttonLogout);
-            this.Size = new Size(300, 600);
-            this.Resize += new EventHandler(ctr_Resize);
-            ModelData.setting.setBackColor(this);
-            CWidgetScale.scaleWidget(this, false, 1);
-            ctr_Resize(null, null);
+            initPanel(ctr_Resize);
         }
 
         public override void ctr_show()
         {
-            // 铺满编辑区
-            this.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-            this.Bounds = this.Parent.ClientRectangle;
+            fillParent();
             CRetUserInfo info = ModelData.userConf.cRetUserInfo;
             m_labelName.Text = string.IsNullOrEmpty(info.userName) ? ModelData.appConf.lastLoginName : info.userName;
             m_labelInfo.Text = "用户ID：" + info.userId + "\n\n锁屏密码：" + (string.IsNullOrEmpty(info.lockScreenPassword) ? "未设置" : "已设置");
