@@ -88,6 +88,8 @@ namespace jallaza.project.jyq.Tests
         {
             reset();
             ModelData.appConf = conf;
+            // the start-up key that any Windows has and that the settings read
+            Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run").Close();
             form = new MainForm();
             new FormFactory(form);
             ModelData.initData();
