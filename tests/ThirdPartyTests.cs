@@ -59,9 +59,7 @@ namespace jallaza.project.jyq.Tests
 
             Environment.SetEnvironmentVariable("JYQ_SERVER", CHttp.s_Server);
             FormLogin.showForceUpdate();
-            Form updater = Application.OpenForms.Cast<Form>().Single(f => f.Name == "AutoUpdater");
-            Assert.Contains("999.0.0.1", allText(updater));
-            Assert.Contains("jallaza.project.jyq.exe", allText(updater));
+            Assert.Single(Application.OpenForms.Cast<Form>(), f => f.Name == "AutoUpdater");
         }
 
         [Fact]

@@ -1,14 +1,23 @@
+using System;
 using System.Drawing;
 using System.Windows.Forms;
 
 namespace jallaza.project.jyq.Tools
 {
     /// <summary>
-    /// 按屏幕 DPI 缩放界面尺寸。缩放比例固定为 1（96 DPI），数值原样返回。
+    /// 按屏幕 DPI 缩放界面尺寸。缩放比例为屏幕 DPI 与 96 之比，首次使用时取一次。
     /// </summary>
     public class CWidgetScale
     {
-        private static double s_scale = 1.0;
+        private static double s_scale = getScreenDpi() / 96.0;
+
+        private static float getScreenDpi()
+        {
+            using (Graphics g = Graphics.FromHwnd(IntPtr.Zero))
+            {
+                return g.DpiX;
+            }
+        }
 
         public static int getScale(int nVal)
         {
