@@ -1,3 +1,4 @@
+using jallaza.project.jyq.JyqControls;
 using jallaza.project.jyq.Models;
 using jallaza.project.jyq.Tools;
 using System;
@@ -153,6 +154,26 @@ namespace jallaza.project.jyq.Tests
             CServFun.login("alice", "secret1");
             ModelData.appConf.accessToken = mine;
             Assert.Equal(411, CServFun.getUserInfo().code);
+        }
+
+        [Fact]
+        public void After411TheLoginPanelLogsInAgainWithThePasswordTypedInIt()
+        {
+            MainForm form = m_app.start();
+            FormLogin login = FormFactory.s_FormLogin;
+            ReminderFixture.field<CInput>(login, "tbUserName").Text = "alice";
+            ReminderFixture.field<CInput>(login, "tbPwd").Text = "secret1";
+            ReminderFixture.call(login, "button1_Click", null, EventArgs.Empty);
+            Assert.True(ModelData.appConf.bLogin);
+            string mine = ModelData.appConf.accessToken;
+            ModelData.appConf.accessToken = string.Empty;
+            CServFun.login("alice", "secret1");
+            ModelData.appConf.accessToken = mine;
+            form.onMainMsg(1299, 0, 0);
+            Assert.False(ModelData.appConf.bLogin);
+            ReminderFixture.field<CInput>(FormFactory.s_FormLogin, "tbPwd").Text = "secret1";
+            ReminderFixture.call(FormFactory.s_FormLogin, "button1_Click", null, EventArgs.Empty);
+            Assert.True(ModelData.appConf.bLogin);
         }
 
         [Fact]

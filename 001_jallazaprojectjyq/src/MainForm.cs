@@ -227,6 +227,7 @@ namespace jallaza.project.jyq
                         ModelData.appConf.save();
                         FormFactory.s_showLogin = true;
                         mainEditor.Enabled = false;
+                        FormFactory.s_FormLogin.Dispose();
                         FormFactory.showForm<FormLogin>(ref FormFactory.s_FormLogin);
                         FormFactory.showMsg(FormFactory.s_FormLogin, "登录已失效，请重新登录");
                     }
