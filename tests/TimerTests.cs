@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Windows.Forms;
 using jallaza.project.jyq.Bussiness;
 using jallaza.project.jyq.JyqControls;
 using jallaza.project.jyq.Models;
@@ -119,6 +120,42 @@ namespace jallaza.project.jyq.Tests
             Assert.True(once.isCompleted);
             Assert.True(ReminderFixture.get("plain").isCompleted);
             Assert.Subset(new HashSet<string>(ModelData.modelMain.listAlterIds), new HashSet<string> { "day", "once", "plain" });
+        }
+
+        // the line's clock button; act runs inside the reminder dialog it opens and ends it
+        static void openTimer(int line, Action<FormAddTimer> act)
+        {
+            EventHandler idle = null;
+            idle = (s, e) =>
+            {
+                Application.Idle -= idle;
+                FormAddTimer dlg = FormFactory.s_FormAddTimer.ctrChild();
+                try { act(dlg); } finally { if (dlg.Visible) ReminderFixture.call(dlg, "buttonDel_Click", null, EventArgs.Empty); }
+            };
+            Application.Idle += idle;
+            ReminderFixture.call(FormFactory.getMainForm().mainEditor.Controls.OfType<EditorLineControl>().First(m => m.IndexInParent == line), "button1_MouseDown", null, null);
+        }
+
+        [Fact]
+        public void TheCalendarCanBeUsedOnEveryOpeningOfTheReminderDialog()
+        {
+            m_fx.start(new DataLine() { id = "a", text = "call" }, new DataLine() { id = "b", text = "mail" });
+            DateTime dt = DateTime.Today.AddDays(2).AddHours(9);
+            for (int i = 0; i < 2; i++)
+            {
+                bool enabled = false;
+                openTimer(i, dlg =>
+                {
+                    ReminderFixture.call(ReminderFixture.field<CDTPicker>(dlg, "dtCtrStart"), "Ctr_MouseDown", null, EventArgs.Empty);
+                    CFormMenu<CCalendar> calendar = Application.OpenForms.OfType<CFormMenu<CCalendar>>().Single(m => m.Visible);
+                    enabled = calendar.Enabled;
+                    calendar.ctrChild().dtMonthStart = dt.AddHours(i);
+                    ReminderFixture.call(calendar.ctrChild(), "callBack", CCalendar.EN_Type.Sure);
+                    ReminderFixture.call(dlg, "buttonSure_Click", null, EventArgs.Empty);
+                });
+                Assert.True(enabled);
+                Assert.Equal(ReminderFixture.str(dt.AddHours(i)), ReminderFixture.get(i == 0 ? "a" : "b").remindSetting.remindDateTime);
+            }
         }
     }
 }

@@ -450,8 +450,9 @@ namespace jallaza.project.jyq.JyqControls
     {
         public DateTime dt = DateTime.MinValue;
         /// <summary>
-        /// One calendar window is shared by every picker. Its delegate, parent and type are
-        /// overwritten each time a picker opens it.
+        /// The calendar window of the picker last opened. Each opening makes a new one that keeps
+        /// the type and disposes the old one: under Mono a modal dialog disables every top-level
+        /// window that already has a handle, hidden ones too.
         /// </summary>
         static CFormMenu<CCalendar> m_calendar;
         static CDTPicker()
@@ -486,6 +487,10 @@ namespace jallaza.project.jyq.JyqControls
         {
             if (Enabled == true)
             {
+                CFormMenu<CCalendar> calendar = new CFormMenu<CCalendar>();
+                calendar.ctrChild().type = m_calendar.ctrChild().type;
+                m_calendar.Dispose();
+                m_calendar = calendar;
                 if (dt != DateTime.MinValue)
                 {
                     m_calendar.ctrChild().dtMonthStart = dt;
