@@ -85,6 +85,31 @@ namespace jallaza.project.jyq.Tests
         }
 
         [Fact]
+        public void AfterReverseTheRowMenuActsOnTheRowsOwnLine()
+        {
+            DateTime dt = DateTime.Now.AddDays(1);
+            m_fx.start(ReminderFixture.line("a", dt));
+            ModelTagAndData home = new ModelTagAndData() { tag = new ModelTag() { id = "C2", text = "家" } };
+            home.data.listLines.Add(ReminderFixture.line("c", dt.AddHours(1)));
+            ModelData.modelMain.data.Add(home);
+            FormLogDateLine form = show(0);
+            ReminderFixture.call(form, "buttonReverse_Click", null, EventArgs.Empty);
+
+            // right click above the rows picks the first row ("text c" of 家) and opens its menu
+            MainEditorControl editor = ReminderFixture.field<MainEditorControl>(form, "m_editorByTime");
+            FieldInfo buttons = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUIX11").GetField("MouseState", BindingFlags.Static | BindingFlags.NonPublic);
+            Cursor.Position = Point.Empty;
+            buttons.SetValue(null, MouseButtons.Right);
+            try { ReminderFixture.call(editor, "ctr111_MouseDown", null, EventArgs.Empty); }
+            finally { buttons.SetValue(null, MouseButtons.None); }
+            ContextMenuStrip menu = ReminderFixture.field<ContextMenuStrip>(editor, "contextMenuStrip1");
+            Assert.True(menu.Items[1].Enabled);
+            menu.Items[2].PerformClick();
+            menu.Close();
+            Assert.True(home.data.listLines.Single().isCompleted);
+        }
+
+        [Fact]
         public void ChangesUploadedToTheServerShowInTheHistoryWithTheirMarksUntilItIsCleared()
         {
             m_fx.start().Show();

@@ -249,6 +249,7 @@ namespace jallaza.project.jyq.JyqControls
             if (nIndex == -1)
                 nIndex = data.listLines.Count;
             data.listLines.Reverse(0, nIndex);
+            m_listClassIds.Reverse(0, nIndex);
             setDataIndex(0);
             setData(data);
         }
