@@ -110,6 +110,21 @@ namespace jallaza.project.jyq.Tests
         }
 
         [Fact]
+        public void APageClosedDuringTheRunIsFollowedByTheOlderPage()
+        {
+            m_fx.start(ReminderFixture.line("a", DateTime.Now.AddDays(1), 1));
+            Action complete = () => ModelData.modelMain.completeReminder("C1", "a");
+            for (int i = 0; i < 3; i++) complete();
+            show(1);
+            for (int i = 0; i < 101; i++) complete();
+            FormLogDateLine form = show(1);
+            MainEditorControl editor = ReminderFixture.field<MainEditorControl>(form, "m_editorComp");
+            Assert.Equal(101, editor.data.listLines.Count);
+            ReminderFixture.call(editor, "loadNext");
+            Assert.Equal(104, editor.data.listLines.Count);
+        }
+
+        [Fact]
         public void ChangesUploadedToTheServerShowInTheHistoryWithTheirMarksUntilItIsCleared()
         {
             m_fx.start().Show();

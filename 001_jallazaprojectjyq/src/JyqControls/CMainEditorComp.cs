@@ -31,6 +31,7 @@ namespace jallaza.project.jyq.JyqControls
             {
                 ModelData.completeData.setDataToFile();
             }
+            listDataDes = new List<Tuple<int, int>>() { Tuple.Create(ModelData.completeData.index, ModelData.completeData.datas.Count()) };
             List<CCompleteItem> listComp = null;
             // "-1" selects all classes; any other value keeps only items of that class.
             if (strClassId == "-1")
