@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using jallaza.project.jyq.Bussiness;
 using jallaza.project.jyq.JyqControls;
@@ -156,6 +157,32 @@ namespace jallaza.project.jyq.Tests
                 Assert.True(enabled);
                 Assert.Equal(ReminderFixture.str(dt.AddHours(i)), ReminderFixture.get(i == 0 ? "a" : "b").remindSetting.remindDateTime);
             }
+        }
+
+        [Fact]
+        public void AnImportantReminderReopenedAndMovedToAnotherCategoryStaysImportant()
+        {
+            m_fx.start(ReminderFixture.line("a", DateTime.Now.AddDays(1), 0, 1));
+            ModelTagAndData life = new ModelTagAndData();
+            life.tag.id = "C2";
+            ModelData.modelMain.data.Add(life);
+            bool enabled = false, ticked = false;
+            for (int i = 0; i < 2; i++)
+            {
+                // the category list of the dialog, opened on each opening; the second one moves the line
+                openTimer(0, dlg =>
+                {
+                    object classify = dlg.GetType().GetField("cbClassify", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dlg);
+                    ReminderFixture.call(classify, "Ctr_Click", null, EventArgs.Empty);
+                    enabled = ReminderFixture.field<CMenu>(classify, "menu").Enabled;
+                    ticked = ReminderFixture.field<CheckBox>(dlg, "radioEveComm").Checked;
+                    ReminderFixture.call(classify, "menu_eveSel", i == 0 ? "C1" : "C2", "");
+                    ReminderFixture.call(dlg, i == 0 ? "buttonDel_Click" : "buttonSure_Click", null, EventArgs.Empty);
+                });
+            }
+            Assert.True(enabled);
+            Assert.True(ticked);
+            Assert.Equal(1, ModelData.modelMain.getLineItem("C2", "a").remindSetting.remindRType);
         }
     }
 }

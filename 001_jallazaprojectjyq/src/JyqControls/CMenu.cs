@@ -42,6 +42,9 @@ namespace jallaza.project.jyq.JyqControls
             this.Location = m_owner.PointToScreen(new Point(0, m_owner.Height));
             this.TopLevel = true;
             this.TopMost = true;
+            // Under Mono a modal dialog disables every top-level window that already has a handle,
+            // hidden ones too, so a menu shown before the dialog opened is enabled again.
+            this.Enabled = true;
             base.Show();
             this.Activate();
         }
