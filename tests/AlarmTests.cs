@@ -129,6 +129,26 @@ namespace jallaza.project.jyq.Tests
         }
 
         [Fact]
+        public void DeletingTheCategoryOfTheShownReminderShowsTheLastOneLeft()
+        {
+            MainForm form = m_fx.start(ReminderFixture.line("a", DateTime.Now.AddHours(-2)));
+            ModelTagAndData life = new ModelTagAndData();
+            life.tag.id = "C2";
+            life.tag.text = "生活";
+            life.data.listLines.Add(ReminderFixture.line("b", DateTime.Now.AddHours(-1)));
+            ModelData.modelMain.data.Add(life);
+            form.updateInterface();
+            msg().Show();
+            Assert.Equal("text b", msg().Text);
+
+            form.tagsControl.m_curTag = form.tagsControl.listTags[1];
+            form.tagsControl.tsDelCallBack();
+            Assert.Equal("a", ids());
+            Assert.Equal("text a", msg().Text);
+            Assert.Equal("工作", ReminderFixture.field<CLabel>(msg(), "m_labelClass").Text);
+        }
+
+        [Fact]
         public void CompletingFromThePanelMovesARepeatOnAndKeepsTheCompletion()
         {
             m_fx.start(ReminderFixture.line("a", DateTime.Now.AddMinutes(-1), 1));

@@ -549,6 +549,11 @@ namespace jallaza.project.jyq.JyqControls
             m_data.RemoveAll(m => m.idClass == id);
             // After removing a whole class, the view jumps to the last item, the same as Show().
             m_index = m_data.Count() - 1;
+            if (m_index >= 0)
+            {
+                setClass(m_data[m_index].textClass);
+                Text = m_data[m_index].text;
+            }
             m_index = m_index < 0 ? 0 : m_index;
             FormFactory.getMainForm().toolsCtr.logoControl.msgCount = m_data.Count();
             Invalidate();
