@@ -275,6 +275,9 @@ namespace jallaza.project.jyq.JyqControls
                         new PointF(m_padding.Left + CWidgetScale.getScale(10), m_padding.Top + m_TitleHeight + m_labelClass.Height + CWidgetScale.getScale(12) + (Font.GetHeight()+ CWidgetScale.getScale(3))*i - 5));
                     x1 += c;
                 }
+                fFont.Dispose();
+                fontCount.Dispose();
+                bg.Dispose();
             }
         }
 
@@ -295,7 +298,10 @@ namespace jallaza.project.jyq.JyqControls
         {
             m_labelClass.Text = strClass;
             // The label width is the measured text width plus 10 pixels.
-            m_labelClass.Width = (int)m_labelClass.CreateGraphics().MeasureString(strClass, m_labelClass.Font).Width + 10; ;
+            using (Graphics g = m_labelClass.CreateGraphics())
+            {
+                m_labelClass.Width = (int)g.MeasureString(strClass, m_labelClass.Font).Width + 10;
+            }
         }
 
         void buttonPre_Click(Object sender, EventArgs arg)
