@@ -119,7 +119,7 @@ namespace jallaza.project.jyq.Tools
         }
         public static void setVolumn(int volume)
         {
-            // Volume 0 to 10 maps to the MCI range 0 to 1000. For example, 7 becomes 700.
+            // Volume 0 to 100 maps to the MCI range 0 to 1000. For example, 70 becomes 700.
             mciSendString(String.Format("setaudio jingyeqian  volume to {0}", volume*10), null, 0, 0);
         }
 
@@ -151,8 +151,8 @@ namespace jallaza.project.jyq.Tools
         /// </summary>
         public static void VolumeUp()
         {
-            // Only the key-down is sent here. VolumeDown and Mute also send key-up.
             keybd_event(VK_VOLUME_UP, MapVirtualKey(VK_VOLUME_UP, 0), KEYEVENTF_EXTENDEDKEY, 0);
+            keybd_event(VK_VOLUME_UP, MapVirtualKey(VK_VOLUME_UP, 0), KEYEVENTF_EXTENDEDKEY | KEYEVENTF_KEYUP, 0);
         }
         /// <summary>
         /// 减少
