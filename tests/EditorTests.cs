@@ -206,6 +206,20 @@ namespace jallaza.project.jyq.Tests
         }
 
         [Fact]
+        public void GoingToTheEndShowsTheLastLineAtTheTopAndAnEmptyNoteStays()
+        {
+            // the lines at the end were never measured
+            MainEditorControl ed = editor(Enumerable.Range(1, 100).Select(m => "line " + m).ToArray());
+            ed.goEnd();
+            Assert.Equal(99, ed.data.dataIndex);
+            Assert.Equal(0, lineCtr(ed, 99).Top);
+
+            ed = editor();
+            ed.goEnd();
+            Assert.Equal(0, ed.data.dataIndex);
+        }
+
+        [Fact]
         public void LinksShowWhenRecognisedAndLinesNotUploadedAreRed()
         {
             MainEditorControl ed = editor("see http://example.com/a here", "b");

@@ -195,9 +195,9 @@ namespace jallaza.project.jyq
         /// </summary>
         public void goEnd()
         {
-            setDataIndex(data.listLines.Count() - 1);
+            setDataIndex(Math.Max(data.listLines.Count() - 1, 0));
             // Places the last line so its bottom sits one default line height below the top.
-            nDisTop = getLineHeight() - data.listLines[data.dataIndex].height;
+            nDisTop = data.listLines.Count() > 0 ? getLineHeight() - getHeight(data.listLines[data.dataIndex]) : 0;
             setCtrData();
             resizeComponents();
         }
