@@ -85,6 +85,18 @@ namespace jallaza.project.jyq.Tests
         }
 
         [Fact]
+        public void AShortPageOfSeveralCompletedItemsIsFollowedByTheOlderPage()
+        {
+            m_fx.start();
+            Func<string, CCompleteItem> item = t => new CCompleteItem() { id = t, classId = "C1", text = t, completeTime = "2026-01-01 10:00:00" };
+            new CCompleteData() { index = 0, datas = new List<CCompleteItem>() { item("old1") } }.setDataToFile();
+            new CCompleteData() { index = 1, datas = Enumerable.Range(1, 6).Select(m => item("new" + m)).ToList() }.setDataToFile();
+
+            MainEditorControl editor = ReminderFixture.field<MainEditorControl>(show(1), "m_editorComp");
+            Assert.Equal("new1|new2|new3|new4|new5|new6|old1", texts(editor));
+        }
+
+        [Fact]
         public void AfterReverseTheRowMenuActsOnTheRowsOwnLine()
         {
             DateTime dt = DateTime.Now.AddDays(1);
