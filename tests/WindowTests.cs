@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -109,6 +110,22 @@ namespace jallaza.project.jyq.Tests
             tools.updateCloudState();
             pump(1500);
             Assert.Same(Resource1.tools_cloud, cloud(tools).BackgroundImage);
+        }
+
+        [Fact]
+        public void TheUploadArrowMovedOverTheCloudLeavesItsFirstColumn()
+        {
+            Bitmap imgCloud = new Bitmap(20, 20);
+            using (Graphics g = Graphics.FromImage(imgCloud))
+            {
+                g.Clear(Color.White);
+            }
+            // the arrow's last column is transparent; shifted right by one it falls off the image
+            Bitmap combined = CToolBarItem.combinIcon(imgCloud, Resource1.tools_cloud_upload1, -5);
+            for (int y = 0; y < 20; y++)
+            {
+                Assert.Equal(Color.White.ToArgb(), combined.GetPixel(0, y).ToArgb());
+            }
         }
 
         [Fact]

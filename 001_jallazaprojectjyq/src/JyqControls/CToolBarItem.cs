@@ -141,7 +141,7 @@ namespace jallaza.project.jyq.JyqControls
                 int i = offset > 0 ? offset : 0;
                 for (; i < (offset > 0 ? addImg.Height : addImg.Height + offset); i++)
                 {
-                    for (int j = 0; j < addImg.Width; j++)
+                    for (int j = 0; j < addImg.Width - 1; j++)
                     {
                         if (pp1[i * result.Width + j] == 0)
                         {
@@ -179,7 +179,7 @@ namespace jallaza.project.jyq.JyqControls
                 for (; i < (offsetTop > 0 ? addImg.Height : addImg.Height + offsetTop); i++)
                 {
                     int j = offsetLeft > 0 ? offsetLeft : 0;
-                    for (; j < (offsetLeft > 0 ? addImg.Width : addImg.Width + offsetLeft); j++)
+                    for (; j < (offsetLeft > 0 ? addImg.Width : addImg.Width + offsetLeft - 1); j++)
                     {
                         if (pp1[i * result.Width + j] == 0)
                         {
