@@ -129,6 +129,15 @@ namespace jallaza.project.jyq.Tests
         }
 
         [Fact]
+        public void ATintedButtonTakesAnEmptyImage()
+        {
+            CToolBarItem item = new CToolBarItem() { BackgroundImage = Resource1.tools_help };
+            item.altIconColor(Color.Red);
+            item.BackgroundImage = null;
+            Assert.NotSame(Resource1.tools_help, item.BackgroundImage);
+        }
+
+        [Fact]
         public void CloseHidesToTheTrayWhenSetAndTheTrayBringsTheWindowBack()
         {
             MainForm form = start();

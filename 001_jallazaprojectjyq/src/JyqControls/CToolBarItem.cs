@@ -94,7 +94,7 @@ namespace jallaza.project.jyq.JyqControls
         {
             unsafe
             {
-                Bitmap result = new Bitmap(bgImg);
+                Bitmap result = bgImg == null ? null : new Bitmap(bgImg);
                 if (bgImg == null)
                 {
                     return result;
