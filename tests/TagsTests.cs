@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using jallaza.project.jyq.JyqControls;
 using jallaza.project.jyq.Models;
+using jallaza.project.jyq.Tools;
 using Xunit;
 
 namespace jallaza.project.jyq.Tests
@@ -208,6 +209,29 @@ namespace jallaza.project.jyq.Tests
             Assert.False(tag.isEditing());
             Assert.Null(colors.m_tag);
             Assert.True(ModelData.modelMain.bTagAlter);
+        }
+
+        [Fact]
+        public void AScaledColumnKeepsItsScaledWidthWhenItsTabsAreSet()
+        {
+            FieldInfo scale = typeof(CWidgetScale).GetField("s_scale", BindingFlags.NonPublic | BindingFlags.Static);
+            object scaleOld = scale.GetValue(null);
+            scale.SetValue(null, 1.5);
+            try
+            {
+                // 同程序启动：分类栏按屏幕缩放后再放入分类
+                MainForm form = new MainForm();
+                TagsControl tags = inMainForm(form, "a", "b");
+                tags.scaleWidget();
+                tags.setData(ModelData.getTags());
+                Assert.Equal(63, tags.Width);
+                Assert.Equal(63, tags.MinimumSize.Width);
+                Assert.Equal(tags.listTags[0].Width, tags.Width);
+            }
+            finally
+            {
+                scale.SetValue(null, scaleOld);
+            }
         }
 
         [Fact]

@@ -289,7 +289,7 @@ namespace jallaza.project.jyq
                 y += listTags[i].Height;
             }
             button_add.Location = new Point(0, y);
-            this.MinimumSize = this.Size = new Size(MainForm.tagsWidth, y + button_add.Height + 20);
+            this.MinimumSize = this.Size = new Size(CWidgetScale.getScale(MainForm.tagsWidth), y + button_add.Height + 20);
         }
 
         /// <summary>
