@@ -124,14 +124,20 @@ namespace jallaza.project.jyq
                     colorBk = ModelTag.s_dicColors.First().Value;
                     tag.BackColor = colorBk;
                 }
-                g.FillRectangle(new SolidBrush(colorBk), rect);
+                using (SolidBrush brush = new SolidBrush(colorBk))
+                {
+                    g.FillRectangle(brush, rect);
+                }
                 //边框
                 Bitmap bmp = global::jallaza.project.jyq.Resources.Resource1.tag_edge;
                 if (tag.IsSelect)
                 {
                     // A selected tab gets its bottom strip, as tall as the edge bitmap, repainted
                     // in the default color before the edge is drawn over it.
-                    g.FillRectangle(new SolidBrush(FormSkin.s_colorTagDefault), new Rectangle(rect.X, rect.Y + rect.Height - bmp.Height, rect.Width, bmp.Height));
+                    using (SolidBrush brush = new SolidBrush(FormSkin.s_colorTagDefault))
+                    {
+                        g.FillRectangle(brush, new Rectangle(rect.X, rect.Y + rect.Height - bmp.Height, rect.Width, bmp.Height));
+                    }
                 }
                 g.DrawImage(bmp, new Point(0, rect.Y + rect.Height - bmp.Height));
                     

@@ -150,6 +150,8 @@ namespace jallaza.project.jyq.JyqControls
                     }
                 }
                 result.UnlockBits(bmpData);
+                bmpAdd.UnlockBits(bmpDataAdd);
+                bmpAdd.Dispose();
                 return result;
             }
         }
@@ -188,6 +190,8 @@ namespace jallaza.project.jyq.JyqControls
                     }
                 }
                 result.UnlockBits(bmpData);
+                bmpAdd.UnlockBits(bmpDataAdd);
+                bmpAdd.Dispose();
                 return result;
             }
         }
@@ -257,8 +261,9 @@ namespace jallaza.project.jyq.JyqControls
                     {
                         // The two arrows move in opposite directions: as m_offset rises, 17 -
                         // m_offset falls.
-                        imgBg = combinIcon(Resources.Resource1.tools_cloud, Resources.Resource1.tools_cloud_upload1, m_offset - 5, 2);
-                        imgBg = combinIcon(imgBg, Resources.Resource1.tools_cloud_download1, 17 - m_offset, -2);
+                        Image imgUp = combinIcon(Resources.Resource1.tools_cloud, Resources.Resource1.tools_cloud_upload1, m_offset - 5, 2);
+                        imgBg = combinIcon(imgUp, Resources.Resource1.tools_cloud_download1, 17 - m_offset, -2);
+                        imgUp.Dispose();
                     }
                     else
                     {
@@ -279,6 +284,10 @@ namespace jallaza.project.jyq.JyqControls
                 PointF pointImag = new PointF((this.Width - sizeRect.Width)/ 2, (this.Height - sizeRect.Height) / 2);
                 g.DrawImage(imgBg, new RectangleF(pointImag, sizeRect), 
                         new RectangleF(Point.Empty, imgBg.Size), GraphicsUnit.Pixel);
+                if (m_imgAnimation != null)
+                {
+                    imgBg.Dispose();
+                }
             }
         }
         protected override void OnMouseEnter(EventArgs e)

@@ -332,6 +332,7 @@ namespace jallaza.project.jyq.Models
                 Process dd = Process.Start(psi);
                 // Blocks until the helper exits; a declined elevation prompt lands in the catch.
                 dd.WaitForExit();
+                dd.Dispose();
             }
             catch (Exception ee)
             {
@@ -348,6 +349,7 @@ namespace jallaza.project.jyq.Models
             var rk = Microsoft.Win32.Registry.LocalMachine;
             var rk2 = rk.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run");
             var value = rk2.GetValue("JingYeQian");
+            rk2.Close();
             if (value != null && string.Equals(path, value.ToString(), StringComparison.CurrentCultureIgnoreCase))
             {
                 bRet = true;

@@ -19,19 +19,25 @@ namespace jallaza.project.jyq.Tools
         /// <param name="type">0表示4条圆角</param>
         public static void fillRRect(Rectangle rectangle, Graphics g, int _radius, Color color, int type = 0)
         {
-            Brush brush = new SolidBrush(color);
             // The path is built from Width-2 and Height-1, so the filled shape sits inside the
             // rectangle and stays clear of the right and bottom edges. For example, a 100x40
             // rectangle gives a 98x39 path.
-            g.FillPath(brush, getGraphicsPath(rectangle.X, rectangle.Y, rectangle.Width-2, rectangle.Height-1, _radius, type));
+            using (Brush brush = new SolidBrush(color))
+            using (GraphicsPath path = getGraphicsPath(rectangle.X, rectangle.Y, rectangle.Width-2, rectangle.Height-1, _radius, type))
+            {
+                g.FillPath(brush, path);
+            }
         }
         /// <summary>
         /// 绘制空心矩形
         /// </summary>
         public static void drawRRect(Rectangle rectangle, Graphics g, int _radius, Color color, int type = 0)
         {
-            Pen pen = new Pen(color);
-            g.DrawPath(pen, getGraphicsPath(rectangle.X, rectangle.Y, rectangle.Width - 2, rectangle.Height - 1, _radius, type));
+            using (Pen pen = new Pen(color))
+            using (GraphicsPath path = getGraphicsPath(rectangle.X, rectangle.Y, rectangle.Width - 2, rectangle.Height - 1, _radius, type))
+            {
+                g.DrawPath(pen, path);
+            }
         }
         /// <summary>
         /// 获取圆角矩形路径
@@ -150,7 +156,8 @@ namespace jallaza.project.jyq.Tools
             // The brush shape uses a 20-pixel corner size but the filled path uses 3. Colours run
             // from transparent at the brush boundary to alpha 50 at the centre, so the fill
             // darkens inward.
-            PathGradientBrush path = new PathGradientBrush(CDraw.GetFilletRect(rect, 20, 20, 20, 20));
+            GraphicsPath pathBrush = CDraw.GetFilletRect(rect, 20, 20, 20, 20);
+            PathGradientBrush path = new PathGradientBrush(pathBrush);
             Color[] colorArray = new Color[] { Color.Transparent, Color.FromArgb(10, 0, 0, 0), Color.FromArgb(30, 0, 0, 0), Color.FromArgb(50, 0, 0, 0) };
             // The positions must ascend from 0 to 1 and match colorArray in count. A mismatch
             // makes GDI+ reject the blend when it is assigned.
@@ -160,7 +167,11 @@ namespace jallaza.project.jyq.Tools
             blend.Positions = relativePositions;
             path.InterpolationColors = blend;
             g.SmoothingMode = SmoothingMode.HighQuality;
-            g.FillPath(path, CDraw.GetFilletRect(rect, 3, 3, 3, 3));
+            GraphicsPath pathFill = CDraw.GetFilletRect(rect, 3, 3, 3, 3);
+            g.FillPath(path, pathFill);
+            pathFill.Dispose();
+            path.Dispose();
+            pathBrush.Dispose();
         }
         /// <summary>
         /// 路径
