@@ -111,7 +111,7 @@ namespace jallaza.project.jyq.Tools
             brush = new LinearGradientBrush(new Point(0, temp[0].Y - 1), new Point(0, temp[3].Y), Color.Transparent, endColor);
             g.FillPolygon(brush, new Point[] { temp[0], temp[1], temp[3], temp[2] });
             brush.Dispose();
-            brush = new LinearGradientBrush(new Point(0, temp[3].Y), new Point(0, temp[6].Y), Color.Transparent, endColor);
+            brush = new LinearGradientBrush(new Point(0, temp[6].Y + 1), new Point(0, temp[4].Y), Color.Transparent, endColor);
             g.FillPolygon(brush, new Point[] { temp[4], temp[5], temp[7], temp[6] });
             brush.Dispose();
         }
@@ -146,7 +146,7 @@ namespace jallaza.project.jyq.Tools
             brush = new LinearGradientBrush(new Point(0, temp[0].Y - 1), new Point(0, temp[3].Y), Color.Transparent, endColor);
             g.FillPolygon(brush, new Point[] { temp[0], temp[1], temp[3], temp[2] });
             brush.Dispose();
-            brush = new LinearGradientBrush(new Point(0, temp[3].Y), new Point(0, temp[6].Y), Color.Transparent, endColor);
+            brush = new LinearGradientBrush(new Point(0, temp[6].Y + 1), new Point(0, temp[4].Y), Color.Transparent, endColor);
             g.FillPolygon(brush, new Point[] { temp[4], temp[5], temp[7], temp[6] });
             brush.Dispose();
         }
