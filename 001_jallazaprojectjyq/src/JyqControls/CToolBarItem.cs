@@ -17,8 +17,8 @@ namespace jallaza.project.jyq.JyqControls
         int m_offsetBottom = -5;
         int m_offsetTop = 8;
         Image m_bgImg;
-        Image m_bgSuccImg;
-        Color m_colorIcon;
+        Image m_bgSuccImg = Resources.Resource1.tools_cloud_success;
+        Color m_colorIcon = Color.White;
         Image m_imgAnimation;
         bool m_directUp;
         bool m_bUpdownLoad = false;
