@@ -17,8 +17,8 @@ namespace jallaza.project.jyq.JyqControls
         int m_offsetBottom = -5;
         int m_offsetTop = 8;
         Image m_bgImg;
-        Image m_bgSuccImg;
-        Color m_colorIcon;
+        Image m_bgSuccImg = Resources.Resource1.tools_cloud_success;
+        Color m_colorIcon = Color.White;
         Image m_imgAnimation;
         bool m_directUp;
         bool m_bUpdownLoad = false;
@@ -94,7 +94,7 @@ namespace jallaza.project.jyq.JyqControls
         {
             unsafe
             {
-                Bitmap result = new Bitmap(bgImg);
+                Bitmap result = bgImg == null ? null : new Bitmap(bgImg);
                 if (bgImg == null)
                 {
                     return result;
@@ -141,7 +141,7 @@ namespace jallaza.project.jyq.JyqControls
                 int i = offset > 0 ? offset : 0;
                 for (; i < (offset > 0 ? addImg.Height : addImg.Height + offset); i++)
                 {
-                    for (int j = 0; j < addImg.Width; j++)
+                    for (int j = 0; j < addImg.Width - 1; j++)
                     {
                         if (pp1[i * result.Width + j] == 0)
                         {
@@ -150,6 +150,8 @@ namespace jallaza.project.jyq.JyqControls
                     }
                 }
                 result.UnlockBits(bmpData);
+                bmpAdd.UnlockBits(bmpDataAdd);
+                bmpAdd.Dispose();
                 return result;
             }
         }
@@ -179,7 +181,7 @@ namespace jallaza.project.jyq.JyqControls
                 for (; i < (offsetTop > 0 ? addImg.Height : addImg.Height + offsetTop); i++)
                 {
                     int j = offsetLeft > 0 ? offsetLeft : 0;
-                    for (; j < (offsetLeft > 0 ? addImg.Width : addImg.Width + offsetLeft); j++)
+                    for (; j < (offsetLeft > 0 ? addImg.Width : addImg.Width + offsetLeft - 1); j++)
                     {
                         if (pp1[i * result.Width + j] == 0)
                         {
@@ -188,6 +190,8 @@ namespace jallaza.project.jyq.JyqControls
                     }
                 }
                 result.UnlockBits(bmpData);
+                bmpAdd.UnlockBits(bmpDataAdd);
+                bmpAdd.Dispose();
                 return result;
             }
         }
@@ -257,8 +261,9 @@ namespace jallaza.project.jyq.JyqControls
                     {
                         // The two arrows move in opposite directions: as m_offset rises, 17 -
                         // m_offset falls.
-                        imgBg = combinIcon(Resources.Resource1.tools_cloud, Resources.Resource1.tools_cloud_upload1, m_offset - 5, 2);
-                        imgBg = combinIcon(imgBg, Resources.Resource1.tools_cloud_download1, 17 - m_offset, -2);
+                        Image imgUp = combinIcon(Resources.Resource1.tools_cloud, Resources.Resource1.tools_cloud_upload1, m_offset - 5, 2);
+                        imgBg = combinIcon(imgUp, Resources.Resource1.tools_cloud_download1, 17 - m_offset, -2);
+                        imgUp.Dispose();
                     }
                     else
                     {
@@ -279,6 +284,10 @@ namespace jallaza.project.jyq.JyqControls
                 PointF pointImag = new PointF((this.Width - sizeRect.Width)/ 2, (this.Height - sizeRect.Height) / 2);
                 g.DrawImage(imgBg, new RectangleF(pointImag, sizeRect), 
                         new RectangleF(Point.Empty, imgBg.Size), GraphicsUnit.Pixel);
+                if (m_imgAnimation != null)
+                {
+                    imgBg.Dispose();
+                }
             }
         }
         protected override void OnMouseEnter(EventArgs e)
