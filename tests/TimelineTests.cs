@@ -53,6 +53,17 @@ namespace jallaza.project.jyq.Tests
             }
         }
 
+        // right click above the rows picks the first row and opens its menu
+        static ContextMenuStrip rightClickFirstRow(MainEditorControl editor)
+        {
+            FieldInfo buttons = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUIX11").GetField("MouseState", BindingFlags.Static | BindingFlags.NonPublic);
+            Cursor.Position = Point.Empty;
+            buttons.SetValue(null, MouseButtons.Right);
+            try { ReminderFixture.call(editor, "ctr111_MouseDown", null, EventArgs.Empty); }
+            finally { buttons.SetValue(null, MouseButtons.None); }
+            return ReminderFixture.field<ContextMenuStrip>(editor, "contextMenuStrip1");
+        }
+
         [Fact]
         public void RemindersOfAllCategoriesAreListedByTimeAndReversed()
         {
@@ -95,18 +106,28 @@ namespace jallaza.project.jyq.Tests
             FormLogDateLine form = show(0);
             ReminderFixture.call(form, "buttonReverse_Click", null, EventArgs.Empty);
 
-            // right click above the rows picks the first row ("text c" of 家) and opens its menu
-            MainEditorControl editor = ReminderFixture.field<MainEditorControl>(form, "m_editorByTime");
-            FieldInfo buttons = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUIX11").GetField("MouseState", BindingFlags.Static | BindingFlags.NonPublic);
-            Cursor.Position = Point.Empty;
-            buttons.SetValue(null, MouseButtons.Right);
-            try { ReminderFixture.call(editor, "ctr111_MouseDown", null, EventArgs.Empty); }
-            finally { buttons.SetValue(null, MouseButtons.None); }
-            ContextMenuStrip menu = ReminderFixture.field<ContextMenuStrip>(editor, "contextMenuStrip1");
+            // the first row is "text c" of 家
+            ContextMenuStrip menu = rightClickFirstRow(ReminderFixture.field<MainEditorControl>(form, "m_editorByTime"));
             Assert.True(menu.Items[1].Enabled);
             menu.Items[2].PerformClick();
             menu.Close();
             Assert.True(home.data.listLines.Single().isCompleted);
+        }
+
+        [Fact]
+        public void AfterARowIsRemovedTheRowMenuActsOnTheNextRowsLine()
+        {
+            DateTime dt = DateTime.Now.AddDays(1);
+            m_fx.start(ReminderFixture.line("a", dt));
+            ModelTagAndData home = new ModelTagAndData() { tag = new ModelTag() { id = "C2", text = "家" } };
+            home.data.listLines.Add(ReminderFixture.line("c", dt.AddHours(1)));
+            ModelData.modelMain.data.Add(home);
+            MainEditorControl editor = ReminderFixture.field<MainEditorControl>(show(0), "m_editorByTime");
+            ReminderFixture.call(editor, "removeById", "a");
+
+            ContextMenuStrip menu = rightClickFirstRow(editor);
+            Assert.True(menu.Items[1].Enabled);
+            menu.Close();
         }
 
         [Fact]

@@ -91,6 +91,7 @@ namespace jallaza.project.jyq.JyqControls
         // 没有缓存，只能用跳过
         public void removeById(string id)
         {
+            m_listClassIds = m_listClassIds.Where((m, i) => data.listLines[i].id != id).ToList();
             data.listLines.RemoveAll(m => m.id == id);
             invalidAllLine();
             setCtrData(); //skip 功能
