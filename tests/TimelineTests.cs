@@ -131,6 +131,19 @@ namespace jallaza.project.jyq.Tests
         }
 
         [Fact]
+        public void CopyingARowWithoutTextCopiesNothing()
+        {
+            DataLine line = ReminderFixture.line("a", DateTime.Now.AddDays(1));
+            line.text = "";
+            m_fx.start(line);
+            ContextMenuStrip menu = rightClickFirstRow(ReminderFixture.field<MainEditorControl>(show(0), "m_editorByTime"));
+            menu.Items[0].PerformClick();
+            menu.Close();
+            // and a history entry without text
+            ReminderFixture.field<ToolStripMenuItem>(entry(""), "ToolStripMenuItem_copy").PerformClick();
+        }
+
+        [Fact]
         public void APageClosedDuringTheRunIsFollowedByTheOlderPage()
         {
             m_fx.start(ReminderFixture.line("a", DateTime.Now.AddDays(1), 1));

@@ -192,9 +192,9 @@ namespace jallaza.project.jyq.JyqControls
         }
         private void ToolStripMenuItem_copy_Click(object sender, EventArgs e)
         {
-            // Clipboard.SetText throws on a null or empty string, so this relies on a line with
-            // text having been captured.
-            Clipboard.SetText(m_text);
+            // Clipboard.SetText throws on a null or empty string, so an empty line copies nothing.
+            if (!string.IsNullOrEmpty(m_text))
+                Clipboard.SetText(m_text);
         }
         private void ToolStripMenuItem_goItem_Click(object sender, EventArgs e)
         {

@@ -504,7 +504,8 @@ namespace jallaza.project.jyq.JyqControls
 
         private void ToolStripMenuItem_copy_Click(object sender, EventArgs e)
         {
-            Clipboard.SetText(this.Text);
+            if (!string.IsNullOrEmpty(this.Text))
+                Clipboard.SetText(this.Text);
         }
 
         private void ToolStripMenuItem_goItem_Click(object sender, EventArgs e)
