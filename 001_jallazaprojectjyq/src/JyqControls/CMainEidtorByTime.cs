@@ -32,7 +32,7 @@ namespace jallaza.project.jyq.JyqControls
         }
         /// <summary>
         /// Every child control gets the main form's drag handlers plus the right-click handler; the
-        /// menu is rebuilt on each added control, replacing the previous container and strip.
+        /// menu is built with the first added control.
         /// </summary>
         protected override void OnControlAdded(ControlEventArgs e)
         {
@@ -41,7 +41,8 @@ namespace jallaza.project.jyq.JyqControls
             con.MouseUp += FormFactory.getMainForm().panelCenter_MouseUp;
             con.MouseMove += FormFactory.getMainForm().panelCenter_MouseMove;
             con.MouseDown += ctr111_MouseDown;
-            InitializeMenu();
+            if (contextMenuStrip1 == null)
+                InitializeMenu();
         }
         // new Keyboard shortcut
         protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
