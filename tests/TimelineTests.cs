@@ -64,6 +64,11 @@ namespace jallaza.project.jyq.Tests
             return ReminderFixture.field<ContextMenuStrip>(editor, "contextMenuStrip1");
         }
 
+        static CCompleteItem completed(string text, string classId = "C1")
+        {
+            return new CCompleteItem() { id = text, classId = classId, text = text, completeTime = "2026-01-01 10:00:00" };
+        }
+
         [Fact]
         public void RemindersOfAllCategoriesAreListedByTimeAndReversed()
         {
@@ -141,6 +146,18 @@ namespace jallaza.project.jyq.Tests
             menu.Close();
             // and a history entry without text
             ReminderFixture.field<ToolStripMenuItem>(entry(""), "ToolStripMenuItem_copy").PerformClick();
+        }
+
+        [Fact]
+        public void AnEmptyPageIsPassedOverForTheOlderPage()
+        {
+            m_fx.start();
+            new CCompleteData() { index = 0, datas = new List<CCompleteItem>() { completed("old") } }.setDataToFile();
+            new CCompleteData() { index = 1 }.setDataToFile();
+            new CCompleteData() { index = 2, datas = new List<CCompleteItem>() { completed("new") } }.setDataToFile();
+
+            MainEditorControl editor = ReminderFixture.field<MainEditorControl>(show(1), "m_editorComp");
+            Assert.Equal("new|old", texts(editor));
         }
 
         [Fact]

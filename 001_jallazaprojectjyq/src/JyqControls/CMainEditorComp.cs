@@ -80,14 +80,14 @@ namespace jallaza.project.jyq.JyqControls
             if (!bFront)
             {
                 // Older pages sit at lower file indexes, so the search starts one below the last
-                // loaded page.
+                // loaded page and steps down past empty pages to page 0.
                 int nIdx = listDataDes.LastOrDefault().Item1 - 1;
                 while (true)
                 {
                     subData = CCompleteData.getSubDataFromFile(nIdx);
                     if (subData.datas.Count > 0)
                         break;
-                    if (subData.datas.Count <= 0)
+                    if (nIdx <= 0)
                         break;
                     nIdx--;
                 }
