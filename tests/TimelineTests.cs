@@ -161,6 +161,18 @@ namespace jallaza.project.jyq.Tests
         }
 
         [Fact]
+        public void OlderPagesKeepToTheChosenCategory()
+        {
+            m_fx.start();
+            new CCompleteData() { index = 0, datas = new List<CCompleteItem>() { completed("other", "C2"), completed("old") } }.setDataToFile();
+            new CCompleteData() { index = 1, datas = new List<CCompleteItem>() { completed("new") } }.setDataToFile();
+            FormLogDateLine form = show(1);
+            ReminderFixture.call(form, "comboClass_itmeChanged", "C1");
+
+            Assert.Equal("new|old", texts(ReminderFixture.field<MainEditorControl>(form, "m_editorComp")));
+        }
+
+        [Fact]
         public void APageClosedDuringTheRunIsFollowedByTheOlderPage()
         {
             m_fx.start(ReminderFixture.line("a", DateTime.Now.AddDays(1), 1));

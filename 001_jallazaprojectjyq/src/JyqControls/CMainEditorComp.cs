@@ -13,6 +13,7 @@ namespace jallaza.project.jyq.JyqControls
     class CMainEditorComp : CMainEidtorByTime
     {
         List<Tuple<int, int>> listDataDes = new List<Tuple<int, int>>();
+        string m_strClassId = "-1";
         public CMainEditorComp()
         {
             // Scrolling to the bottom loads the next older page. The constructor seeds the page
@@ -32,6 +33,7 @@ namespace jallaza.project.jyq.JyqControls
                 ModelData.completeData.setDataToFile();
             }
             listDataDes = new List<Tuple<int, int>>() { Tuple.Create(ModelData.completeData.index, ModelData.completeData.datas.Count()) };
+            m_strClassId = strClassId;
             List<CCompleteItem> listComp = null;
             // "-1" selects all classes; any other value keeps only items of that class.
             if (strClassId == "-1")
@@ -50,8 +52,8 @@ namespace jallaza.project.jyq.JyqControls
             setData(data);
         }
         /// <summary>
-        /// Appends the next older page to a copy of the current lines and extends m_listClassIds
-        /// and listDataDes in step.
+        /// Appends the next older page's items of the chosen class to a copy of the current lines
+        /// and extends m_listClassIds and listDataDes in step.
         /// </summary>
         public void loadNext()
         {
@@ -65,8 +67,9 @@ namespace jallaza.project.jyq.JyqControls
             {
                 dataOrg.listLines.AddRange(data.listLines);
             }
-            dataOrg.listLines.AddRange(subData.datas.ConvertAll(m => m.toDataLine()));
-            m_listClassIds.AddRange(subData.datas.ConvertAll(m => m.classId));
+            List<CCompleteItem> listComp = subData.datas.Where(m => m_strClassId == "-1" || m.classId == m_strClassId).ToList();
+            dataOrg.listLines.AddRange(listComp.ConvertAll(m => m.toDataLine()));
+            m_listClassIds.AddRange(listComp.ConvertAll(m => m.classId));
             listDataDes.Add(Tuple.Create(subData.index, subData.datas.Count()));
             if (subData.datas.Count > 0)
             {
