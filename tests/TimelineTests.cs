@@ -267,6 +267,31 @@ namespace jallaza.project.jyq.Tests
         }
 
         [Fact]
+        public void UnchangedTextBetweenTwoPartsIsNotColouredAsAdded()
+        {
+            m_fx.start();
+            // "xx" deleted, the space before "z" added
+            LabelLogLineControl ctr = entry("xx mmmm z", 0, 2, 2, 7, 1, 1);
+            using (Bitmap bmp = new Bitmap(ctr.Width, ctr.Height))
+            {
+                using (Graphics g = Graphics.FromImage(bmp))
+                {
+                    ReminderFixture.call(ctr, "OnPaint", new PaintEventArgs(g, ctr.ClientRectangle));
+                }
+                int nGreen = 0;
+                for (int x = 0; x < bmp.Width; x++)
+                {
+                    for (int y = 0; y < 30; y++)
+                    {
+                        Color c = bmp.GetPixel(x, y);
+                        nGreen += c.G > c.R + 20 && c.G > c.B + 20 ? 1 : 0;
+                    }
+                }
+                Assert.Equal(0, nGreen);
+            }
+        }
+
+        [Fact]
         public void AddedPartsAreColouredAndDeletedPartsStruckThrough()
         {
             m_fx.start();

@@ -335,14 +335,14 @@ namespace jallaza.project.jyq.JyqControls
                         if (curItem != null)
                         {
                             // This is unmarked text between the previous segment and this one,
-                            // drawn in the colour of the upcoming segment.
+                            // drawn like the text outside the segments.
                             int nStart = curItem.nStart + curItem.nLen;
                             int nLength = item.nStart - nStart;
                             if (nLength > 0)
                             {
                                 string szContentPadding = m_listText[extNo].Substring(nStart, nLength);
                                 SizeF sizePaddingContent = g.MeasureString(szContentPadding, m_fontText, new Size(this.Width, this.Height), StringFormat.GenericTypographic);
-                                g.DrawString(szContentPadding, m_fontText, new SolidBrush(item.color),
+                                g.DrawString(szContentPadding, curFont, new SolidBrush(EditorLineControl.m_colorText),
                                     new RectangleF(
                                         EditorLineControl.m_padding.Left + m_leftEdgeWidth + CLineSearch.m_paddingText.Left + measureX,
                                         EditorLineControl.m_padding.Top + CLineSearch.m_paddingText.Top + (this.Font.Height + m_nLineSpace) * extNo,
@@ -356,7 +356,7 @@ namespace jallaza.project.jyq.JyqControls
                             // struck out for deletes.
                             string szContentWithOutHighlight = m_listText[extNo].Substring(0, item.nStart);
                             SizeF sizeWithOutHighlight = g.MeasureString(szContentWithOutHighlight, m_fontText, new Size(this.Width, this.Height), StringFormat.GenericTypographic);
-                            g.DrawString(szContentWithOutHighlight, curFont, new SolidBrush(this.ForeColor),
+                            g.DrawString(szContentWithOutHighlight, curFont, new SolidBrush(EditorLineControl.m_colorText),
                                 new RectangleF(
                                     EditorLineControl.m_padding.Left + m_leftEdgeWidth + CLineSearch.m_paddingText.Left + measureX,
                                     EditorLineControl.m_padding.Top + CLineSearch.m_paddingText.Top + (this.Font.Height + m_nLineSpace) * extNo,
@@ -382,7 +382,7 @@ namespace jallaza.project.jyq.JyqControls
                         {
                             string szContentPadding = m_listText[extNo].Substring(nStart, nLength);
                             SizeF sizePaddingContent = g.MeasureString(szContentPadding, m_fontText, new Size(this.Width, this.Height), StringFormat.GenericTypographic);
-                            g.DrawString(szContentPadding, m_fontText, new SolidBrush(this.ForeColor),
+                            g.DrawString(szContentPadding, curFont, new SolidBrush(EditorLineControl.m_colorText),
                                 new RectangleF(
                                     EditorLineControl.m_padding.Left + m_leftEdgeWidth + CLineSearch.m_paddingText.Left + measureX,
                                     EditorLineControl.m_padding.Top + CLineSearch.m_paddingText.Top + (this.Font.Height + m_nLineSpace) * extNo,
