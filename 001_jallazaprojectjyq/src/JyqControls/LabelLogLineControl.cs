@@ -152,6 +152,8 @@ namespace jallaza.project.jyq.JyqControls
                     // the number of characters that fit on the next wrapped line. The width
                     // available is the one the control has at the time of assignment.
                     g.MeasureString(szText.Substring(nCurIndex, szText.Length - nCurIndex), m_fontText, new Size(this.Width - EditorLineControl.m_padding.Left - EditorLineControl.m_padding.Right - m_leftEdgeWidth - CLineSearch.m_paddingText.Left - CLineSearch.m_paddingText.Right, m_fontText.Height * 3 / 2), StringFormat.GenericTypographic, out int nCharacterFitted, out int nLinesFilled);
+                    // A line takes at least one character, even one wider than the room left.
+                    nCharacterFitted = Math.Max(nCharacterFitted, 1);
                     m_listText.Add(szText.Substring(nCurIndex, nCharacterFitted));
                     nCurIndex += nCharacterFitted;
                 }
@@ -159,6 +161,7 @@ namespace jallaza.project.jyq.JyqControls
                 // The category name is measured in a 15-pixel-wide column, so it wraps tall. The
                 // body is made at least as tall as that column.
                 SizeF sizeCategoryText = g.MeasureString(m_classifyName, this.Font, 15);
+                g.Dispose();
                 // Example: 3 wrapped lines, font height 16, line space 3 gives 3*(16+3)=57.
                 float fAllRich = (float)(m_listText.Count * (m_fontText.Height + m_nLineSpace));
                 fAllRich = sizeCategoryText.Height > fAllRich ? (int)sizeCategoryText.Height : fAllRich;
@@ -403,7 +406,9 @@ namespace jallaza.project.jyq.JyqControls
 
             }
 
-            SizeF sizeCategory = g.MeasureString(m_classifyName, new Font(Font.FontFamily, Font.Size, FontStyle.Bold), CWidgetScale.getScale(15));
+            Font fontCategory = new Font(Font.FontFamily, Font.Size, FontStyle.Bold);
+            SizeF sizeCategory = g.MeasureString(m_classifyName, fontCategory, CWidgetScale.getScale(15));
+            fontCategory.Dispose();
             int nCategoryTextWidth = (int)Math.Ceiling(sizeCategory.Width);
             int nCategoryTextHeight = (int)Math.Ceiling(sizeCategory.Height);
             // The category is centred horizontally in the left edge column and vertically in the
@@ -434,6 +439,9 @@ namespace jallaza.project.jyq.JyqControls
             g.FillRectangle(new SolidBrush(ms_listType[m_actionType].Item2), CWidgetScale.getScale(240), nTextStart_y - CWidgetScale.getScale(3), CWidgetScale.getScale(35), CWidgetScale.getScale(18));
             Brush b1 = new SolidBrush(Color.White);
             g.DrawString(ms_listType[m_actionType].Item1, m_fontDate, b1, CWidgetScale.getScale(245), nTextStart_y);
+            b333.Dispose();
+            b.Dispose();
+            b1.Dispose();
 
         }
         /// <summary>
