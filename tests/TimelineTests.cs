@@ -53,6 +53,22 @@ namespace jallaza.project.jyq.Tests
             }
         }
 
+        // right click above the rows picks the first row and opens its menu
+        static ContextMenuStrip rightClickFirstRow(MainEditorControl editor)
+        {
+            FieldInfo buttons = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUIX11").GetField("MouseState", BindingFlags.Static | BindingFlags.NonPublic);
+            Cursor.Position = Point.Empty;
+            buttons.SetValue(null, MouseButtons.Right);
+            try { ReminderFixture.call(editor, "ctr111_MouseDown", null, EventArgs.Empty); }
+            finally { buttons.SetValue(null, MouseButtons.None); }
+            return ReminderFixture.field<ContextMenuStrip>(editor, "contextMenuStrip1");
+        }
+
+        static CCompleteItem completed(string text, string classId = "C1")
+        {
+            return new CCompleteItem() { id = text, classId = classId, text = text, completeTime = "2026-01-01 10:00:00" };
+        }
+
         [Fact]
         public void RemindersOfAllCategoriesAreListedByTimeAndReversed()
         {
@@ -107,18 +123,65 @@ namespace jallaza.project.jyq.Tests
             FormLogDateLine form = show(0);
             ReminderFixture.call(form, "buttonReverse_Click", null, EventArgs.Empty);
 
-            // right click above the rows picks the first row ("text c" of 家) and opens its menu
-            MainEditorControl editor = ReminderFixture.field<MainEditorControl>(form, "m_editorByTime");
-            FieldInfo buttons = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUIX11").GetField("MouseState", BindingFlags.Static | BindingFlags.NonPublic);
-            Cursor.Position = Point.Empty;
-            buttons.SetValue(null, MouseButtons.Right);
-            try { ReminderFixture.call(editor, "ctr111_MouseDown", null, EventArgs.Empty); }
-            finally { buttons.SetValue(null, MouseButtons.None); }
-            ContextMenuStrip menu = ReminderFixture.field<ContextMenuStrip>(editor, "contextMenuStrip1");
+            // the first row is "text c" of 家
+            ContextMenuStrip menu = rightClickFirstRow(ReminderFixture.field<MainEditorControl>(form, "m_editorByTime"));
             Assert.True(menu.Items[1].Enabled);
             menu.Items[2].PerformClick();
             menu.Close();
             Assert.True(home.data.listLines.Single().isCompleted);
+        }
+
+        [Fact]
+        public void AfterARowIsRemovedTheRowMenuActsOnTheNextRowsLine()
+        {
+            DateTime dt = DateTime.Now.AddDays(1);
+            m_fx.start(ReminderFixture.line("a", dt));
+            ModelTagAndData home = new ModelTagAndData() { tag = new ModelTag() { id = "C2", text = "家" } };
+            home.data.listLines.Add(ReminderFixture.line("c", dt.AddHours(1)));
+            ModelData.modelMain.data.Add(home);
+            MainEditorControl editor = ReminderFixture.field<MainEditorControl>(show(0), "m_editorByTime");
+            ReminderFixture.call(editor, "removeById", "a");
+
+            ContextMenuStrip menu = rightClickFirstRow(editor);
+            Assert.True(menu.Items[1].Enabled);
+            menu.Close();
+        }
+
+        [Fact]
+        public void CopyingARowWithoutTextCopiesNothing()
+        {
+            DataLine line = ReminderFixture.line("a", DateTime.Now.AddDays(1));
+            line.text = "";
+            m_fx.start(line);
+            ContextMenuStrip menu = rightClickFirstRow(ReminderFixture.field<MainEditorControl>(show(0), "m_editorByTime"));
+            menu.Items[0].PerformClick();
+            menu.Close();
+            // and a history entry without text
+            ReminderFixture.field<ToolStripMenuItem>(entry(""), "ToolStripMenuItem_copy").PerformClick();
+        }
+
+        [Fact]
+        public void AnEmptyPageIsPassedOverForTheOlderPage()
+        {
+            m_fx.start();
+            new CCompleteData() { index = 0, datas = new List<CCompleteItem>() { completed("old") } }.setDataToFile();
+            new CCompleteData() { index = 1 }.setDataToFile();
+            new CCompleteData() { index = 2, datas = new List<CCompleteItem>() { completed("new") } }.setDataToFile();
+
+            MainEditorControl editor = ReminderFixture.field<MainEditorControl>(show(1), "m_editorComp");
+            Assert.Equal("new|old", texts(editor));
+        }
+
+        [Fact]
+        public void OlderPagesKeepToTheChosenCategory()
+        {
+            m_fx.start();
+            new CCompleteData() { index = 0, datas = new List<CCompleteItem>() { completed("other", "C2"), completed("old") } }.setDataToFile();
+            new CCompleteData() { index = 1, datas = new List<CCompleteItem>() { completed("new") } }.setDataToFile();
+            FormLogDateLine form = show(1);
+            ReminderFixture.call(form, "comboClass_itmeChanged", "C1");
+
+            Assert.Equal("new|old", texts(ReminderFixture.field<MainEditorControl>(form, "m_editorComp")));
         }
 
         [Fact]
@@ -213,6 +276,31 @@ namespace jallaza.project.jyq.Tests
 
             // no difference: drawn plainly
             Assert.Null(ReminderFixture.field<object>(entry(content), "m_diff"));
+        }
+
+        [Fact]
+        public void UnchangedTextBetweenTwoPartsIsNotColouredAsAdded()
+        {
+            m_fx.start();
+            // "xx" deleted, the space before "z" added
+            LabelLogLineControl ctr = entry("xx mmmm z", 0, 2, 2, 7, 1, 1);
+            using (Bitmap bmp = new Bitmap(ctr.Width, ctr.Height))
+            {
+                using (Graphics g = Graphics.FromImage(bmp))
+                {
+                    ReminderFixture.call(ctr, "OnPaint", new PaintEventArgs(g, ctr.ClientRectangle));
+                }
+                int nGreen = 0;
+                for (int x = 0; x < bmp.Width; x++)
+                {
+                    for (int y = 0; y < 30; y++)
+                    {
+                        Color c = bmp.GetPixel(x, y);
+                        nGreen += c.G > c.R + 20 && c.G > c.B + 20 ? 1 : 0;
+                    }
+                }
+                Assert.Equal(0, nGreen);
+            }
         }
 
         [Fact]

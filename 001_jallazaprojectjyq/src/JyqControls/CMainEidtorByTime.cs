@@ -32,7 +32,7 @@ namespace jallaza.project.jyq.JyqControls
         }
         /// <summary>
         /// Every child control gets the main form's drag handlers plus the right-click handler; the
-        /// menu is rebuilt on each added control, replacing the previous container and strip.
+        /// menu is built with the first added control.
         /// </summary>
         protected override void OnControlAdded(ControlEventArgs e)
         {
@@ -41,7 +41,8 @@ namespace jallaza.project.jyq.JyqControls
             con.MouseUp += FormFactory.getMainForm().panelCenter_MouseUp;
             con.MouseMove += FormFactory.getMainForm().panelCenter_MouseMove;
             con.MouseDown += ctr111_MouseDown;
-            InitializeMenu();
+            if (contextMenuStrip1 == null)
+                InitializeMenu();
         }
         // new Keyboard shortcut
         protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
@@ -91,6 +92,7 @@ namespace jallaza.project.jyq.JyqControls
         // 没有缓存，只能用跳过
         public void removeById(string id)
         {
+            m_listClassIds = m_listClassIds.Where((m, i) => data.listLines[i].id != id).ToList();
             data.listLines.RemoveAll(m => m.id == id);
             invalidAllLine();
             setCtrData(); //skip 功能
@@ -191,9 +193,9 @@ namespace jallaza.project.jyq.JyqControls
         }
         private void ToolStripMenuItem_copy_Click(object sender, EventArgs e)
         {
-            // Clipboard.SetText throws on a null or empty string, so this relies on a line with
-            // text having been captured.
-            Clipboard.SetText(m_text);
+            // Clipboard.SetText throws on a null or empty string, so an empty line copies nothing.
+            if (!string.IsNullOrEmpty(m_text))
+                Clipboard.SetText(m_text);
         }
         private void ToolStripMenuItem_goItem_Click(object sender, EventArgs e)
         {
