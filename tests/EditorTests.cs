@@ -224,5 +224,24 @@ namespace jallaza.project.jyq.Tests
             Assert.Equal(Color.Red.ToArgb(), textBox(lineCtr(ed, 1)).ForeColor.ToArgb());
             Assert.NotEqual(Color.Red.ToArgb(), box.ForeColor.ToArgb());
         }
+
+        [Fact]
+        public void TimerTextOnANarrowLineIsCutWithoutFailing()
+        {
+            MainEditorControl ed = editor("a", "b");
+            ed.data.listLines[1].strTimer = "2026-12-20 04:28";
+            ed.invalidLine(1);
+            EditorLineControl line = lineCtr(ed, 1);
+            line.bImportent = true;
+            line.strDelay = "10分钟";
+            // the tags leave no room for two characters of the time
+            line.Width = 100;
+            using (Bitmap bmp = new Bitmap(line.Width, line.Height))
+            using (Graphics g = Graphics.FromImage(bmp))
+            {
+                typeof(EditorLineControl).GetMethod("OnPaint", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(line, new object[] { new PaintEventArgs(g, new Rectangle(0, 0, line.Width, line.Height)) });
+            }
+        }
     }
 }

@@ -356,7 +356,7 @@ namespace jallaza.project.jyq {
                 string strTimer = m_strTimer;
                 // Cut to fit: if 20 of 30 characters fit, 18 are kept and "..." is added.
                 if (charFitted < m_strTimer.Length) {
-                    strTimer = m_strTimer.Substring(0, charFitted - 2) + "...";
+                    strTimer = m_strTimer.Substring(0, Math.Max(charFitted - 2, 0)) + "...";
                 }
                 g.DrawString(strTimer , fontTimer,brhTimer, new Point(m_padding.Left + m_leftEdgeWidth + hoffset, this.Height - EditorLineControl.m_heightTimer+ CWidgetScale.getScale(5)));
             }
