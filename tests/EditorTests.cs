@@ -243,5 +243,31 @@ namespace jallaza.project.jyq.Tests
                     .Invoke(line, new object[] { new PaintEventArgs(g, new Rectangle(0, 0, line.Width, line.Height)) });
             }
         }
+
+        [Fact]
+        public void AnEditOfTheTopLineOutlivesADownloadOfItsOldText()
+        {
+            MainEditorControl ed = editor("a", "b");
+            ed.goLine(0);
+            type(lineCtr(ed, 0), "a2");
+            // a download puts the server's text back on the line, then the main form shows the data again
+            ed.data.listLines[0].text = "a";
+            ed.update();
+            Assert.Equal("a2", ed.data.listLines[0].text);
+            Assert.Equal("a2", lineCtr(ed, 0).Text);
+            Assert.Contains("s0", altered());
+        }
+
+        [Fact]
+        public void ReversingKeepsTheEditOfTheFocusedLine()
+        {
+            MainEditorControl ed = editor("a", "b", "c", "d");
+            ed.goLine(2);
+            type(lineCtr(ed, 2), "c2");
+            ed.data.listLines[2].text = "c";
+            ed.orderReverse();
+            // the edit went to its own line before the lines were reversed
+            Assert.Equal("d,c2,b,a", texts(ed));
+        }
     }
 }

@@ -216,7 +216,7 @@ namespace jallaza.project.jyq
                 // Writes the focused control's pending edit into the old data before it is
                 // replaced.
                 int index =  data.dataForcusIndex - data.dataIndex;
-                if ( index > 0 && index < listCtrLine.Count())
+                if ( index >= 0 && index < listCtrLine.Count())
                 {
                     listCtrLine[index].saveIfCan();
                 }
@@ -236,8 +236,14 @@ namespace jallaza.project.jyq
         }
         public virtual void orderReverse()
         {
-            // Reverses in place and restarts at the top, then reuses setData to refill every
-            // control.
+            // Saves the focused control's pending edit while the controls still show the old
+            // order, then reverses in place, restarts at the top and reuses setData to refill
+            // every control.
+            int index = data.dataForcusIndex - data.dataIndex;
+            if (index >= 0 && index < listCtrLine.Count())
+            {
+                listCtrLine[index].saveIfCan();
+            }
             data.listLines.Reverse();
             setDataIndex(0);
             setData(data);
