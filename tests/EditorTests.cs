@@ -269,5 +269,21 @@ namespace jallaza.project.jyq.Tests
             // the edit went to its own line before the lines were reversed
             Assert.Equal("d,c2,b,a", texts(ed));
         }
+
+        [Fact]
+        public void DraggingAllTextOfALineDeletesItOnTheServer()
+        {
+            MainEditorControl ed = editor("a", "b", "c");
+            // shown, the lines write their text into the data as they do in the program
+            m_form.Show();
+            EditorLineControl source = lineCtr(ed, 1);
+            var drag = new EditorLineControl.DragData() { indexMain = 0, indexSub = 1, nPosSelStart = 0, strSel = "b", source = source };
+            typeof(EditorLineControl).GetMethod("Ctr_DragDrop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(lineCtr(ed, 2),
+                new object[] { null, new DragEventArgs(new DataObject(drag), 0, 0, 0, DragDropEffects.Move, DragDropEffects.Move) });
+            Assert.Equal("", ed.data.listLines[1].text);
+            Assert.Contains("s1", deleted());
+            Assert.Equal("s2", ed.data.listLines[2].id);
+            Assert.StartsWith("TEMP", ed.data.listLines[1].id);
+        }
     }
 }

@@ -792,6 +792,9 @@ namespace jallaza.project.jyq {
                         // This goes through the Text setter, which resets this line's baseline.
                         // The change is reported by itemsAltered at the end, not by Ctr_LostFocus.
                         this.Text = this.textBox1.Text.Insert(nPosSel, data.strSel);
+                        // Read before the source text is set: emptying a line through the Text
+                        // setter gives the stored line a fresh id.
+                        var idSource = ModelData.modelMain.data[data.indexMain].data.listLines[data.indexSub].id;
                         //旧行删掉
                         if (data.indexMain == indexMain) {//同tag
                             var source = data.source;
@@ -806,12 +809,12 @@ namespace jallaza.project.jyq {
                         m_nPosSelStart = nPosSel;
                         m_strSelect = data.strSel;
                         var par = (MainEditorControl)this.Parent;
-                        ModelData.modelMain.listAlterIds.Add(ModelData.modelMain.data[data.indexMain].data.listLines[data.indexSub].id);
+                        ModelData.modelMain.listAlterIds.Add(idSource);
                         ModelData.modelMain.listAlterIds.Add(par.data.listLines[this.IndexInParent].id);
                         // The source line has no text left. In the else branch its server id is
                         // deleted and the source line gets a fresh id.
                         if (string.IsNullOrEmpty(ModelData.modelMain.data[data.indexMain].data.listLines[data.indexSub].text)) {//源没有字符了
-                            var itId = ModelData.modelMain.data[data.indexMain].data.listLines[data.indexSub].id;
+                            var itId = idSource;
                             if (CCommon.isTempId(itId)) {
                                 //本地刚创建的行
                                 if (ModelData.modelMain.listAlterIds.Contains(itId)) {//防止替换的时候出错
