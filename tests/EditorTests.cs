@@ -285,5 +285,14 @@ namespace jallaza.project.jyq.Tests
             Assert.Equal("s2", ed.data.listLines[2].id);
             Assert.StartsWith("TEMP", ed.data.listLines[1].id);
         }
+
+        [Fact]
+        public void TextTypedIntoALineOutsideTheEditorIsKept()
+        {
+            EditorLineControl line = new EditorLineControl();
+            line.initText("");
+            type(line, "x");
+            Assert.Equal("x", line.Text);
+        }
     }
 }

@@ -424,7 +424,7 @@ namespace jallaza.project.jyq {
             // This runs only when an empty line gets its first text. It counts the non-empty lines
             // other than this one; at 500 or more, the new text is cleared again with the handler
             // detached. m_bPreEmpty stays true on that path because the return skips its update.
-            if (this.m_bPreEmpty) {
+            if (this.m_bPreEmpty && par != null) {
                 int cntNoEmptyLine = 0;
                 for (int i = 0; i < par.data.listLines.Count(); i++) {
                     var liPer = par.data.listLines[i];
