@@ -209,7 +209,7 @@ namespace jallaza.project.jyq {
         /// textBox1_MouseDown.
         /// </summary>
         private void Control_Load(object sender,EventArgs e) {
-            this.CreateGraphics();
+            this.CreateGraphics().Dispose();
             this.AllowDrop = true;
             // Unscaled this is (11 + 22 + 10, 5 + 7) = (43, 12): right of the edge strip and
             // inside the text padding.
@@ -328,27 +328,27 @@ namespace jallaza.project.jyq {
             //画阴影
             CDraw.drawShadow(new Rectangle(m_padding.Left, m_padding.Top, this.Width-m_padding.Left-m_padding.Right, this.Height-m_padding.Top-m_padding.Bottom), g, 5);
             //画背景
-           g.FillRectangle(new SolidBrush(EditorLineControl.m_backColorEdge), new Rectangle(m_padding.Left,m_padding.Top,m_leftEdgeWidth,this.Height - (m_padding.Top + m_padding.Bottom)));
-           g.FillRectangle(new SolidBrush(m_backColorText), new Rectangle(m_padding.Left + m_leftEdgeWidth, m_padding.Top, this.Width  - (m_padding.Left + m_leftEdgeWidth + m_padding.Right), this.Height - (m_padding.Top + m_padding.Bottom)));
+           using (var brh = new SolidBrush(EditorLineControl.m_backColorEdge)) g.FillRectangle(brh, new Rectangle(m_padding.Left,m_padding.Top,m_leftEdgeWidth,this.Height - (m_padding.Top + m_padding.Bottom)));
+           using (var brh = new SolidBrush(m_backColorText)) g.FillRectangle(brh, new Rectangle(m_padding.Left + m_leftEdgeWidth, m_padding.Top, this.Width  - (m_padding.Left + m_leftEdgeWidth + m_padding.Right), this.Height - (m_padding.Top + m_padding.Bottom)));
             g.DrawImage(jallaza.project.jyq.Resources.Resource1.editor_pin,new Rectangle(-7, m_padding.Top + 7, jallaza.project.jyq.Resources.Resource1.editor_pin.Width, jallaza.project.jyq.Resources.Resource1.editor_pin.Height));
             int hoffset = CWidgetScale.getScale(10);
             // The timer strip runs along the bottom. Tags stack leftward from the right edge, with
             // the delay tag outermost, and the timer text gets the width that is left.
             if (!string.IsNullOrEmpty(m_strTimer)) {
                 Point py2Pos = new Point(m_padding.Left, this.Height - m_padding.Bottom  - m_heightTimer);
-                g.DrawLine(new Pen(Color.FromArgb(224, 223, 222), 2), py2Pos, new Point(this.Width-m_padding.Right,py2Pos.Y));
+                using (var pen = new Pen(Color.FromArgb(224, 223, 222), 2)) g.DrawLine(pen, py2Pos, new Point(this.Width-m_padding.Right,py2Pos.Y));
                 Font fontTimer = new Font("Arial", m_fontSizeTimer, FontStyle.Regular, GraphicsUnit.Pixel);
                 var brhTimer = new SolidBrush((m_TimerOutDate)? Color.FromArgb(252, 35, 92) : Color.FromArgb(63, 164, 202));
                 float widthAdd = 0;
                 if (!string.IsNullOrEmpty(this.strDelay)) {
                     string strDelayTag = "[已延时]";
                     widthAdd += g.MeasureString(strDelayTag, fontTimer).Width;
-                    g.DrawString(strDelayTag, fontTimer, new SolidBrush(s_colorTagDelay), this.Width - ( m_padding.Right+hoffset) - widthAdd, this.Height - EditorLineControl.m_heightTimer + CWidgetScale.getScale(5));
+                    using (var brh = new SolidBrush(s_colorTagDelay)) g.DrawString(strDelayTag, fontTimer, brh, this.Width - ( m_padding.Right+hoffset) - widthAdd, this.Height - EditorLineControl.m_heightTimer + CWidgetScale.getScale(5));
                 }
                 if (bImportent) {
                     string strImportentTag = "[重要事项]";
                     widthAdd += g.MeasureString(strImportentTag, fontTimer).Width;
-                    g.DrawString(strImportentTag, fontTimer, new SolidBrush(s_colorTagImportant), this.Width - ( m_padding.Right + hoffset) - widthAdd , this.Height - EditorLineControl.m_heightTimer+ CWidgetScale.getScale(5));
+                    using (var brh = new SolidBrush(s_colorTagImportant)) g.DrawString(strImportentTag, fontTimer, brh, this.Width - ( m_padding.Right + hoffset) - widthAdd , this.Height - EditorLineControl.m_heightTimer+ CWidgetScale.getScale(5));
                 }
                 int charFitted;
                 int linesfilled;
@@ -359,6 +359,8 @@ namespace jallaza.project.jyq {
                     strTimer = m_strTimer.Substring(0, Math.Max(charFitted - 2, 0)) + "...";
                 }
                 g.DrawString(strTimer , fontTimer,brhTimer, new Point(m_padding.Left + m_leftEdgeWidth + hoffset, this.Height - EditorLineControl.m_heightTimer+ CWidgetScale.getScale(5)));
+                fontTimer.Dispose();
+                brhTimer.Dispose();
             }
             //绘制行数
             var par = (MainEditorControl)this.Parent;
@@ -371,7 +373,7 @@ namespace jallaza.project.jyq {
                         new Point((int)(m_padding.Left + m_leftEdgeWidth- szVal.Width), (int)(Height - m_padding.Bottom - szVal.Height))
                         , szVal.ToSize());
             Color colLine = Color.FromArgb(-5000269);
-            g.DrawString(lineNum.ToString(), m_fontLineNum, new SolidBrush(colLine), m_rectLineNum.Location);
+            using (var brh = new SolidBrush(colLine)) g.DrawString(lineNum.ToString(), m_fontLineNum, brh, m_rectLineNum.Location);
         }
         public void invalidLineNum() {
             this.Invalidate(this.m_rectLineNum);
@@ -704,10 +706,10 @@ namespace jallaza.project.jyq {
                         var ptChar = textBox1.GetPositionFromCharIndex(nPosSel);
                         if (this.textBox1.Text.Length > 0) {
                             // If the press lies past the hit character's width minus 3 px, the
-                            // index is moved 10 on. A drag starts only if that moved index still
+                            // index is moved one on. A drag starts only if that moved index still
                             // falls inside the remembered selection.
                             if ((pointMouse.X - ptChar.X) > (this.getGraphics().MeasureString(this.textBox1.Text.Substring(nPosSel, 1), this.textBox1.Font, this.textBox1.Width).Width - (3))){
-                                nPosSel = nPosSel + 10;
+                                nPosSel = nPosSel + 1;
                             }
                         }
                         if ((nPosSel >= m_nPosSelStart) && (nPosSel < (m_nPosSelStart + m_strSelect.Length))) {
@@ -781,9 +783,9 @@ namespace jallaza.project.jyq {
                         int nPosSel =this.textBox1.GetCharIndexFromPosition(pointMouse);
                         var ptChar = textBox1.GetPositionFromCharIndex(nPosSel);
                         if (this.textBox1.Text.Length > 0) {
-                            // Same edge rule as in Ctr_MouseDown, but here it moves the insert
-                            // point one character on. A drop on the right part of a character
-                            // therefore inserts after it.
+                            // Same edge rule as in Ctr_MouseDown: it moves the insert point one
+                            // character on, so a drop on the right part of a character inserts
+                            // after it.
                             if ((pointMouse.X - ptChar.X) > (this.getGraphics().MeasureString(this.textBox1.Text.Substring(nPosSel, 1), this.textBox1.Font, this.textBox1.Width).Width - (3))) {
                                 nPosSel++;
 
