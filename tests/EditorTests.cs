@@ -238,5 +238,75 @@ namespace jallaza.project.jyq.Tests
             Assert.Equal(Color.Red.ToArgb(), textBox(lineCtr(ed, 1)).ForeColor.ToArgb());
             Assert.NotEqual(Color.Red.ToArgb(), box.ForeColor.ToArgb());
         }
+
+        [Fact]
+        public void TimerTextOnANarrowLineIsCutWithoutFailing()
+        {
+            MainEditorControl ed = editor("a", "b");
+            ed.data.listLines[1].strTimer = "2026-12-20 04:28";
+            ed.invalidLine(1);
+            EditorLineControl line = lineCtr(ed, 1);
+            line.bImportent = true;
+            line.strDelay = "10分钟";
+            // the tags leave no room for two characters of the time
+            line.Width = 100;
+            using (Bitmap bmp = new Bitmap(line.Width, line.Height))
+            using (Graphics g = Graphics.FromImage(bmp))
+            {
+                typeof(EditorLineControl).GetMethod("OnPaint", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(line, new object[] { new PaintEventArgs(g, new Rectangle(0, 0, line.Width, line.Height)) });
+            }
+        }
+
+        [Fact]
+        public void AnEditOfTheTopLineOutlivesADownloadOfItsOldText()
+        {
+            MainEditorControl ed = editor("a", "b");
+            ed.goLine(0);
+            type(lineCtr(ed, 0), "a2");
+            // a download puts the server's text back on the line, then the main form shows the data again
+            ed.data.listLines[0].text = "a";
+            ed.update();
+            Assert.Equal("a2", ed.data.listLines[0].text);
+            Assert.Equal("a2", lineCtr(ed, 0).Text);
+            Assert.Contains("s0", altered());
+        }
+
+        [Fact]
+        public void ReversingKeepsTheEditOfTheFocusedLine()
+        {
+            MainEditorControl ed = editor("a", "b", "c", "d");
+            ed.goLine(2);
+            type(lineCtr(ed, 2), "c2");
+            ed.data.listLines[2].text = "c";
+            ed.orderReverse();
+            // the edit went to its own line before the lines were reversed
+            Assert.Equal("d,c2,b,a", texts(ed));
+        }
+
+        [Fact]
+        public void DraggingAllTextOfALineDeletesItOnTheServer()
+        {
+            MainEditorControl ed = editor("a", "b", "c");
+            // shown, the lines write their text into the data as they do in the program
+            m_form.Show();
+            EditorLineControl source = lineCtr(ed, 1);
+            var drag = new EditorLineControl.DragData() { indexMain = 0, indexSub = 1, nPosSelStart = 0, strSel = "b", source = source };
+            typeof(EditorLineControl).GetMethod("Ctr_DragDrop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(lineCtr(ed, 2),
+                new object[] { null, new DragEventArgs(new DataObject(drag), 0, 0, 0, DragDropEffects.Move, DragDropEffects.Move) });
+            Assert.Equal("", ed.data.listLines[1].text);
+            Assert.Contains("s1", deleted());
+            Assert.Equal("s2", ed.data.listLines[2].id);
+            Assert.StartsWith("TEMP", ed.data.listLines[1].id);
+        }
+
+        [Fact]
+        public void TextTypedIntoALineOutsideTheEditorIsKept()
+        {
+            EditorLineControl line = new EditorLineControl();
+            line.initText("");
+            type(line, "x");
+            Assert.Equal("x", line.Text);
+        }
     }
 }

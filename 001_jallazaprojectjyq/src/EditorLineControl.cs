@@ -209,7 +209,7 @@ namespace jallaza.project.jyq {
         /// textBox1_MouseDown.
         /// </summary>
         private void Control_Load(object sender,EventArgs e) {
-            this.CreateGraphics();
+            this.CreateGraphics().Dispose();
             this.AllowDrop = true;
             // Unscaled this is (11 + 22 + 10, 5 + 7) = (43, 12): right of the edge strip and
             // inside the text padding.
@@ -328,27 +328,27 @@ namespace jallaza.project.jyq {
             //画阴影
             CDraw.drawShadow(new Rectangle(m_padding.Left, m_padding.Top, this.Width-m_padding.Left-m_padding.Right, this.Height-m_padding.Top-m_padding.Bottom), g, 5);
             //画背景
-           g.FillRectangle(new SolidBrush(EditorLineControl.m_backColorEdge), new Rectangle(m_padding.Left,m_padding.Top,m_leftEdgeWidth,this.Height - (m_padding.Top + m_padding.Bottom)));
-           g.FillRectangle(new SolidBrush(m_backColorText), new Rectangle(m_padding.Left + m_leftEdgeWidth, m_padding.Top, this.Width  - (m_padding.Left + m_leftEdgeWidth + m_padding.Right), this.Height - (m_padding.Top + m_padding.Bottom)));
+           using (var brh = new SolidBrush(EditorLineControl.m_backColorEdge)) g.FillRectangle(brh, new Rectangle(m_padding.Left,m_padding.Top,m_leftEdgeWidth,this.Height - (m_padding.Top + m_padding.Bottom)));
+           using (var brh = new SolidBrush(m_backColorText)) g.FillRectangle(brh, new Rectangle(m_padding.Left + m_leftEdgeWidth, m_padding.Top, this.Width  - (m_padding.Left + m_leftEdgeWidth + m_padding.Right), this.Height - (m_padding.Top + m_padding.Bottom)));
             g.DrawImage(jallaza.project.jyq.Resources.Resource1.editor_pin,new Rectangle(-7, m_padding.Top + 7, jallaza.project.jyq.Resources.Resource1.editor_pin.Width, jallaza.project.jyq.Resources.Resource1.editor_pin.Height));
             int hoffset = CWidgetScale.getScale(10);
             // The timer strip runs along the bottom. Tags stack leftward from the right edge, with
             // the delay tag outermost, and the timer text gets the width that is left.
             if (!string.IsNullOrEmpty(m_strTimer)) {
                 Point py2Pos = new Point(m_padding.Left, this.Height - m_padding.Bottom  - m_heightTimer);
-                g.DrawLine(new Pen(Color.FromArgb(224, 223, 222), 2), py2Pos, new Point(this.Width-m_padding.Right,py2Pos.Y));
+                using (var pen = new Pen(Color.FromArgb(224, 223, 222), 2)) g.DrawLine(pen, py2Pos, new Point(this.Width-m_padding.Right,py2Pos.Y));
                 Font fontTimer = new Font("Arial", m_fontSizeTimer, FontStyle.Regular, GraphicsUnit.Pixel);
                 var brhTimer = new SolidBrush((m_TimerOutDate)? Color.FromArgb(252, 35, 92) : Color.FromArgb(63, 164, 202));
                 float widthAdd = 0;
                 if (!string.IsNullOrEmpty(this.strDelay)) {
                     string strDelayTag = "[已延时]";
                     widthAdd += g.MeasureString(strDelayTag, fontTimer).Width;
-                    g.DrawString(strDelayTag, fontTimer, new SolidBrush(s_colorTagDelay), this.Width - ( m_padding.Right+hoffset) - widthAdd, this.Height - EditorLineControl.m_heightTimer + CWidgetScale.getScale(5));
+                    using (var brh = new SolidBrush(s_colorTagDelay)) g.DrawString(strDelayTag, fontTimer, brh, this.Width - ( m_padding.Right+hoffset) - widthAdd, this.Height - EditorLineControl.m_heightTimer + CWidgetScale.getScale(5));
                 }
                 if (bImportent) {
                     string strImportentTag = "[重要事项]";
                     widthAdd += g.MeasureString(strImportentTag, fontTimer).Width;
-                    g.DrawString(strImportentTag, fontTimer, new SolidBrush(s_colorTagImportant), this.Width - ( m_padding.Right + hoffset) - widthAdd , this.Height - EditorLineControl.m_heightTimer+ CWidgetScale.getScale(5));
+                    using (var brh = new SolidBrush(s_colorTagImportant)) g.DrawString(strImportentTag, fontTimer, brh, this.Width - ( m_padding.Right + hoffset) - widthAdd , this.Height - EditorLineControl.m_heightTimer+ CWidgetScale.getScale(5));
                 }
                 int charFitted;
                 int linesfilled;
@@ -356,9 +356,11 @@ namespace jallaza.project.jyq {
                 string strTimer = m_strTimer;
                 // Cut to fit: if 20 of 30 characters fit, 18 are kept and "..." is added.
                 if (charFitted < m_strTimer.Length) {
-                    strTimer = m_strTimer.Substring(0, charFitted - 2) + "...";
+                    strTimer = m_strTimer.Substring(0, Math.Max(charFitted - 2, 0)) + "...";
                 }
                 g.DrawString(strTimer , fontTimer,brhTimer, new Point(m_padding.Left + m_leftEdgeWidth + hoffset, this.Height - EditorLineControl.m_heightTimer+ CWidgetScale.getScale(5)));
+                fontTimer.Dispose();
+                brhTimer.Dispose();
             }
             //绘制行数
             var par = (MainEditorControl)this.Parent;
@@ -371,7 +373,7 @@ namespace jallaza.project.jyq {
                         new Point((int)(m_padding.Left + m_leftEdgeWidth- szVal.Width), (int)(Height - m_padding.Bottom - szVal.Height))
                         , szVal.ToSize());
             Color colLine = Color.FromArgb(-5000269);
-            g.DrawString(lineNum.ToString(), m_fontLineNum, new SolidBrush(colLine), m_rectLineNum.Location);
+            using (var brh = new SolidBrush(colLine)) g.DrawString(lineNum.ToString(), m_fontLineNum, brh, m_rectLineNum.Location);
         }
         public void invalidLineNum() {
             this.Invalidate(this.m_rectLineNum);
@@ -424,7 +426,7 @@ namespace jallaza.project.jyq {
             // This runs only when an empty line gets its first text. It counts the non-empty lines
             // other than this one; at 500 or more, the new text is cleared again with the handler
             // detached. m_bPreEmpty stays true on that path because the return skips its update.
-            if (this.m_bPreEmpty) {
+            if (this.m_bPreEmpty && par != null) {
                 int cntNoEmptyLine = 0;
                 for (int i = 0; i < par.data.listLines.Count(); i++) {
                     var liPer = par.data.listLines[i];
@@ -704,10 +706,10 @@ namespace jallaza.project.jyq {
                         var ptChar = textBox1.GetPositionFromCharIndex(nPosSel);
                         if (this.textBox1.Text.Length > 0) {
                             // If the press lies past the hit character's width minus 3 px, the
-                            // index is moved 10 on. A drag starts only if that moved index still
+                            // index is moved one on. A drag starts only if that moved index still
                             // falls inside the remembered selection.
                             if ((pointMouse.X - ptChar.X) > (this.getGraphics().MeasureString(this.textBox1.Text.Substring(nPosSel, 1), this.textBox1.Font, this.textBox1.Width).Width - (3))){
-                                nPosSel = nPosSel + 10;
+                                nPosSel = nPosSel + 1;
                             }
                         }
                         if ((nPosSel >= m_nPosSelStart) && (nPosSel < (m_nPosSelStart + m_strSelect.Length))) {
@@ -781,9 +783,9 @@ namespace jallaza.project.jyq {
                         int nPosSel =this.textBox1.GetCharIndexFromPosition(pointMouse);
                         var ptChar = textBox1.GetPositionFromCharIndex(nPosSel);
                         if (this.textBox1.Text.Length > 0) {
-                            // Same edge rule as in Ctr_MouseDown, but here it moves the insert
-                            // point one character on. A drop on the right part of a character
-                            // therefore inserts after it.
+                            // Same edge rule as in Ctr_MouseDown: it moves the insert point one
+                            // character on, so a drop on the right part of a character inserts
+                            // after it.
                             if ((pointMouse.X - ptChar.X) > (this.getGraphics().MeasureString(this.textBox1.Text.Substring(nPosSel, 1), this.textBox1.Font, this.textBox1.Width).Width - (3))) {
                                 nPosSel++;
 
@@ -792,6 +794,9 @@ namespace jallaza.project.jyq {
                         // This goes through the Text setter, which resets this line's baseline.
                         // The change is reported by itemsAltered at the end, not by Ctr_LostFocus.
                         this.Text = this.textBox1.Text.Insert(nPosSel, data.strSel);
+                        // Read before the source text is set: emptying a line through the Text
+                        // setter gives the stored line a fresh id.
+                        var idSource = ModelData.modelMain.data[data.indexMain].data.listLines[data.indexSub].id;
                         //旧行删掉
                         if (data.indexMain == indexMain) {//同tag
                             var source = data.source;
@@ -806,12 +811,12 @@ namespace jallaza.project.jyq {
                         m_nPosSelStart = nPosSel;
                         m_strSelect = data.strSel;
                         var par = (MainEditorControl)this.Parent;
-                        ModelData.modelMain.listAlterIds.Add(ModelData.modelMain.data[data.indexMain].data.listLines[data.indexSub].id);
+                        ModelData.modelMain.listAlterIds.Add(idSource);
                         ModelData.modelMain.listAlterIds.Add(par.data.listLines[this.IndexInParent].id);
                         // The source line has no text left. In the else branch its server id is
                         // deleted and the source line gets a fresh id.
                         if (string.IsNullOrEmpty(ModelData.modelMain.data[data.indexMain].data.listLines[data.indexSub].text)) {//源没有字符了
-                            var itId = ModelData.modelMain.data[data.indexMain].data.listLines[data.indexSub].id;
+                            var itId = idSource;
                             if (CCommon.isTempId(itId)) {
                                 //本地刚创建的行
                                 if (ModelData.modelMain.listAlterIds.Contains(itId)) {//防止替换的时候出错
