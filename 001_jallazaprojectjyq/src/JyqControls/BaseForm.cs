@@ -300,15 +300,16 @@ namespace jallaza.project.jyq.JyqControls
         }
         public void sure_Click(object sender, EventArgs e)
         {
+            // The subscription is one-shot: it is cleared after OK, Cancel or a click elsewhere, so
+            // callers must subscribe again for each showing.
+            Action sureClick = eveSureClick;
+            eveSureClick = null;
             // Hidden before the callback runs, so the handler may reopen or reuse this window.
             this.Hide();
-            if (eveSureClick != null)
+            if (sureClick != null)
             {
-                eveSureClick();
+                sureClick();
             }
-            // The subscription is one-shot: it is cleared after OK or Cancel, so callers must
-            // subscribe again for each showing.
-            eveSureClick = null;
         }
         public void quit_Click(object sender, EventArgs e)
         {
@@ -319,6 +320,7 @@ namespace jallaza.project.jyq.JyqControls
         public void ctr_Deactivate(object sender, EventArgs e)
         {
             this.Hide();
+            eveSureClick = null;
         }
         private void ctr_SizeChanged(object sender, EventArgs e)
         {
