@@ -62,6 +62,15 @@ namespace jallaza.project.jyq.Tests
         }
 
         [Fact]
+        public void TheSearchFieldFollowsTheWidthOfTheWindow()
+        {
+            ReminderFixture.call(m_form.toolsCtr, "buttonSearch_Click", null, EventArgs.Empty);
+            CInput input = find<CInput>(FormFactory.s_FormSearch).Single();
+            m_form.Width += 100;
+            Assert.Equal(input.Width - input.Height, input.textBox.Width);
+        }
+
+        [Fact]
         public void LockButtonLocksWithThePasswordRefusesAWrongOneAndUnlocksWithTheRightOne()
         {
             // 没有锁屏密码：打开账户（未登录时是登录面板）

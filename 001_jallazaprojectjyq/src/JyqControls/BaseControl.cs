@@ -300,6 +300,7 @@ namespace jallaza.project.jyq.JyqControls
             m_TextBox.TextChanged += new EventHandler(m_TextBox_TextChanged);
             this.Controls.Add(m_TextBox);
             this.Load += new EventHandler(Ctr_Load);
+            this.Resize += new EventHandler(Ctr_Resize);
         }
 
 
