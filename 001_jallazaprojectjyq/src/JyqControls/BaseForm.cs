@@ -220,10 +220,10 @@ namespace jallaza.project.jyq.JyqControls
             Point point = this.m_ctrParent.PointToScreen(new Point(x, m_ctrParent.Height));
             // If the dialog would go past the bottom it opens above the parent with a 20px gap. If
             // that is still off-screen, it is pinned 20px above the screen bottom.
-            if (!rt.Contains(point + new Size(x, m_ctr.Height)))
+            if (!rt.Contains(point + new Size(0, m_ctr.Height)))
             {
                 point = this.m_ctrParent.PointToScreen(new Point(x, -this.Height - 20));
-                if (!rt.Contains(point + new Size(x, 0)))
+                if (!rt.Contains(point))
                 {
                     point = new Point(point.X, rt.Bottom - this.Height - 20);
                 }
