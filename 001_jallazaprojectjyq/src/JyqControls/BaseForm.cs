@@ -42,8 +42,8 @@ namespace jallaza.project.jyq.JyqControls
             m_ctr.Location = new Point(0, -y);
             this.Controls.Add(m_ctr);
             this.Size = m_ctr.Size + new Size(0, -y);
-            // The size is locked to the child's current size. ctr_SizeChanged relocks it to the
-            // child size, not to child size minus y.
+            // The size is locked to the child's current size minus y, and ctr_SizeChanged and setY
+            // relock it.
             this.MinimumSize = this.MaximumSize = this.Size;
             m_ctr.SizeChanged += ctr_SizeChanged;
 
@@ -75,12 +75,12 @@ namespace jallaza.project.jyq.JyqControls
         }
         private void ctr_SizeChanged(object sender, EventArgs e)
         {
-            this.MinimumSize =this.MaximumSize =m_ctr.Size;
+            this.MinimumSize =this.MaximumSize =m_ctr.Size + new Size(0, m_ctr.Top);
         }
         public void setY(int y)
         {
             m_ctr.Location = new Point(0, -y);
-            this.Size = m_ctr.Size + new Size(0, -y);
+            this.MinimumSize = this.MaximumSize = this.Size = m_ctr.Size + new Size(0, -y);
         }
     }
     /// <summary>
@@ -144,7 +144,7 @@ namespace jallaza.project.jyq.JyqControls
         }
         private void ctr_SizeChanged(object sender, EventArgs e)
         {
-            this.Size = m_ctr.Size;
+            this.Size = m_ctr.Size + new Size(0, m_ctr.Top);
         }
     }
 
