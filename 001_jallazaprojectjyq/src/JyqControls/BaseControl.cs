@@ -473,7 +473,7 @@ namespace jallaza.project.jyq.JyqControls
         public void setDt(DateTime dt)
         {
             this.dt = dt;
-            if (dt != DateTime.MinValue) this.setText(dt.ToString("yyyy-MM-dd HH:mm:ss"));
+            this.setText(dt != DateTime.MinValue ? dt.ToString("yyyy-MM-dd HH:mm:ss") : string.Empty);
         }
 
         public int Type
