@@ -23,8 +23,8 @@ namespace jallaza.project.jyq.JyqControls
         Dictionary<string, string> m_data;
         string m_selId;
         /// <summary>
-        /// Set to 1 only by the int-keyed setData overload and never reset, so a later string-keyed
-        /// setData still makes SelectedValue parse keys as int.
+        /// Set to 1 by the int-keyed setData overload and back to 0 by the others, so SelectedValue
+        /// parses keys as int only for int-keyed data.
         /// </summary>
         int m_type;//0 value 类型   1 key类型
         public CComboBox()
@@ -117,7 +117,6 @@ namespace jallaza.project.jyq.JyqControls
 
         public void setData(Dictionary<int, string> data)
         {
-            m_type = 1;
             var ndata = new Dictionary<string, string>();
             foreach (var kv in data)
             {
@@ -127,10 +126,12 @@ namespace jallaza.project.jyq.JyqControls
             }
 
             setData(ndata);
+            m_type = 1;
         }
 
         public void setData(Dictionary<string, string> data)
         {
+            m_type = 0;
             m_data = data;
 
             // The menu is created once and reused, so eveSel is subscribed only once however often
@@ -141,6 +142,7 @@ namespace jallaza.project.jyq.JyqControls
                 menu.BackColor = Color.White;
                 menu.Width = this.Width;
                 menu.eveSel += menu_eveSel;
+                menu.VisibleChanged += menu_Closed;
             }
             menu.setData(data);
 
@@ -182,10 +184,10 @@ namespace jallaza.project.jyq.JyqControls
 
         protected override void OnLoad(EventArgs e)
         {
-            // Handlers are attached here rather than in the constructor. OnLoad does not call
-            // base, so Load subscribers on this control are not raised.
+            // Handlers are attached here rather than in the constructor.
             this.Click += Ctr_Click;
             this.SizeChanged += Ctr_SizeChanged;
+            base.OnLoad(e);
         }
 
         protected override void OnPaint(PaintEventArgs e)
@@ -203,7 +205,8 @@ namespace jallaza.project.jyq.JyqControls
             //绘制combobox右方下拉箭头
             int cx = this.Width - 20;
             int cy = (this.Height - 8) / 2;
-            g.FillPolygon(new SolidBrush(this.m_colorBorder), new Point[]{ new Point(cx,cy),new Point(cx+12,cy),new Point(cx+6,cy+8) });
+            using (Brush borderBrush = new SolidBrush(this.m_colorBorder))
+                g.FillPolygon(borderBrush, new Point[]{ new Point(cx,cy),new Point(cx+12,cy),new Point(cx+6,cy+8) });
             //绘制文字
             Brush foreBrush = new SolidBrush(this.ForeColor);
             SizeF sizef = g.MeasureString(Text, this.Font);
@@ -211,6 +214,7 @@ namespace jallaza.project.jyq.JyqControls
             int x = (int)(this.Size.Width - sizef.Width - 20) / 2;
             int y = (int)(this.Size.Height - sizef.Height) / 2;
             g.DrawString(this.Text, this.Font, foreBrush, x, y + 3);
+            foreBrush.Dispose();
         }
 
         void menu_eveSel(string strId, string strText)
@@ -234,6 +238,7 @@ namespace jallaza.project.jyq.JyqControls
             {
                 menu.Width = this.Width;
                 menu.Show();
+                menuShow = true;
                 s_menuLast = menu;
                 this.Invalidate();
             }
@@ -250,7 +255,7 @@ namespace jallaza.project.jyq.JyqControls
             }
         }
 
-        private void menu_Closed(object sender, ToolStripDropDownClosedEventArgs e)
+        private void menu_Closed(object sender, EventArgs e)
         {
             menuShow = false;
             Invalidate();
