@@ -33,14 +33,17 @@ namespace jallaza.project.jyq.JyqControls
 
             // Example: width 110, radius 5, value 50 puts the knob center at 100 * 0.5 + 5 = 55.
             float sliderPos = (float)((this.Width - this.radius * 2) * percent) + this.radius;
-            g.FillRectangle(new SolidBrush(ForeColor), 0, Height / 2 - 1, sliderPos, 2);
-            g.FillRectangle(new SolidBrush(colorBg), sliderPos, Height / 2 - 1, Width, 2);
+            using (Brush brushFore = new SolidBrush(ForeColor))
+                g.FillRectangle(brushFore, 0, Height / 2 - 1, sliderPos, 2);
+            using (Brush brushBg = new SolidBrush(colorBg))
+                g.FillRectangle(brushBg, sliderPos, Height / 2 - 1, Width, 2);
 
             CDraw.fillRRect(new Rectangle((int)sliderPos - m_sizeSlider.Width / 2, Height / 2 - m_sizeSlider.Height / 2, m_sizeSlider.Width, m_sizeSlider.Height), g, 5, ForeColor);
         }
         protected override void OnClick(EventArgs e)
         {
             altVal();
+            base.OnClick(e);
         }
         protected override void OnMouseMove(MouseEventArgs e)
         {
@@ -49,6 +52,7 @@ namespace jallaza.project.jyq.JyqControls
             {
                 altVal();
             }
+            base.OnMouseMove(e);
         }
         #region 滚动条滑块移动到指定位置 是通过TrackBar对象实现的 此对象只能通过操作滑块运动  
         public void altVal()
