@@ -42,8 +42,8 @@ namespace jallaza.project.jyq.JyqControls
             m_ctr.Location = new Point(0, -y);
             this.Controls.Add(m_ctr);
             this.Size = m_ctr.Size + new Size(0, -y);
-            // The size is locked to the child's current size. ctr_SizeChanged relocks it to the
-            // child size, not to child size minus y.
+            // The size is locked to the child's current size minus y, and ctr_SizeChanged and setY
+            // relock it.
             this.MinimumSize = this.MaximumSize = this.Size;
             m_ctr.SizeChanged += ctr_SizeChanged;
 
@@ -75,12 +75,12 @@ namespace jallaza.project.jyq.JyqControls
         }
         private void ctr_SizeChanged(object sender, EventArgs e)
         {
-            this.MinimumSize =this.MaximumSize =m_ctr.Size;
+            this.MinimumSize =this.MaximumSize =m_ctr.Size + new Size(0, m_ctr.Top);
         }
         public void setY(int y)
         {
             m_ctr.Location = new Point(0, -y);
-            this.Size = m_ctr.Size + new Size(0, -y);
+            this.MinimumSize = this.MaximumSize = this.Size = m_ctr.Size + new Size(0, -y);
         }
     }
     /// <summary>
@@ -144,7 +144,7 @@ namespace jallaza.project.jyq.JyqControls
         }
         private void ctr_SizeChanged(object sender, EventArgs e)
         {
-            this.Size = m_ctr.Size;
+            this.Size = m_ctr.Size + new Size(0, m_ctr.Top);
         }
     }
 
@@ -220,10 +220,10 @@ namespace jallaza.project.jyq.JyqControls
             Point point = this.m_ctrParent.PointToScreen(new Point(x, m_ctrParent.Height));
             // If the dialog would go past the bottom it opens above the parent with a 20px gap. If
             // that is still off-screen, it is pinned 20px above the screen bottom.
-            if (!rt.Contains(point + new Size(x, m_ctr.Height)))
+            if (!rt.Contains(point + new Size(0, m_ctr.Height)))
             {
                 point = this.m_ctrParent.PointToScreen(new Point(x, -this.Height - 20));
-                if (!rt.Contains(point + new Size(x, 0)))
+                if (!rt.Contains(point))
                 {
                     point = new Point(point.X, rt.Bottom - this.Height - 20);
                 }
@@ -300,15 +300,16 @@ namespace jallaza.project.jyq.JyqControls
         }
         public void sure_Click(object sender, EventArgs e)
         {
+            // The subscription is one-shot: it is cleared after OK, Cancel or a click elsewhere, so
+            // callers must subscribe again for each showing.
+            Action sureClick = eveSureClick;
+            eveSureClick = null;
             // Hidden before the callback runs, so the handler may reopen or reuse this window.
             this.Hide();
-            if (eveSureClick != null)
+            if (sureClick != null)
             {
-                eveSureClick();
+                sureClick();
             }
-            // The subscription is one-shot: it is cleared after OK or Cancel, so callers must
-            // subscribe again for each showing.
-            eveSureClick = null;
         }
         public void quit_Click(object sender, EventArgs e)
         {
@@ -319,6 +320,7 @@ namespace jallaza.project.jyq.JyqControls
         public void ctr_Deactivate(object sender, EventArgs e)
         {
             this.Hide();
+            eveSureClick = null;
         }
         private void ctr_SizeChanged(object sender, EventArgs e)
         {
