@@ -64,6 +64,15 @@ namespace jallaza.project.jyq.Tests
             return ReminderFixture.field<ContextMenuStrip>(editor, "contextMenuStrip1");
         }
 
+        // a second category 家 with the reminder "text c" an hour after dt
+        static ModelTagAndData addHome(DateTime dt)
+        {
+            ModelTagAndData home = new ModelTagAndData() { tag = new ModelTag() { id = "C2", text = "家" } };
+            home.data.listLines.Add(ReminderFixture.line("c", dt.AddHours(1)));
+            ModelData.modelMain.data.Add(home);
+            return home;
+        }
+
         static CCompleteItem completed(string text, string classId = "C1")
         {
             return new CCompleteItem() { id = text, classId = classId, text = text, completeTime = "2026-01-01 10:00:00" };
@@ -76,9 +85,7 @@ namespace jallaza.project.jyq.Tests
             DataLine done = ReminderFixture.line("d", dt.AddHours(1));
             done.setRemindSetting((CRetMainContentTimer)null);
             m_fx.start(ReminderFixture.line("b", dt.AddHours(2)), new DataLine() { id = "p", text = "plain" }, done, ReminderFixture.line("a", dt));
-            ModelTagAndData home = new ModelTagAndData() { tag = new ModelTag() { id = "C2", text = "家" } };
-            home.data.listLines.Add(ReminderFixture.line("c", dt.AddHours(1)));
-            ModelData.modelMain.data.Add(home);
+            addHome(dt);
 
             FormLogDateLine form = show(0);
             MainEditorControl editor = ReminderFixture.field<MainEditorControl>(form, "m_editorByTime");
@@ -104,9 +111,8 @@ namespace jallaza.project.jyq.Tests
         public void AShortPageOfSeveralCompletedItemsIsFollowedByTheOlderPage()
         {
             m_fx.start();
-            Func<string, CCompleteItem> item = t => new CCompleteItem() { id = t, classId = "C1", text = t, completeTime = "2026-01-01 10:00:00" };
-            new CCompleteData() { index = 0, datas = new List<CCompleteItem>() { item("old1") } }.setDataToFile();
-            new CCompleteData() { index = 1, datas = Enumerable.Range(1, 6).Select(m => item("new" + m)).ToList() }.setDataToFile();
+            new CCompleteData() { index = 0, datas = new List<CCompleteItem>() { completed("old1") } }.setDataToFile();
+            new CCompleteData() { index = 1, datas = Enumerable.Range(1, 6).Select(m => completed("new" + m)).ToList() }.setDataToFile();
 
             MainEditorControl editor = ReminderFixture.field<MainEditorControl>(show(1), "m_editorComp");
             Assert.Equal("new1|new2|new3|new4|new5|new6|old1", texts(editor));
@@ -117,9 +123,7 @@ namespace jallaza.project.jyq.Tests
         {
             DateTime dt = DateTime.Now.AddDays(1);
             m_fx.start(ReminderFixture.line("a", dt));
-            ModelTagAndData home = new ModelTagAndData() { tag = new ModelTag() { id = "C2", text = "家" } };
-            home.data.listLines.Add(ReminderFixture.line("c", dt.AddHours(1)));
-            ModelData.modelMain.data.Add(home);
+            ModelTagAndData home = addHome(dt);
             FormLogDateLine form = show(0);
             ReminderFixture.call(form, "buttonReverse_Click", null, EventArgs.Empty);
 
@@ -136,9 +140,7 @@ namespace jallaza.project.jyq.Tests
         {
             DateTime dt = DateTime.Now.AddDays(1);
             m_fx.start(ReminderFixture.line("a", dt));
-            ModelTagAndData home = new ModelTagAndData() { tag = new ModelTag() { id = "C2", text = "家" } };
-            home.data.listLines.Add(ReminderFixture.line("c", dt.AddHours(1)));
-            ModelData.modelMain.data.Add(home);
+            addHome(dt);
             MainEditorControl editor = ReminderFixture.field<MainEditorControl>(show(0), "m_editorByTime");
             ReminderFixture.call(editor, "removeById", "a");
 
