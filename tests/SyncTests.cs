@@ -191,6 +191,22 @@ namespace jallaza.project.jyq.Tests
         }
 
         [Fact]
+        public void AMergeThatStopsPartWayKeepsTheOldVersionSoTheNextSyncAppliesItAgain()
+        {
+            ModelMain m = model("t", "a");
+            CRetMain r = new CRetMain { version = "2" };
+            r.syncContentResult.datas.Add(line("N", "n", "-1", 0, 1));
+            r.syncContentResult.datas.Add(line("N", "n", "-1", 0, 1));
+            m.combinServ(r);
+            Assert.Equal("0", m.version);
+
+            r.syncContentResult.datas.RemoveAt(1);
+            m.combinServ(r);
+            Assert.Equal("a|n", texts(m));
+            Assert.Equal("2", m.version);
+        }
+
+        [Fact]
         public void AnEditedFirstLineWithASpacerKeepsANewLineAddedAboveIt()
         {
             ModelMain m = model("t", "a", "", "b");

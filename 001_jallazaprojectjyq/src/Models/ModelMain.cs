@@ -323,9 +323,9 @@ namespace jallaza.project.jyq.Models
         }
         /// <summary>
         /// Merges a server delta into memory. The order of steps is user info, settings, snapshot
-        /// reset, cleared tags, Wi-Fi, then version, tags, tag order and lines. Every exception is
-        /// caught and only logged, so a failure part way through leaves the merge half applied, and
-        /// version may already be advanced.
+        /// reset, cleared tags, Wi-Fi, then tags, tag order and lines, and last the version. Every
+        /// exception is caught and only logged, so a failure part way through leaves the merge half
+        /// applied with the old version, and the next sync asks for the same changes again.
         /// </summary>
         public void combinServ(CRetMain retMain)
         {
@@ -464,9 +464,6 @@ namespace jallaza.project.jyq.Models
                         CWin32Msg.sendMsgToMainTread(CWin32Msg.WM_MAIN_SYNC_USER_WIFI_ALTERED);
                     }
                 }
-
-                // 更新数据版本
-                version = retMain.version;
 
                 // Groups server lines by tag id. Lines with no detail or no classId are dropped
                 // here.
@@ -677,6 +674,9 @@ namespace jallaza.project.jyq.Models
                         ModelData.timeAxis.clearDataFileAndInterface();
                     }
                 }
+
+                // 更新数据版本
+                version = retMain.version;
 
                 CWin32Msg.sendMsgToMainTread(1288);
                 CWin32Msg.sendMsgToMainTread(CWin32Msg.WM_MAIN_UPDATE_RIGHT_CONT);
