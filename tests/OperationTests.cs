@@ -15,6 +15,8 @@ namespace jallaza.project.jyq.Tests
             ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + exe + "\" " + string.Join(" ", args));
             psi.UseShellExecute = false;
             psi.RedirectStandardError = true;
+            // as an installer or a shortcut may run it: from another folder than its own
+            psi.WorkingDirectory = System.IO.Path.GetTempPath();
             using (Process p = Process.Start(psi))
             {
                 p.StandardError.ReadToEnd();
@@ -58,6 +60,17 @@ namespace jallaza.project.jyq.Tests
             Assert.EndsWith(".exe", readValues().Except(before).Single());
             Assert.Equal(0, runHelper("autoStart", "false"));
             Assert.Equal(before, readValues());
+        }
+
+        [Fact]
+        public void TheValueNamesTheProgramInTheFolderAboveTheHelpersOwnWhateverTheWorkingFolder()
+        {
+            Assert.Equal(0, runHelper("autoStart", "false"));
+            string[] before = readValues();
+            Assert.Equal(0, runHelper("autoStart", "true"));
+            string dir = System.IO.Path.GetDirectoryName(System.AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/'));
+            Assert.Equal("JingYeQian=" + dir + "\\敬业签.exe", readValues().Except(before).Single());
+            Assert.Equal(0, runHelper("autoStart", "false"));
         }
 
         [Fact]

@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using Microsoft.Win32;
 
 namespace jallaza.project.jyq.operation
@@ -18,7 +20,7 @@ namespace jallaza.project.jyq.operation
                 if (bool.Parse(isOrOff))
                 {
                     // 写入键值JingYeQian="敬业签程序的全路径"
-                    string s = Environment.CurrentDirectory + "\\敬业签.exe";
+                    string s = Path.GetDirectoryName(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)) + "\\敬业签.exe";
 
                     // HKLM Run applies to all users; writing it needs administrator rights.
                     RegistryKey currentUser = Registry.LocalMachine;
