@@ -177,6 +177,19 @@ namespace jallaza.project.jyq.Tests
         }
 
         [Fact]
+        public void DeletingTheSavedAccountShownInTheLoginPanelLetsTheTypedPasswordLogIn()
+        {
+            CAppConf conf = new CAppConf();
+            conf.listInfoNoLogin.Add(new CAppConf.CInfoNoLogin { userName = "alice", accessTokenS = "t1", bRemindPwd = true });
+            m_app.start(conf);
+            FormLogin login = FormFactory.s_FormLogin;
+            login.tbUserName_eveDel("alice");
+            ReminderFixture.field<CInput>(login, "tbPwd").Text = "secret1";
+            ReminderFixture.call(login, "button1_Click", null, EventArgs.Empty);
+            Assert.True(ModelData.appConf.bLogin);
+        }
+
+        [Fact]
         public void AnUnreachableServerIsALocalErrorAndMarksTheConnectionDown()
         {
             m_fx.login();

@@ -127,6 +127,15 @@ namespace jallaza.project.jyq.JyqControls
             {
                 ModelData.appConf.listInfoNoLogin.RemoveAt(index);
                 ModelData.appConf.save();
+                if (this.m_indexOfAutoLanding == index)
+                {
+                    this.m_indexOfAutoLanding = -1;
+                    this.tbPwd.Text = string.Empty;
+                }
+                else if (this.m_indexOfAutoLanding > index)
+                {
+                    this.m_indexOfAutoLanding--;
+                }
                 this.init(0);
             }
         }
