@@ -190,6 +190,13 @@ namespace jallaza.project.jyq.Tests
         }
 
         [Fact]
+        public void AGetWithAQueryToAnApplicationKeyEndpointIsReadWithTheApplicationKey()
+        {
+            m_fx.login();
+            Assert.True(CRetData<object>.getData(CHttp.HttpGetToServer("sys/notice", "from=pc")).isSucc());
+        }
+
+        [Fact]
         public void AnUnreachableServerIsALocalErrorAndMarksTheConnectionDown()
         {
             m_fx.login();

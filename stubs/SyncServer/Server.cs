@@ -253,9 +253,8 @@ namespace SyncServer
                     }
                     throw new ServErr(401, "请先登录");
                 }
-                // Same choice as the client's CHttp.encrypt: the lookup string carries the query of a GET.
-                string lookup = req.path + (query.Length > 0 ? "?" + query : string.Empty);
-                key = (s_appSecretUrls.Contains(lookup) || req.account == null) ? AesKey : req.account.userKey;
+                // Same choice as the client's CHttp.encrypt: the path, without the query of a GET.
+                key = (s_appSecretUrls.Contains(req.path) || req.account == null) ? AesKey : req.account.userKey;
                 key = transformKey(key);
                 using (StreamReader sr = new StreamReader(hr.InputStream, Encoding.UTF8))
                 {

@@ -73,7 +73,8 @@ namespace jallaza.project.jyq.Tools
         {
             string[] retData = new string[2] { string.Empty, string.Empty };
             // Strips one leading slash so the path joins s_Server, which already ends with "/".
-            // The same stripped path is also the lookup key used by encrypt.
+            // The same stripped path, without the query of a GET, is also the lookup key used by
+            // encrypt.
             if (url.Count() > 1 && url.Substring(0, 1) == "/")
             {
                 url = url.Substring(1);
@@ -92,7 +93,7 @@ namespace jallaza.project.jyq.Tools
                 }
             }
             string strSecret = string.Empty;
-            encrypt(url, ref strSecret);
+            encrypt(url.Split('?')[0], ref strSecret);
 
             try
             {
