@@ -291,6 +291,7 @@ namespace jallaza.project.jyq.JyqControls
                             {
                                 ModelData.appConf.listInfoNoLogin.Insert(0, item);
                             }
+                            ModelData.appConf.save();
                             this.m_indexOfAutoLanding = -1;
                             this.tbPwd.Text = string.Empty;
                             flag = false;
@@ -554,6 +555,10 @@ namespace jallaza.project.jyq.JyqControls
                     FormFactory.showMsg(this, "连接服务器失败！");
                 }
             }
+            else
+            {
+                FormFactory.showMsg(this, cJson.msg);
+            }
         }
 
         /// <summary>
@@ -689,6 +694,7 @@ namespace jallaza.project.jyq.JyqControls
             pen.DashPattern = new float[] { 3f, 2f };
             // Dashed separator at scaled y=250, from x=38 to x=272, over the 300x320 design size.
             g.DrawLine(pen, CWidgetScale.getScale(38), CWidgetScale.getScale(250), CWidgetScale.getScale(272), CWidgetScale.getScale(250));
+            pen.Dispose();
         }
 
         protected override void Dispose(bool disposing)
