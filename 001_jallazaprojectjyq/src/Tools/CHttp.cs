@@ -318,8 +318,8 @@ namespace jallaza.project.jyq.Tools
 
             path += "/";
 
-            // The default name is the last URL segment. The extension is chosen separately below
-            // and appended, so a name that already has an extension ends up with it twice.
+            // The default name is the last URL segment, saved without its own extension. The
+            // extension is chosen separately below and appended.
             String name = (imgUrl.ToString()).Substring(imgUrl.ToString().LastIndexOf("/") + 1);
             String formatLast = ".jpg";
             string[] formate = { ".jpg", ".jpeg", ".png", ".gif", ".bmp" };
@@ -352,10 +352,10 @@ namespace jallaza.project.jyq.Tools
                 HttpWebRequest req = (HttpWebRequest)WebRequest.Create(imgUrl);
                 req.UserAgent = "Mozilla/6.0 (MSIE 6.0; Windows NT 5.1; Natas.Robot)";
                 req.Timeout = 10000;
+                using (WebResponse res = req.GetResponse())
                 {
-                    WebResponse res = req.GetResponse();
+                    using (Stream stream = res.GetResponseStream())
                     {
-                    Stream stream = res.GetResponseStream();
                     {
                     if (res.ContentType.ToLower().StartsWith("image/"))
                     {
@@ -368,7 +368,7 @@ namespace jallaza.project.jyq.Tools
                         if (fileName == "")//如果函数参数文件名字为空那么设置name为url里的文件名
                         //否则使用参数文件名进行保存
                         {
-                            fileName = Path.GetFileName(name);
+                            fileName = Path.GetFileNameWithoutExtension(name);
                         }
                         string fullBase = Path.GetFullPath(path);
                         string fullFile = Path.GetFullPath(path + fileName + formatn);
@@ -385,7 +385,8 @@ namespace jallaza.project.jyq.Tools
                         {
                             System.IO.Directory.CreateDirectory(path);
                         }
-                        FileStream fstream = new FileStream(path + fileName + formatn, FileMode.Create);//创建文件方
+                        using (FileStream fstream = new FileStream(path + fileName + formatn, FileMode.Create))//创建文件方
+                        {
                         while (imglength < 0 || startp < imglength)
                         {
                             int temp = stream.Read(arrbyte, 0, 1024);
@@ -394,6 +395,7 @@ namespace jallaza.project.jyq.Tools
                             startp += temp;
                         }
                         fstream.Close();
+                        }
                         stream.Close();
                         res.Close();
 
