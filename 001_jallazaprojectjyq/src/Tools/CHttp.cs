@@ -73,7 +73,8 @@ namespace jallaza.project.jyq.Tools
         {
             string[] retData = new string[2] { string.Empty, string.Empty };
             // Strips one leading slash so the path joins s_Server, which already ends with "/".
-            // The same stripped path is also the lookup key used by encrypt.
+            // The same stripped path, without the query of a GET, is also the lookup key used by
+            // encrypt.
             if (url.Count() > 1 && url.Substring(0, 1) == "/")
             {
                 url = url.Substring(1);
@@ -92,7 +93,7 @@ namespace jallaza.project.jyq.Tools
                 }
             }
             string strSecret = string.Empty;
-            encrypt(url, ref strSecret);
+            encrypt(url.Split('?')[0], ref strSecret);
 
             try
             {
@@ -317,8 +318,8 @@ namespace jallaza.project.jyq.Tools
 
             path += "/";
 
-            // The default name is the last URL segment. The extension is chosen separately below
-            // and appended, so a name that already has an extension ends up with it twice.
+            // The default name is the last URL segment, saved without its own extension. The
+            // extension is chosen separately below and appended.
             String name = (imgUrl.ToString()).Substring(imgUrl.ToString().LastIndexOf("/") + 1);
             String formatLast = ".jpg";
             string[] formate = { ".jpg", ".jpeg", ".png", ".gif", ".bmp" };
@@ -351,10 +352,10 @@ namespace jallaza.project.jyq.Tools
                 HttpWebRequest req = (HttpWebRequest)WebRequest.Create(imgUrl);
                 req.UserAgent = "Mozilla/6.0 (MSIE 6.0; Windows NT 5.1; Natas.Robot)";
                 req.Timeout = 10000;
+                using (WebResponse res = req.GetResponse())
                 {
-                    WebResponse res = req.GetResponse();
+                    using (Stream stream = res.GetResponseStream())
                     {
-                    Stream stream = res.GetResponseStream();
                     {
                     if (res.ContentType.ToLower().StartsWith("image/"))
                     {
@@ -367,7 +368,7 @@ namespace jallaza.project.jyq.Tools
                         if (fileName == "")//如果函数参数文件名字为空那么设置name为url里的文件名
                         //否则使用参数文件名进行保存
                         {
-                            fileName = Path.GetFileName(name);
+                            fileName = Path.GetFileNameWithoutExtension(name);
                         }
                         string fullBase = Path.GetFullPath(path);
                         string fullFile = Path.GetFullPath(path + fileName + formatn);
@@ -384,7 +385,8 @@ namespace jallaza.project.jyq.Tools
                         {
                             System.IO.Directory.CreateDirectory(path);
                         }
-                        FileStream fstream = new FileStream(path + fileName + formatn, FileMode.Create);//创建文件方
+                        using (FileStream fstream = new FileStream(path + fileName + formatn, FileMode.Create))//创建文件方
+                        {
                         while (imglength < 0 || startp < imglength)
                         {
                             int temp = stream.Read(arrbyte, 0, 1024);
@@ -393,6 +395,7 @@ namespace jallaza.project.jyq.Tools
                             startp += temp;
                         }
                         fstream.Close();
+                        }
                         stream.Close();
                         res.Close();
 
