@@ -172,6 +172,16 @@ namespace jallaza.project.jyq.Tests
         }
 
         [Fact]
+        public void AReopenedRepeatKeepsItsIntervalOnOk()
+        {
+            DataLine line = ReminderFixture.line("a", DateTime.Now.AddDays(1), 1);
+            line.remindSetting.remindCycleInterval = 3;
+            m_fx.start(line);
+            openTimer(0, dlg => ReminderFixture.call(dlg, "buttonSure_Click", null, EventArgs.Empty));
+            Assert.Equal(3, ReminderFixture.get("a").remindSetting.remindCycleInterval);
+        }
+
+        [Fact]
         public void AnImportantReminderReopenedAndMovedToAnotherCategoryStaysImportant()
         {
             m_fx.start(ReminderFixture.line("a", DateTime.Now.AddDays(1), 0, 1));
