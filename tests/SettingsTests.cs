@@ -111,5 +111,14 @@ namespace jallaza.project.jyq.Tests
             Assert.Equal(FormSkin.listColorSolid["red1"].colorWinBack, FormFactory.s_FormSkin.BackColor);
             Assert.Equal("red1", CSetting.getSettingFromFile().data.skinProperty);
         }
+
+        [Fact]
+        public void AnImageSkinStaysAnImageSkinAtStart()
+        {
+            ModelData.setting.skinType = 1;
+            ModelData.setting.skinProperty = "pinkrose";
+            ModelData.setting.initBackColor();
+            Assert.Equal(1, ModelData.setting.skinType);
+        }
     }
 }
