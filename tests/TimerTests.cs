@@ -172,6 +172,28 @@ namespace jallaza.project.jyq.Tests
         }
 
         [Fact]
+        public void NoHiddenListOrCalendarKeepsTheKeyboardAfterAPickInTheReminderDialog()
+        {
+            m_fx.start(new DataLine() { id = "a", text = "call" });
+            // keys go to the window that holds the focus: a hidden one takes what is typed in the dialog and the lines
+            List<Form> keeping = new List<Form>();
+            Action check = () => keeping.AddRange(Application.OpenForms.Cast<Form>().Where(m => !m.Visible && m.ContainsFocus));
+            openTimer(0, dlg =>
+            {
+                object classify = ReminderFixture.field<object>(dlg, "cbClassify");
+                ReminderFixture.call(classify, "Ctr_Click", null, EventArgs.Empty);
+                ReminderFixture.call(ReminderFixture.field<CMenu>(classify, "menu"), "list_MouseClick", null, new MouseEventArgs(MouseButtons.Left, 1, 1, 1, 0));
+                check();
+                ReminderFixture.call(ReminderFixture.field<CDTPicker>(dlg, "dtCtrStart"), "Ctr_MouseDown", null, EventArgs.Empty);
+                ReminderFixture.call(Application.OpenForms.OfType<CFormMenu<CCalendar>>().Single(m => m.Visible).ctrChild(), "callBack", CCalendar.EN_Type.Sure);
+                check();
+                ReminderFixture.call(dlg, "buttonSure_Click", null, EventArgs.Empty);
+            });
+            check();
+            Assert.Empty(keeping);
+        }
+
+        [Fact]
         public void AnImportantReminderReopenedAndMovedToAnotherCategoryStaysImportant()
         {
             m_fx.start(ReminderFixture.line("a", DateTime.Now.AddDays(1), 0, 1));

@@ -544,6 +544,9 @@ namespace jallaza.project.jyq.JyqControls
             this.Text = strContent;
             m_TextBox.TextChanged += new EventHandler(textBox_TextChanged);
             m_calendar.Hide();
+            // Under Mono the keys keep going to the focused control of a hidden window, so the
+            // focus comes back to the box, as the dialog's reactivation gives it on Windows.
+            m_TextBox.Focus();
 
             m_TextBox.SelectionLength = 0;
         }

@@ -53,6 +53,8 @@ namespace jallaza.project.jyq.JyqControls
         {
             int index = m_list.IndexFromPoint(e.Location);
             this.Hide();
+            // Under Mono the keys keep going to the hidden list, so the focus goes back to the owner.
+            m_owner.Focus();
             if (index >= 0 && index < m_keys.Count() && eveSel != null)
             {
                 eveSel(m_keys[index], (string)m_list.Items[index]);
