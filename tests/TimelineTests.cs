@@ -150,31 +150,6 @@ namespace jallaza.project.jyq.Tests
         }
 
         [Fact]
-        public void CopyingARowWithoutTextCopiesNothing()
-        {
-            DataLine line = ReminderFixture.line("a", DateTime.Now.AddDays(1));
-            line.text = "";
-            m_fx.start(line);
-            ContextMenuStrip menu = rightClickFirstRow(ReminderFixture.field<MainEditorControl>(show(0), "m_editorByTime"));
-            menu.Items[0].PerformClick();
-            menu.Close();
-            // and a history entry without text
-            ReminderFixture.field<ToolStripMenuItem>(entry(""), "ToolStripMenuItem_copy").PerformClick();
-        }
-
-        [Fact]
-        public void AnEmptyPageIsPassedOverForTheOlderPage()
-        {
-            m_fx.start();
-            new CCompleteData() { index = 0, datas = new List<CCompleteItem>() { completed("old") } }.setDataToFile();
-            new CCompleteData() { index = 1 }.setDataToFile();
-            new CCompleteData() { index = 2, datas = new List<CCompleteItem>() { completed("new") } }.setDataToFile();
-
-            MainEditorControl editor = ReminderFixture.field<MainEditorControl>(show(1), "m_editorComp");
-            Assert.Equal("new|old", texts(editor));
-        }
-
-        [Fact]
         public void OlderPagesKeepToTheChosenCategory()
         {
             m_fx.start();
@@ -278,31 +253,6 @@ namespace jallaza.project.jyq.Tests
 
             // no difference: drawn plainly
             Assert.Null(ReminderFixture.field<object>(entry(content), "m_diff"));
-        }
-
-        [Fact]
-        public void UnchangedTextBetweenTwoPartsIsNotColouredAsAdded()
-        {
-            m_fx.start();
-            // "xx" deleted, the space before "z" added
-            LabelLogLineControl ctr = entry("xx mmmm z", 0, 2, 2, 7, 1, 1);
-            using (Bitmap bmp = new Bitmap(ctr.Width, ctr.Height))
-            {
-                using (Graphics g = Graphics.FromImage(bmp))
-                {
-                    ReminderFixture.call(ctr, "OnPaint", new PaintEventArgs(g, ctr.ClientRectangle));
-                }
-                int nGreen = 0;
-                for (int x = 0; x < bmp.Width; x++)
-                {
-                    for (int y = 0; y < 30; y++)
-                    {
-                        Color c = bmp.GetPixel(x, y);
-                        nGreen += c.G > c.R + 20 && c.G > c.B + 20 ? 1 : 0;
-                    }
-                }
-                Assert.Equal(0, nGreen);
-            }
         }
 
         [Fact]

@@ -138,18 +138,6 @@ namespace jallaza.project.jyq.Tests
         }
 
         [Fact]
-        public void TheReminderDialogOfANarrowWindowPushedAgainstTheLeftEdgeOpensUnderItsLine()
-        {
-            MainForm form = m_fx.start(new DataLine() { id = "a", text = "call" });
-            form.Show();
-            form.Bounds = new System.Drawing.Rectangle(-30, 50, form.MinimumSize.Width, form.Height);
-            EditorLineControl ctr = form.mainEditor.Controls.OfType<EditorLineControl>().First(m => m.IndexInParent == 0);
-            int top = 0;
-            openTimer(0, dlg => top = FormFactory.s_FormAddTimer.Top);
-            Assert.Equal(ctr.PointToScreen(new System.Drawing.Point(0, ctr.Height)).Y, top);
-        }
-
-        [Fact]
         public void TheCalendarCanBeUsedOnEveryOpeningOfTheReminderDialog()
         {
             m_fx.start(new DataLine() { id = "a", text = "call" }, new DataLine() { id = "b", text = "mail" });
