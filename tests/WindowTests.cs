@@ -108,7 +108,12 @@ namespace jallaza.project.jyq.Tests
             tools.setUpload();
             Assert.Same(Resource1.tools_cloud_upload1, cloud(tools).BackgroundImage);
             tools.updateCloudState();
-            pump(1500);
+            // 30 ticks of the 30 ms animation timer, slower when the machine is busy
+            DateTime dtEnd = DateTime.Now.AddSeconds(5);
+            while (cloud(tools).BackgroundImage != Resource1.tools_cloud && DateTime.Now < dtEnd)
+            {
+                pump(30);
+            }
             Assert.Same(Resource1.tools_cloud, cloud(tools).BackgroundImage);
         }
 
