@@ -234,22 +234,25 @@ namespace jallaza.project.jyq.JyqControls
                 Font fFont = new Font("Arial", CWidgetScale.getScale(14), FontStyle.Regular, GraphicsUnit.Pixel);
                 string s = "您有";
                 SizeF size = g.MeasureString(s,fFont);
-                g.DrawString(s, fFont, new SolidBrush(Color.Black), new PointF(x, CWidgetScale.getScale(11)));
+                SolidBrush bBlack = new SolidBrush(Color.Black);
+                g.DrawString(s, fFont, bBlack, new PointF(x, CWidgetScale.getScale(11)));
                 x += (int)size.Width - CWidgetScale.getScale(7);
                 s =  m_data.Count().ToString();
                 Font fontCount = new Font("Arial", CWidgetScale.getScale(18), FontStyle.Regular, GraphicsUnit.Pixel);
                 size = g.MeasureString(s, fontCount);
-                g.DrawString(s, fontCount, new SolidBrush(Color.FromArgb(255,57,54)), new PointF(x, CWidgetScale.getScale(7)));
+                SolidBrush bCount = new SolidBrush(Color.FromArgb(255,57,54));
+                g.DrawString(s, fontCount, bCount, new PointF(x, CWidgetScale.getScale(7)));
                 x += (int)size.Width - CWidgetScale.getScale(5);
                 s = "条消息提醒";
                 size = g.MeasureString(s, fFont);
-                g.DrawString(s, fFont, new SolidBrush(Color.Black), new PointF(x, CWidgetScale.getScale(11)));
+                g.DrawString(s, fFont, bBlack, new PointF(x, CWidgetScale.getScale(11)));
                 x += (int)size.Width;      
                 SolidBrush bg = new SolidBrush(Color.FromArgb(244, 244, 244));
                 CDraw.fillRRect(new Rectangle(m_padding.Left, m_TitleHeight + m_padding.Top,
                     this.Width - m_padding.Left - m_padding.Right, CWidgetScale.getScale(105)),
                     e.Graphics, CWidgetScale.getScale(10), Color.White, 0);
                 Color col = CSerialize.strToColor(ModelData.setting.remindTextColor);
+                SolidBrush bText = new SolidBrush(col);
                 // This wraps Text into at most four lines. Each pass measures how many characters
                 // (c) fit in a box one line high and as wide as the panel minus padding and 20
                 // scaled pixels. It then moves x1 past them. Example: 100 characters with 30 per
@@ -271,13 +274,16 @@ namespace jallaza.project.jyq.JyqControls
                     // Line i is drawn at y = top padding + title height + class label height + 12
                     // + (line height + 3) * i - 5. This keeps the text inside the white rounded
                     // box below the class label.
-                    g.DrawString(s1, this.Font, new SolidBrush(col),
+                    g.DrawString(s1, this.Font, bText,
                         new PointF(m_padding.Left + CWidgetScale.getScale(10), m_padding.Top + m_TitleHeight + m_labelClass.Height + CWidgetScale.getScale(12) + (Font.GetHeight()+ CWidgetScale.getScale(3))*i - 5));
                     x1 += c;
                 }
                 fFont.Dispose();
                 fontCount.Dispose();
                 bg.Dispose();
+                bBlack.Dispose();
+                bCount.Dispose();
+                bText.Dispose();
             }
         }
 

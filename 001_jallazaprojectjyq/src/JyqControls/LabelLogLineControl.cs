@@ -312,8 +312,10 @@ namespace jallaza.project.jyq.JyqControls
                 this.Height - EditorLineControl.m_padding.Top - EditorLineControl.m_padding.Bottom), g, 5);
 
             // 背景色
-            g.FillRectangle(new SolidBrush(EditorLineControl.m_backColorEdge), new Rectangle(EditorLineControl.m_padding.Left, EditorLineControl.m_padding.Top, m_leftEdgeWidth, this.Height - (EditorLineControl.m_padding.Top + EditorLineControl.m_padding.Bottom)));
-            g.FillRectangle(new SolidBrush(EditorLineControl.mc_backColorText), new Rectangle(EditorLineControl.m_padding.Left + m_leftEdgeWidth, EditorLineControl.m_padding.Top, this.Width - (EditorLineControl.m_padding.Left + m_leftEdgeWidth + EditorLineControl.m_padding.Right), this.Height - (EditorLineControl.m_padding.Top + EditorLineControl.m_padding.Bottom)));
+            Brush bEdge = new SolidBrush(EditorLineControl.m_backColorEdge);
+            Brush bBack = new SolidBrush(EditorLineControl.mc_backColorText);
+            g.FillRectangle(bEdge, new Rectangle(EditorLineControl.m_padding.Left, EditorLineControl.m_padding.Top, m_leftEdgeWidth, this.Height - (EditorLineControl.m_padding.Top + EditorLineControl.m_padding.Bottom)));
+            g.FillRectangle(bBack, new Rectangle(EditorLineControl.m_padding.Left + m_leftEdgeWidth, EditorLineControl.m_padding.Top, this.Width - (EditorLineControl.m_padding.Left + m_leftEdgeWidth + EditorLineControl.m_padding.Right), this.Height - (EditorLineControl.m_padding.Top + EditorLineControl.m_padding.Bottom)));
 
             // 图钉
             g.DrawImage(Resource1.editor_pin, new Rectangle(CWidgetScale.getScale(-7), EditorLineControl.m_padding.Top + CWidgetScale.getScale(13), Resource1.editor_pin.Width, Resource1.editor_pin.Height));
@@ -323,6 +325,7 @@ namespace jallaza.project.jyq.JyqControls
             // Delete entries draw their undiffed text struck out.
             Font curFont = m_actionType == (int)EAxisReminderType.U_DELETE ? m_fontTextInvalid : m_fontText;
             int nPrtMaxLen = 0;
+            Brush bText = new SolidBrush(EditorLineControl.m_colorText);
             for (int extNo = 0; extNo < m_listText.Count(); extNo++)
             {
                 int nPrtLength = m_listText[extNo].Count();
@@ -345,7 +348,7 @@ namespace jallaza.project.jyq.JyqControls
                             {
                                 string szContentPadding = m_listText[extNo].Substring(nStart, nLength);
                                 SizeF sizePaddingContent = g.MeasureString(szContentPadding, m_fontText, new Size(this.Width, this.Height), StringFormat.GenericTypographic);
-                                g.DrawString(szContentPadding, curFont, new SolidBrush(EditorLineControl.m_colorText),
+                                g.DrawString(szContentPadding, curFont, bText,
                                     new RectangleF(
                                         EditorLineControl.m_padding.Left + m_leftEdgeWidth + CLineSearch.m_paddingText.Left + measureX,
                                         EditorLineControl.m_padding.Top + CLineSearch.m_paddingText.Top + (this.Font.Height + m_nLineSpace) * extNo,
@@ -359,7 +362,7 @@ namespace jallaza.project.jyq.JyqControls
                             // struck out for deletes.
                             string szContentWithOutHighlight = m_listText[extNo].Substring(0, item.nStart);
                             SizeF sizeWithOutHighlight = g.MeasureString(szContentWithOutHighlight, m_fontText, new Size(this.Width, this.Height), StringFormat.GenericTypographic);
-                            g.DrawString(szContentWithOutHighlight, curFont, new SolidBrush(EditorLineControl.m_colorText),
+                            g.DrawString(szContentWithOutHighlight, curFont, bText,
                                 new RectangleF(
                                     EditorLineControl.m_padding.Left + m_leftEdgeWidth + CLineSearch.m_paddingText.Left + measureX,
                                     EditorLineControl.m_padding.Top + CLineSearch.m_paddingText.Top + (this.Font.Height + m_nLineSpace) * extNo,
@@ -368,7 +371,8 @@ namespace jallaza.project.jyq.JyqControls
                         }
                         string szContent = m_listText[extNo].Substring(item.nStart, item.nLen);
                         SizeF sizeContent = g.MeasureString(szContent, m_fontText, new Size(this.Width, this.Height), StringFormat.GenericTypographic);
-                        g.DrawString(szContent, item.font, new SolidBrush(item.color),
+                        using (Brush bItem = new SolidBrush(item.color))
+                        g.DrawString(szContent, item.font, bItem,
                             new RectangleF(
                                 EditorLineControl.m_padding.Left + m_leftEdgeWidth + CLineSearch.m_paddingText.Left + measureX,
                                 EditorLineControl.m_padding.Top + CLineSearch.m_paddingText.Top + (this.Font.Height + m_nLineSpace) * extNo,
@@ -385,7 +389,7 @@ namespace jallaza.project.jyq.JyqControls
                         {
                             string szContentPadding = m_listText[extNo].Substring(nStart, nLength);
                             SizeF sizePaddingContent = g.MeasureString(szContentPadding, m_fontText, new Size(this.Width, this.Height), StringFormat.GenericTypographic);
-                            g.DrawString(szContentPadding, curFont, new SolidBrush(EditorLineControl.m_colorText),
+                            g.DrawString(szContentPadding, curFont, bText,
                                 new RectangleF(
                                     EditorLineControl.m_padding.Left + m_leftEdgeWidth + CLineSearch.m_paddingText.Left + measureX,
                                     EditorLineControl.m_padding.Top + CLineSearch.m_paddingText.Top + (this.Font.Height + m_nLineSpace) * extNo,
@@ -398,7 +402,7 @@ namespace jallaza.project.jyq.JyqControls
                 // Lines with no segments are drawn whole in one call, without per-piece measuring.
                 if (null == m_diff || m_diff.listItems[extNo] == null || m_diff.listItems[extNo].Count() == 0)
                 {
-                    g.DrawString(m_listText[extNo], curFont, new SolidBrush(EditorLineControl.m_colorText),
+                    g.DrawString(m_listText[extNo], curFont, bText,
                         new RectangleF(EditorLineControl.m_padding.Left + m_leftEdgeWidth + CLineSearch.m_paddingText.Left,
                             EditorLineControl.m_padding.Top + CLineSearch.m_paddingText.Top + (this.Font.Height + m_nLineSpace) * extNo,
                             this.Width, this.Height), StringFormat.GenericTypographic);
@@ -413,14 +417,16 @@ namespace jallaza.project.jyq.JyqControls
             int nCategoryTextHeight = (int)Math.Ceiling(sizeCategory.Height);
             // The category is centred horizontally in the left edge column and vertically in the
             // area above the time strip.
-            g.DrawString(m_classifyName, m_fontDate, new SolidBrush(Color.FromArgb(64,146,164)),
+            Brush bCategory = new SolidBrush(Color.FromArgb(64,146,164));
+            g.DrawString(m_classifyName, m_fontDate, bCategory,
                 new Rectangle(EditorLineControl.m_padding.Left + (m_leftEdgeWidth - nCategoryTextWidth) / 2 + CWidgetScale.getScale(8), EditorLineControl.m_padding.Top + (this.Height - EditorLineControl.m_padding.Top - EditorLineControl.m_padding.Bottom - m_altTimeHeight - nCategoryTextHeight) / 2+CWidgetScale.getScale(3),
                 nCategoryTextWidth, CWidgetScale.getScale(100)), StringFormat.GenericTypographic);
 
 
             // 分隔线
             nTextStart_y = this.Height - EditorLineControl.m_padding.Bottom - m_altTimeHeight;
-            g.DrawLine(new System.Drawing.Pen(Color.FromArgb(224, 223, 222), CWidgetScale.getScale(2)), new Point(EditorLineControl.m_padding.Left, nTextStart_y), new Point(this.Width - EditorLineControl.m_padding.Right, nTextStart_y));
+            Pen penLine = new System.Drawing.Pen(Color.FromArgb(224, 223, 222), CWidgetScale.getScale(2));
+            g.DrawLine(penLine, new Point(EditorLineControl.m_padding.Left, nTextStart_y), new Point(this.Width - EditorLineControl.m_padding.Right, nTextStart_y));
 
             SizeF sizePlatform = g.MeasureString(szTerminal, m_fontDate);
             // Centres icon plus label together in the left edge column. Example: edge 52, label
@@ -436,12 +442,19 @@ namespace jallaza.project.jyq.JyqControls
             g.DrawString(m_date, m_fontDate, b, EditorLineControl.m_padding.Left + m_leftEdgeWidth + CLineSearch.m_paddingText.Left, nTextStart_y + CWidgetScale.getScale(2));
 
             // label
-            g.FillRectangle(new SolidBrush(ms_listType[m_actionType].Item2), CWidgetScale.getScale(240), nTextStart_y - CWidgetScale.getScale(3), CWidgetScale.getScale(35), CWidgetScale.getScale(18));
+            Brush bType = new SolidBrush(ms_listType[m_actionType].Item2);
+            g.FillRectangle(bType, CWidgetScale.getScale(240), nTextStart_y - CWidgetScale.getScale(3), CWidgetScale.getScale(35), CWidgetScale.getScale(18));
             Brush b1 = new SolidBrush(Color.White);
             g.DrawString(ms_listType[m_actionType].Item1, m_fontDate, b1, CWidgetScale.getScale(245), nTextStart_y);
             b333.Dispose();
             b.Dispose();
             b1.Dispose();
+            bEdge.Dispose();
+            bBack.Dispose();
+            bText.Dispose();
+            bCategory.Dispose();
+            penLine.Dispose();
+            bType.Dispose();
 
         }
         /// <summary>
