@@ -27,6 +27,8 @@ namespace jallaza.project.jyq.Tests
             reset();
             Directory.CreateDirectory(dir);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", dir);
+            // the start-up key that any Windows has and that the settings read
+            Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run").Close();
         }
 
         static object get(Type type, string name, object target = null)
@@ -88,8 +90,6 @@ namespace jallaza.project.jyq.Tests
         {
             reset();
             ModelData.appConf = conf;
-            // the start-up key that any Windows has and that the settings read
-            Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run").Close();
             form = new MainForm();
             new FormFactory(form);
             ModelData.initData();
