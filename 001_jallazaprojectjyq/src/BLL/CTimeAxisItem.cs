@@ -45,7 +45,3 @@ namespace jallaza.project.jyq.BLL
         U_DELETE = 3
     }
 }
-
-namespace jallaza.project.jyq.Controller
-{
-}

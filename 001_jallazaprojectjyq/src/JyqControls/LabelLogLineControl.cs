@@ -8,7 +8,7 @@ using jallaza.project.jyq.Resources;
 using jallaza.project.jyq.Models;
 using System.Linq;
 using jallaza.project.jyq.BLL;
-using jallaza.project.jyq.Controller;
+using jallaza.project.jyq.Controllers;
 
 
 namespace jallaza.project.jyq.JyqControls
