@@ -14,30 +14,28 @@ namespace jallaza.project.jyq.operation
             // happens.
             if (args.Count() > 1)
             {
-                string isOrOff = args[1];
-
                 // bool.Parse accepts only "true"/"false" (any case) and throws on anything else.
-                if (bool.Parse(isOrOff))
+                if (bool.Parse(args[1]))
                 {
                     // 写入键值JingYeQian="敬业签程序的全路径"
-                    string s = Path.GetDirectoryName(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)) + "\\敬业签.exe";
+                    string exePath = Path.GetDirectoryName(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)) + "\\敬业签.exe";
 
                     // HKLM Run applies to all users; writing it needs administrator rights.
-                    RegistryKey currentUser = Registry.LocalMachine;
-                    RegistryKey run = currentUser.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run");
-                    run.SetValue("JingYeQian", s);
+                    RegistryKey localMachine = Registry.LocalMachine;
+                    RegistryKey run = localMachine.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run");
+                    run.SetValue("JingYeQian", exePath);
                     run.Close();
-                    currentUser.Close();
+                    localMachine.Close();
                 }
                 else
                 {
                     // 删除键值JingYeQian
-                    RegistryKey currentUser = Registry.LocalMachine;
-                    RegistryKey run = currentUser.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run");
+                    RegistryKey localMachine = Registry.LocalMachine;
+                    RegistryKey run = localMachine.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run");
                     // false suppresses the exception when the value is absent.
                     run.DeleteValue("JingYeQian", false);
                     run.Close();
-                    currentUser.Close();
+                    localMachine.Close();
                 }
             }
         }
