@@ -204,9 +204,9 @@ namespace jallaza.project.jyq
             }
             // index is a data index. Its control slot is index - dataIndex, so the line must be on
             // screen or this throws.
-            int index1 = index - this.data.dataIndex;
-            listCtrLine[index1].setSelectInterface();
-            listCtrLine[index1].clearSelectInterface();
+            int nCtrIndex = index - this.data.dataIndex;
+            listCtrLine[nCtrIndex].setSelectInterface();
+            listCtrLine[nCtrIndex].clearSelectInterface();
         }
 
         /// <summary>
@@ -286,9 +286,9 @@ namespace jallaza.project.jyq
         {
             // Non-empty selected lines are joined with CRLF in list order. Empty lines are
             // skipped, and the clipboard is left untouched when nothing is copied.
-            var sum = data.listLines.Where(m => m.bSel);
+            var selLines = data.listLines.Where(m => m.bSel);
             string strCopy = string.Empty;
-            foreach (var item in sum)
+            foreach (var item in selLines)
             {
                 if (!string.IsNullOrEmpty(item.text))
                 {
@@ -567,18 +567,18 @@ namespace jallaza.project.jyq
 
             data.listLines.RemoveAt(index);
 
-            int index1 = index - 1;
-            for (; index1 >= 0; index1--)
+            int nPreIndex = index - 1;
+            for (; nPreIndex >= 0; nPreIndex--)
             {
-                if (!string.IsNullOrEmpty(data.listLines[index1].text))
+                if (!string.IsNullOrEmpty(data.listLines[nPreIndex].text))
                 {
                     break;
                 }
             }
-            if (index1 >= 0)
+            if (nPreIndex >= 0)
             {
-                data.listLines[index1].nextId = dataDel.nextId;
-                ModelData.modelMain.addAlterContent(data.listLines[index1].id);
+                data.listLines[nPreIndex].nextId = dataDel.nextId;
+                ModelData.modelMain.addAlterContent(data.listLines[nPreIndex].id);
             }
 
             bool bAllEmpty = true;
@@ -591,7 +591,7 @@ namespace jallaza.project.jyq
             }
             if (bAllEmpty)
             {
-                data.listLines.RemoveRange(index1 + 1, data.listLines.Count() - (index1 + 1));
+                data.listLines.RemoveRange(nPreIndex + 1, data.listLines.Count() - (nPreIndex + 1));
             }
 
             if (addToDelList && !ModelData.modelMain.listDelIds.Contains(dataDel.id))
