@@ -32,9 +32,8 @@ namespace jallaza.project.jyq
                     // dataIndex and nDisTop must be settled before controls are placed.
                     scrollData();
 
-                    int posY;
                     // 重定位
-                    posY = nDisTop;
+                    int posY = nDisTop;
                     SuspendLayout();
                     for (int i = 0; i < listCtrLine.Count; i++)
                     {

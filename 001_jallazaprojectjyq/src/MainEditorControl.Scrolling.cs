@@ -235,8 +235,7 @@ namespace jallaza.project.jyq
         {
             // Height of an empty line at the current font. A fresh DataLine is used, so this is
             // measured on every call.
-            DataLine line = new DataLine();
-            return getHeight(line);
+            return getHeight(new DataLine());
         }
         /// <summary>
         /// 确定聚焦能显示
