@@ -242,7 +242,7 @@ namespace jallaza.project.jyq
                 case 1312:  // 开机启动
                     ModelData.setting.alterautoStart();
                     // 重新读取设置：开机启动取注册表中的状态，设置面板随之更新
-                    CSetting.updateSetting(1);
+                    CSetting.updateSetting((int)SETTING_UPDATE_FLAG.FROM_FILE);
                     break;
                 case 1315:  // 窗口贴图：不进任务栏，也不能最小化
                     this.ShowInTaskbar = !ModelData.setting.desktopKeep && this.Visible;
