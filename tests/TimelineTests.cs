@@ -59,7 +59,7 @@ namespace jallaza.project.jyq.Tests
             FieldInfo buttons = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUIX11").GetField("MouseState", BindingFlags.Static | BindingFlags.NonPublic);
             Cursor.Position = Point.Empty;
             buttons.SetValue(null, MouseButtons.Right);
-            try { ReminderFixture.call(editor, "ctr111_MouseDown", null, EventArgs.Empty); }
+            try { ReminderFixture.call(editor, "ctrLine_MouseDown", null, EventArgs.Empty); }
             finally { buttons.SetValue(null, MouseButtons.None); }
             return ReminderFixture.field<ContextMenuStrip>(editor, "contextMenuStrip1");
         }

@@ -40,7 +40,7 @@ namespace jallaza.project.jyq.JyqControls
             con.MouseDown += FormFactory.getMainForm().panelCenter_MouseDown;
             con.MouseUp += FormFactory.getMainForm().panelCenter_MouseUp;
             con.MouseMove += FormFactory.getMainForm().panelCenter_MouseMove;
-            con.MouseDown += ctr111_MouseDown;
+            con.MouseDown += ctrLine_MouseDown;
             if (contextMenuStrip1 == null)
                 InitializeMenu();
         }
@@ -98,13 +98,13 @@ namespace jallaza.project.jyq.JyqControls
             setCtrData(); //skip 功能
             resizeComponents();
         }
-        #region 界面10
+        #region 界面
         /// <summary>
         /// On right click, finds the line under the cursor: the last line whose top is at or above
         /// the pointer. If the pointer is below every line the last line is used; above the first,
         /// index 0.
         /// </summary>
-        private void ctr111_MouseDown(object sender, EventArgs args)
+        private void ctrLine_MouseDown(object sender, EventArgs args)
         {
             if (Control.MouseButtons == MouseButtons.Right)
             {
@@ -222,12 +222,10 @@ namespace jallaza.project.jyq.JyqControls
             bool bShowMenu = false;
             if (!string.IsNullOrEmpty(m_classifyid) && !string.IsNullOrEmpty(m_id))
             {
-                List<jallaza.project.jyq.Models.ModelTagAndData> list = ModelData.modelMain.data;
                 int nIndex = ModelData.modelMain.data.FindIndex(m => m.tag.id == m_classifyid);
                 if (nIndex != -1)
                 {
-                    List<jallaza.project.jyq.Models.DataLine> list2 = ModelData.modelMain.data[nIndex].data.listLines;
-                    int nLineId = list2.FindIndex(m => m.id == m_id);
+                    int nLineId = ModelData.modelMain.data[nIndex].data.listLines.FindIndex(m => m.id == m_id);
                     if (nLineId != -1)
                     { // 查看这个数据里是否有数据 
                         bShowMenu = true;
