@@ -79,7 +79,7 @@ namespace jallaza.project.jyq.JyqControls
                 button.Tag = pair.Key;
                 // Pre-marks the button whose key matches the saved solid choice. A null setting
                 // leaves every swatch unmarked.
-                if (ModelData.setting != null && ModelData.setting.skinType == 0 && ModelData.setting.skinProperty == pair.Key)
+                if (ModelData.setting != null && ModelData.setting.skinType == SKIN_TYPE.SKIN_COLOR && ModelData.setting.skinProperty == pair.Key)
                 {
                     button.setSelected(true);
                 }
@@ -108,11 +108,10 @@ namespace jallaza.project.jyq.JyqControls
                     // 50 + 62.
                     button.Location = new Point(m_marginLeft + tmpInd2 % 3 * (button.Size.Width + 5), cLabel1.Location.Y + 50 + tmpInd2 / 3 * (button.Size.Height + m_nPaddingV));
                     button.BackgroundImage = pair.Value.iconSkin;
-                    string skinKey = pair.Key;
                     // The key is passed to the setting on click and compared with skinProperty in
                     // reSel.
-                    button.Tag = skinKey;
-                    if (ModelData.setting != null && ModelData.setting.skinType == 1 && ModelData.setting.skinProperty == pair.Key)
+                    button.Tag = pair.Key;
+                    if (ModelData.setting != null && ModelData.setting.skinType == SKIN_TYPE.SKIN_THEME && ModelData.setting.skinProperty == pair.Key)
                     {
                         button.setSelected(true);
                     }
@@ -182,7 +181,7 @@ namespace jallaza.project.jyq.JyqControls
             clearSel();
             if (ModelData.setting != null)
             {
-                if (ModelData.setting.skinType == (int)SKIN_TYPE.SKIN_COLOR)
+                if (ModelData.setting.skinType == SKIN_TYPE.SKIN_COLOR)
                 {
                     var but = m_listSolid.Where(m => (string)(m.Tag) == ModelData.setting.skinProperty).FirstOrDefault();
                     if (but != null)
