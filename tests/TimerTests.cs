@@ -150,7 +150,7 @@ namespace jallaza.project.jyq.Tests
                     ReminderFixture.call(ReminderFixture.field<CDTPicker>(dlg, "dtCtrStart"), "Ctr_MouseDown", null, EventArgs.Empty);
                     CFormMenu<CCalendar> calendar = Application.OpenForms.OfType<CFormMenu<CCalendar>>().Single(m => m.Visible);
                     enabled = calendar.Enabled;
-                    calendar.ctrChild().dtMonthStart = dt.AddHours(i);
+                    calendar.ctrChild().dtSelected = dt.AddHours(i);
                     ReminderFixture.call(calendar.ctrChild(), "callBack", CCalendar.EN_Type.Sure);
                     ReminderFixture.call(dlg, "buttonSure_Click", null, EventArgs.Empty);
                 });

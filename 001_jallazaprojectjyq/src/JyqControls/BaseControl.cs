@@ -499,14 +499,14 @@ namespace jallaza.project.jyq.JyqControls
                 m_calendar = calendar;
                 if (dt != DateTime.MinValue)
                 {
-                    m_calendar.ctrChild().dtMonthStart = dt;
+                    m_calendar.ctrChild().dtSelected = dt;
                 }
                 else
                 {
                     // With no date, the calendar starts one hour from now with seconds removed.
                     // For example, 10:15:42 becomes 11:15:00.
                     DateTime dtNow = DateTime.Now.AddHours(1);
-                    m_calendar.ctrChild().dtMonthStart = dtNow.AddSeconds(-dtNow.Second);
+                    m_calendar.ctrChild().dtSelected = dtNow.AddSeconds(-dtNow.Second);
                 }
 
                 showCalendar();
@@ -530,7 +530,7 @@ namespace jallaza.project.jyq.JyqControls
             string strContent = string.Empty;
             if (type == CCalendar.EN_Type.Sure)
             {
-                dt = m_calendar.ctrChild().dtMonthStart;
+                dt = m_calendar.ctrChild().dtSelected;
                 strContent = dt.ToString("yyyy-MM-dd HH:mm:ss");
             }
             else

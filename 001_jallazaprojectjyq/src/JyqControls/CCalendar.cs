@@ -45,7 +45,7 @@ namespace jallaza.project.jyq.JyqControls
             this.Controls.Add(new Label() { Text = ":", Location = new Point(48, y + 3), AutoSize = true });
             addButton("清空", new Rectangle(Width - 104, y, 48, 24), (s, e) => callBack(EN_Type.Clear));
             addButton("确定", new Rectangle(Width - 52, y, 48, 24), (s, e) => callBack(EN_Type.Sure));
-            dtMonthStart = DateTime.Now;
+            dtSelected = DateTime.Now;
         }
 
         void addButton(string text, Rectangle rt, EventHandler click)
@@ -58,7 +58,7 @@ namespace jallaza.project.jyq.JyqControls
         /// <summary>
         /// 选中的日期和时间
         /// </summary>
-        public DateTime dtMonthStart
+        public DateTime dtSelected
         {
             get
             {
