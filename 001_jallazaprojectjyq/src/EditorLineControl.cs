@@ -335,8 +335,8 @@ namespace jallaza.project.jyq {
             // The timer strip runs along the bottom. Tags stack leftward from the right edge, with
             // the delay tag outermost, and the timer text gets the width that is left.
             if (!string.IsNullOrEmpty(m_strTimer)) {
-                Point py2Pos = new Point(m_padding.Left, this.Height - m_padding.Bottom  - m_heightTimer);
-                using (var pen = new Pen(Color.FromArgb(224, 223, 222), 2)) g.DrawLine(pen, py2Pos, new Point(this.Width-m_padding.Right,py2Pos.Y));
+                Point ptTimerTop = new Point(m_padding.Left, this.Height - m_padding.Bottom  - m_heightTimer);
+                using (var pen = new Pen(Color.FromArgb(224, 223, 222), 2)) g.DrawLine(pen, ptTimerTop, new Point(this.Width-m_padding.Right,ptTimerTop.Y));
                 Font fontTimer = new Font("Arial", m_fontSizeTimer, FontStyle.Regular, GraphicsUnit.Pixel);
                 var brhTimer = new SolidBrush((m_TimerOutDate)? Color.FromArgb(252, 35, 92) : Color.FromArgb(63, 164, 202));
                 float widthAdd = 0;
@@ -452,10 +452,10 @@ namespace jallaza.project.jyq {
                     // getTextHeight uses 5. resizeComponents runs only when assureYShow reports
                     // true.
                     int textHeight = (int)Math.Ceiling(lineCnt * (textBox1.Font.GetHeight() + 1) + 10);
-                    int lastButtonBottom = textHeight;
-                    lastButtonBottom += this.textBox1.Location.Y;
-                    lastButtonBottom += this.Location.Y;
-                    if (par.assureYShow(lastButtonBottom)) {
+                    int textBottom = textHeight;
+                    textBottom += this.textBox1.Location.Y;
+                    textBottom += this.Location.Y;
+                    if (par.assureYShow(textBottom)) {
                         par.resizeComponents();
                     }
                 }
@@ -928,9 +928,9 @@ namespace jallaza.project.jyq {
                     this.bComplete = false;
                     if (IndexInParent < par.data.listLines.Count()) {//旧行
                         ModelData.modelMain.listAlterIds.Add(par.data.listLines[IndexInParent].id);
-                        var tag = ModelData.modelMain.data.FindIndex(m => m.tag.select == true);
+                        var indexTag = ModelData.modelMain.data.FindIndex(m => m.tag.select == true);
                         //日历链表
-                        var modelTag = ModelData.modelMain.data[tag].tag;
+                        var modelTag = ModelData.modelMain.data[indexTag].tag;
                         var dataLine = par.data.listLines[IndexInParent].copyNew();
                         // bWinSet is set only on the copy sent to reminderAltered; the stored line
                         // keeps its own value.
@@ -959,9 +959,9 @@ namespace jallaza.project.jyq {
                 par.resizeComponents();
                 if (bChanged) {
                     ModelData.modelMain.listAlterIds.Add(par.data.listLines[IndexInParent].id);
-                    var tag = ModelData.modelMain.data.FindIndex(m => m.tag.select == true);
+                    var indexTag = ModelData.modelMain.data.FindIndex(m => m.tag.select == true);
                     //日历链表
-                    var modelTag = ModelData.modelMain.data[tag].tag;
+                    var modelTag = ModelData.modelMain.data[indexTag].tag;
                     par.reminderAltered(par.data.listLines[IndexInParent], modelTag.id, modelTag.text, true);
                 }
             }
@@ -1129,7 +1129,7 @@ namespace jallaza.project.jyq {
             this.textBox1.Copy();
         }
 
-        private void ToolStripMenuItem_copy1_Click(object sender, EventArgs e) {
+        private void ToolStripMenuItem_paste_Click(object sender, EventArgs e) {
             this.textBox1.Paste();
         }
 
@@ -1358,7 +1358,7 @@ namespace jallaza.project.jyq {
             this.ToolStripMenuItem_paste.Name = "ToolStripMenuItem_paste";
             this.ToolStripMenuItem_paste.Size = new System.Drawing.Size(152, 22);
             this.ToolStripMenuItem_paste.Text = "粘贴";
-            this.ToolStripMenuItem_paste.Click += new System.EventHandler(this.ToolStripMenuItem_copy1_Click);
+            this.ToolStripMenuItem_paste.Click += new System.EventHandler(this.ToolStripMenuItem_paste_Click);
             // 
             // ToolStripMenuItem_del
             // 

@@ -320,8 +320,8 @@ namespace jallaza.project.jyq
         public void changePos(TagControl ori, TagControl tar)
         {
             int y = m_TagsStartY;
-            int index0 = ori.getIndex();
-            int index1 = tar.getIndex();
+            int indexOri = ori.getIndex();
+            int indexTar = tar.getIndex();
             for (int i = 0; i < listTags.Count; i++)
             {
                 if (listTags[i] == ori)
@@ -335,12 +335,12 @@ namespace jallaza.project.jyq
                 listTags[i].Location = new Point(0, y);
                 y += listTags[i].MinimumSize.Height;
             }
-            ModelTag tag = data[index0];
-            data[index0] = data[index1];
-            data[index1] = tag;
-            ModelTagAndData dataAnd = ModelData.modelMain.data[index0];
-            ModelData.modelMain.data[index0] = ModelData.modelMain.data[index1];
-            ModelData.modelMain.data[index1] = dataAnd;
+            ModelTag tag = data[indexOri];
+            data[indexOri] = data[indexTar];
+            data[indexTar] = tag;
+            ModelTagAndData dataAnd = ModelData.modelMain.data[indexOri];
+            ModelData.modelMain.data[indexOri] = ModelData.modelMain.data[indexTar];
+            ModelData.modelMain.data[indexTar] = dataAnd;
         }
         /// <summary>
         /// Slot numbers count positions before ori is removed, so a target after the origin drops
