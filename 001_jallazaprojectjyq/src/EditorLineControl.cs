@@ -258,8 +258,7 @@ namespace jallaza.project.jyq {
         /// </summary>
         public override string Text {
             get {
-                string strVal = this.textBox1.Text;
-                return strVal;
+                return this.textBox1.Text;
             }
             set {
                 string strVal = value;
@@ -398,8 +397,7 @@ namespace jallaza.project.jyq {
             this.Height = getHeight(textBox1.Height );
         }
         public int getHeight() {
-            int val = getHeight(getTextHeight());
-            return val;
+            return getHeight(getTextHeight());
         }
         int getTextHeight() {
             var lineCnt = this.textBox1.GetLineFromCharIndex(this.textBox1.TextLength) + 1;
@@ -459,7 +457,6 @@ namespace jallaza.project.jyq {
                         par.resizeComponents();
                     }
                 }
-                var lineCnt2 = this.textBox1.GetLineFromCharIndex(this.textBox1.TextLength);
                 if (this.altHeightByText()) {
                     par.data.dataForcusStart = textBox1.SelectionStart;
                     par.data.dataForcusLen = textBox1.SelectionLength;
@@ -657,7 +654,6 @@ namespace jallaza.project.jyq {
         public void saveIfCan() {
             var par = (MainEditorControl)this.Parent;
             if (IndexInParent < par.data.listLines.Count()) {//旧行
-                var listAlter = new System.Collections.Generic.List<MainEditorControl.CItemAlter>();
                 // The text is written into the data only while the stored text still equals the
                 // baseline, so a value changed elsewhere in the meantime is not overwritten. The
                 // baseline is reset either way.
@@ -904,7 +900,6 @@ namespace jallaza.project.jyq {
                 FormFactory.s_FormAddTimer.ctrChild().m_ctrLine = this;
                 FormFactory.s_FormAddTimer.setCtrParent(this);
                 FormFactory.s_FormAddTimer.Location = this.PointToScreen(new Point((this.Parent.Width - FormFactory.s_FormAddTimer.Width) / 2, this.Height));
-                DateTime dtVal = DateTime.MinValue;
                 var par = (MainEditorControl)this.Parent;
                 FormFactory.s_FormAddTimer.ctrChild().init(  par.data.listLines[this.IndexInParent].remindSetting);
                 FormFactory.s_FormAddTimer.ShowDialogUpOrDown(FormFactory.getMainForm(), true);
@@ -1110,7 +1105,7 @@ namespace jallaza.project.jyq {
             // Example with unscaled values: 300 - 11 - 13 - 22 - 10 - 10 = 234 px of text width.
             this.textBox1.Width = this.Width - m_padding.Left - m_padding.Right - m_leftEdgeWidth - m_paddingTextBox.Left - m_paddingTextBox.Right;
             // The timer button sits at the top right, inside the padding.
-            this.button1.Location = new Point(this.Width - EditorLineControl.m_padding.Right - (int)(this.button1.Width ), EditorLineControl.m_padding.Top);
+            this.button1.Location = new Point(this.Width - EditorLineControl.m_padding.Right - this.button1.Width, EditorLineControl.m_padding.Top);
         }
 
         public void hyperlinkDistinguish(bool bVal) {
