@@ -220,12 +220,10 @@ namespace jallaza.project.jyq
         private void animCallBack(object sender, EventArgs e)
         {
             m_nStepCount++;
-            int top;
-            int height;
-            top = m_labelSel.Location.Y + m_nAnimYStep;
+            int top = m_labelSel.Location.Y + m_nAnimYStep;
             // Height is worked out from the tick count rather than added up, so float rounding
             // does not build up between ticks.
-            height = (int)Math.Ceiling((m_nStepCount * m_nAnimHStep)) + m_nAnimHStart;
+            int height = (int)Math.Ceiling((m_nStepCount * m_nAnimHStep)) + m_nAnimHStart;
             // On reaching or passing the end, both values snap to their exact end values and the
             // timer stops.
             if ((m_nAnimYStep > 0 && top >= m_nAnimYEnd) || (m_nAnimYStep < 0 && top <= m_nAnimYEnd))
@@ -695,8 +693,7 @@ namespace jallaza.project.jyq
             {
                 // The form opens only if the pointer is still over the button and the form is not
                 // showing. In every other case hideCurForm is called.
-                Point mousePos = Control.MousePosition;
-                if (button_orderByTimer.DisplayRectangle.Contains(button_orderByTimer.PointToClient(mousePos)))
+                if (button_orderByTimer.DisplayRectangle.Contains(button_orderByTimer.PointToClient(Control.MousePosition)))
                 {
                     if (FormFactory.s_FormLogDateLine == null || !FormFactory.s_FormLogDateLine.Visible)
                     {
