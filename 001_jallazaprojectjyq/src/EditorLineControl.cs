@@ -258,8 +258,7 @@ namespace jallaza.project.jyq {
         /// </summary>
         public override string Text {
             get {
-                string strVal = this.textBox1.Text;
-                return strVal;
+                return this.textBox1.Text;
             }
             set {
                 string strVal = value;
@@ -335,8 +334,8 @@ namespace jallaza.project.jyq {
             // The timer strip runs along the bottom. Tags stack leftward from the right edge, with
             // the delay tag outermost, and the timer text gets the width that is left.
             if (!string.IsNullOrEmpty(m_strTimer)) {
-                Point py2Pos = new Point(m_padding.Left, this.Height - m_padding.Bottom  - m_heightTimer);
-                using (var pen = new Pen(Color.FromArgb(224, 223, 222), 2)) g.DrawLine(pen, py2Pos, new Point(this.Width-m_padding.Right,py2Pos.Y));
+                Point ptTimerTop = new Point(m_padding.Left, this.Height - m_padding.Bottom  - m_heightTimer);
+                using (var pen = new Pen(Color.FromArgb(224, 223, 222), 2)) g.DrawLine(pen, ptTimerTop, new Point(this.Width-m_padding.Right,ptTimerTop.Y));
                 Font fontTimer = new Font("Arial", m_fontSizeTimer, FontStyle.Regular, GraphicsUnit.Pixel);
                 var brhTimer = new SolidBrush((m_TimerOutDate)? Color.FromArgb(252, 35, 92) : Color.FromArgb(63, 164, 202));
                 float widthAdd = 0;
@@ -398,8 +397,7 @@ namespace jallaza.project.jyq {
             this.Height = getHeight(textBox1.Height );
         }
         public int getHeight() {
-            int val = getHeight(getTextHeight());
-            return val;
+            return getHeight(getTextHeight());
         }
         int getTextHeight() {
             var lineCnt = this.textBox1.GetLineFromCharIndex(this.textBox1.TextLength) + 1;
@@ -452,14 +450,13 @@ namespace jallaza.project.jyq {
                     // getTextHeight uses 5. resizeComponents runs only when assureYShow reports
                     // true.
                     int textHeight = (int)Math.Ceiling(lineCnt * (textBox1.Font.GetHeight() + 1) + 10);
-                    int lastButtonBottom = textHeight;
-                    lastButtonBottom += this.textBox1.Location.Y;
-                    lastButtonBottom += this.Location.Y;
-                    if (par.assureYShow(lastButtonBottom)) {
+                    int textBottom = textHeight;
+                    textBottom += this.textBox1.Location.Y;
+                    textBottom += this.Location.Y;
+                    if (par.assureYShow(textBottom)) {
                         par.resizeComponents();
                     }
                 }
-                var lineCnt2 = this.textBox1.GetLineFromCharIndex(this.textBox1.TextLength);
                 if (this.altHeightByText()) {
                     par.data.dataForcusStart = textBox1.SelectionStart;
                     par.data.dataForcusLen = textBox1.SelectionLength;
@@ -657,7 +654,6 @@ namespace jallaza.project.jyq {
         public void saveIfCan() {
             var par = (MainEditorControl)this.Parent;
             if (IndexInParent < par.data.listLines.Count()) {//旧行
-                var listAlter = new System.Collections.Generic.List<MainEditorControl.CItemAlter>();
                 // The text is written into the data only while the stored text still equals the
                 // baseline, so a value changed elsewhere in the meantime is not overwritten. The
                 // baseline is reset either way.
@@ -904,7 +900,6 @@ namespace jallaza.project.jyq {
                 FormFactory.s_FormAddTimer.ctrChild().m_ctrLine = this;
                 FormFactory.s_FormAddTimer.setCtrParent(this);
                 FormFactory.s_FormAddTimer.Location = this.PointToScreen(new Point((this.Parent.Width - FormFactory.s_FormAddTimer.Width) / 2, this.Height));
-                DateTime dtVal = DateTime.MinValue;
                 var par = (MainEditorControl)this.Parent;
                 FormFactory.s_FormAddTimer.ctrChild().init(  par.data.listLines[this.IndexInParent].remindSetting);
                 FormFactory.s_FormAddTimer.ShowDialogUpOrDown(FormFactory.getMainForm(), true);
@@ -928,9 +923,9 @@ namespace jallaza.project.jyq {
                     this.bComplete = false;
                     if (IndexInParent < par.data.listLines.Count()) {//旧行
                         ModelData.modelMain.listAlterIds.Add(par.data.listLines[IndexInParent].id);
-                        var tag = ModelData.modelMain.data.FindIndex(m => m.tag.select == true);
+                        var indexTag = ModelData.modelMain.data.FindIndex(m => m.tag.select == true);
                         //日历链表
-                        var modelTag = ModelData.modelMain.data[tag].tag;
+                        var modelTag = ModelData.modelMain.data[indexTag].tag;
                         var dataLine = par.data.listLines[IndexInParent].copyNew();
                         // bWinSet is set only on the copy sent to reminderAltered; the stored line
                         // keeps its own value.
@@ -959,9 +954,9 @@ namespace jallaza.project.jyq {
                 par.resizeComponents();
                 if (bChanged) {
                     ModelData.modelMain.listAlterIds.Add(par.data.listLines[IndexInParent].id);
-                    var tag = ModelData.modelMain.data.FindIndex(m => m.tag.select == true);
+                    var indexTag = ModelData.modelMain.data.FindIndex(m => m.tag.select == true);
                     //日历链表
-                    var modelTag = ModelData.modelMain.data[tag].tag;
+                    var modelTag = ModelData.modelMain.data[indexTag].tag;
                     par.reminderAltered(par.data.listLines[IndexInParent], modelTag.id, modelTag.text, true);
                 }
             }
@@ -1110,7 +1105,7 @@ namespace jallaza.project.jyq {
             // Example with unscaled values: 300 - 11 - 13 - 22 - 10 - 10 = 234 px of text width.
             this.textBox1.Width = this.Width - m_padding.Left - m_padding.Right - m_leftEdgeWidth - m_paddingTextBox.Left - m_paddingTextBox.Right;
             // The timer button sits at the top right, inside the padding.
-            this.button1.Location = new Point(this.Width - EditorLineControl.m_padding.Right - (int)(this.button1.Width ), EditorLineControl.m_padding.Top);
+            this.button1.Location = new Point(this.Width - EditorLineControl.m_padding.Right - this.button1.Width, EditorLineControl.m_padding.Top);
         }
 
         public void hyperlinkDistinguish(bool bVal) {
@@ -1129,7 +1124,7 @@ namespace jallaza.project.jyq {
             this.textBox1.Copy();
         }
 
-        private void ToolStripMenuItem_copy1_Click(object sender, EventArgs e) {
+        private void ToolStripMenuItem_paste_Click(object sender, EventArgs e) {
             this.textBox1.Paste();
         }
 
@@ -1358,7 +1353,7 @@ namespace jallaza.project.jyq {
             this.ToolStripMenuItem_paste.Name = "ToolStripMenuItem_paste";
             this.ToolStripMenuItem_paste.Size = new System.Drawing.Size(152, 22);
             this.ToolStripMenuItem_paste.Text = "粘贴";
-            this.ToolStripMenuItem_paste.Click += new System.EventHandler(this.ToolStripMenuItem_copy1_Click);
+            this.ToolStripMenuItem_paste.Click += new System.EventHandler(this.ToolStripMenuItem_paste_Click);
             // 
             // ToolStripMenuItem_del
             // 

@@ -220,12 +220,10 @@ namespace jallaza.project.jyq
         private void animCallBack(object sender, EventArgs e)
         {
             m_nStepCount++;
-            int top;
-            int height;
-            top = m_labelSel.Location.Y + m_nAnimYStep;
+            int top = m_labelSel.Location.Y + m_nAnimYStep;
             // Height is worked out from the tick count rather than added up, so float rounding
             // does not build up between ticks.
-            height = (int)Math.Ceiling((m_nStepCount * m_nAnimHStep)) + m_nAnimHStart;
+            int height = (int)Math.Ceiling((m_nStepCount * m_nAnimHStep)) + m_nAnimHStart;
             // On reaching or passing the end, both values snap to their exact end values and the
             // timer stops.
             if ((m_nAnimYStep > 0 && top >= m_nAnimYEnd) || (m_nAnimYStep < 0 && top <= m_nAnimYEnd))
@@ -320,8 +318,8 @@ namespace jallaza.project.jyq
         public void changePos(TagControl ori, TagControl tar)
         {
             int y = m_TagsStartY;
-            int index0 = ori.getIndex();
-            int index1 = tar.getIndex();
+            int indexOri = ori.getIndex();
+            int indexTar = tar.getIndex();
             for (int i = 0; i < listTags.Count; i++)
             {
                 if (listTags[i] == ori)
@@ -335,12 +333,12 @@ namespace jallaza.project.jyq
                 listTags[i].Location = new Point(0, y);
                 y += listTags[i].MinimumSize.Height;
             }
-            ModelTag tag = data[index0];
-            data[index0] = data[index1];
-            data[index1] = tag;
-            ModelTagAndData dataAnd = ModelData.modelMain.data[index0];
-            ModelData.modelMain.data[index0] = ModelData.modelMain.data[index1];
-            ModelData.modelMain.data[index1] = dataAnd;
+            ModelTag tag = data[indexOri];
+            data[indexOri] = data[indexTar];
+            data[indexTar] = tag;
+            ModelTagAndData dataAnd = ModelData.modelMain.data[indexOri];
+            ModelData.modelMain.data[indexOri] = ModelData.modelMain.data[indexTar];
+            ModelData.modelMain.data[indexTar] = dataAnd;
         }
         /// <summary>
         /// Slot numbers count positions before ori is removed, so a target after the origin drops
@@ -695,8 +693,7 @@ namespace jallaza.project.jyq
             {
                 // The form opens only if the pointer is still over the button and the form is not
                 // showing. In every other case hideCurForm is called.
-                Point mousePos = Control.MousePosition;
-                if (button_orderByTimer.DisplayRectangle.Contains(button_orderByTimer.PointToClient(mousePos)))
+                if (button_orderByTimer.DisplayRectangle.Contains(button_orderByTimer.PointToClient(Control.MousePosition)))
                 {
                     if (FormFactory.s_FormLogDateLine == null || !FormFactory.s_FormLogDateLine.Visible)
                     {
