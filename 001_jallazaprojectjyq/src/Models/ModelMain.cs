@@ -182,20 +182,20 @@ namespace jallaza.project.jyq.Models
                 {
                     ret.bTagAlter = true;
                 }
-                foreach (CMainUParamContent content1 in mainAlter.listAlterLines)
+                foreach (CMainUParamContent alterLine in mainAlter.listAlterLines)
                 {
                     // 如果是删除的
-                    if (content1.actionType == CRetSyncUserWifiOne.ACTION_D)
+                    if (alterLine.actionType == CRetSyncUserWifiOne.ACTION_D)
                     {
-                        ret.listDelIds.Add(content1.cId);
+                        ret.listDelIds.Add(alterLine.cId);
                     }
                     else
                     {
-                        ret.listAlterIds.Add(content1.cId);
+                        ret.listAlterIds.Add(alterLine.cId);
                     }
-                    if (content1.completeList != null && content1.completeList.Count > 0)
+                    if (alterLine.completeList != null && alterLine.completeList.Count > 0)
                     {
-                        ret.cIdsUpdate.dicComplete[content1.cId] = content1.completeList;
+                        ret.cIdsUpdate.dicComplete[alterLine.cId] = alterLine.completeList;
                     }
                 }
             }
@@ -208,8 +208,6 @@ namespace jallaza.project.jyq.Models
         /// </summary>
         public void setMemToFile()
         {
-            string content = string.Empty;
-
             if (ModelData.appConf.isLocalUser())
             {
                 // 本地用户
@@ -837,7 +835,7 @@ namespace jallaza.project.jyq.Models
         {
             // Only acts for action type 2. It removes the first copy of the line found in a tag
             // other than its new one.
-            if (content.actionType == 2)
+            if (content.actionType == CRetSyncUpContent.VALUE_ACTION_TYPE_U)
             {
                 for (int i = 0; i < data.Count(); i++)
                 {
@@ -903,8 +901,8 @@ namespace jallaza.project.jyq.Models
                         {
                             // Merges only when the server is ahead. The result of subtracting the
                             // version strings is used only as a sign check.
-                            int newVersion = int.Parse(retMain.version) - int.Parse(version);
-                            if (newVersion > 0)
+                            int versionDiff = int.Parse(retMain.version) - int.Parse(version);
+                            if (versionDiff > 0)
                             {
                                 bNeetReset = true;
                                 this.combinServ(retMain);
@@ -1077,8 +1075,7 @@ namespace jallaza.project.jyq.Models
 
             if (dataIn.classes.Count() > 0 || dataIn.contents.Count() > 0)
             {
-                string strPost = string.Empty;
-                strPost = CSaveData<CMainUpLoadParam>.stringifyOnly(dataIn);
+                string strPost = CSaveData<CMainUpLoadParam>.stringifyOnly(dataIn);
                 List<string> strRet = CHttp.HttpPostToServerJson("/note/sync", strPost);
 
                 CRetData<CRetSyncUp> retSyncData = CRetData<CRetSyncUp>.getData(strRet);
@@ -1110,18 +1107,18 @@ namespace jallaza.project.jyq.Models
                 for (int i = 0; i < tags.Count; i++)
                 {
                     ModelTag tag = tags[i];
-                    int tAT = CMainUParamClasify.VALUE_ACTION_TYPE_U;
+                    int actionType = CMainUParamClasify.VALUE_ACTION_TYPE_U;
                     // A temporary id marks a tag not yet on the server. It is sent as an insert,
                     // with clientId set so the reply can map it.
                     if (CCommon.isTempId(tag.id))
                     {
-                        tAT = CMainUParamClasify.VALUE_ACTION_TYPE_I;
+                        actionType = CMainUParamClasify.VALUE_ACTION_TYPE_I;
                     }
                     // 如果在删除分类列表中
                     if (!cIdsUpdate.listDelClassifyIds.Contains(tag.id))
                     {
                         CMainUParamClasify mainUParam = new CMainUParamClasify();
-                        mainUParam.actionType = tAT;
+                        mainUParam.actionType = actionType;
                         mainUParam.classId = tag.id;
                         mainUParam.name = tag.text;
                         mainUParam.backColor = CSerialize.colorToString(tag.bgColor);
@@ -1138,9 +1135,8 @@ namespace jallaza.project.jyq.Models
             {
                 foreach (string classify in cIdsUpdate.listDelClassifyIds)
                 {
-                    int tAT = CMainUParamClasify.VALUE_ACTION_TYPE_D;
                     CMainUParamClasify mainUParam = new CMainUParamClasify();
-                    mainUParam.actionType = tAT;
+                    mainUParam.actionType = CMainUParamClasify.VALUE_ACTION_TYPE_D;
                     mainUParam.classId = classify;
                     ret.classes.Add(mainUParam);
                 }
@@ -1155,17 +1151,17 @@ namespace jallaza.project.jyq.Models
                 string classId = string.Empty;
                 string nextId = "-1";
                 int lineFeed = 0;
-                foreach (ModelTagAndData ModelTagAndData in data)
+                foreach (ModelTagAndData tagAndData in data)
                 {
-                    int indext = ModelTagAndData.data.listLines.FindIndex(x => x.id == item);
+                    int indext = tagAndData.data.listLines.FindIndex(x => x.id == item);
                     if (indext != -1)
                     {
-                        line = ModelTagAndData.data.listLines[indext];
-                        classId = ModelTagAndData.tag.id;
+                        line = tagAndData.data.listLines[indext];
+                        classId = tagAndData.tag.id;
                         // 计算间距数
-                        for (int i = indext + 1; i < ModelTagAndData.data.listLines.Count(); i++)
+                        for (int i = indext + 1; i < tagAndData.data.listLines.Count(); i++)
                         {
-                            if (!String.IsNullOrEmpty(ModelTagAndData.data.listLines[i].text))
+                            if (!String.IsNullOrEmpty(tagAndData.data.listLines[i].text))
                             {
                                 break;
                             }
@@ -1174,7 +1170,7 @@ namespace jallaza.project.jyq.Models
                         // nextId is the first non-blank line after this line's spacing, or "-1" if
                         // there is none. For example, in the lines [a, "", "", b], a has lineFeed
                         // 2 and nextId b.
-                        nextId = (indext + lineFeed < ModelTagAndData.data.listLines.Count() - 1) ? ModelTagAndData.data.listLines[indext + lineFeed + 1].id.ToString() : "-1";
+                        nextId = (indext + lineFeed < tagAndData.data.listLines.Count() - 1) ? tagAndData.data.listLines[indext + lineFeed + 1].id.ToString() : "-1";
                         break;
                     }
                 }
