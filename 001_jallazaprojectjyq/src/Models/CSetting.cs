@@ -63,7 +63,7 @@ namespace jallaza.project.jyq.Models
             remindSoundVolume = 70;
             remindSoundName = "标准铃声1";
             remindSoundPath = "";
-            skinType = 0;
+            skinType = SKIN_TYPE.SKIN_COLOR;
             skinProperty = "dark";
             this.timerPushCTypes = "1";
             this.timerPushEmail = string.Empty;
@@ -168,7 +168,7 @@ namespace jallaza.project.jyq.Models
             string strJsonPara = string.Empty;
             List<string> listRet = CHttp.HttpPostToServer("/user/sysSet", strJsonPara, 0);
             CRetData<CSetting> crdRet = CRetData<CSetting>.getData(listRet);
-            if (crdRet.code == 200)
+            if (crdRet.code == CRetData<CSetting>.SUCCESS_CODE)
             {
                 dataRet = crdRet.data;
             }
@@ -189,11 +189,10 @@ namespace jallaza.project.jyq.Models
             {
                 // Sends the local version number; the server answers with its own.
                 settingIn.version = ModelData.modelMain.version;
-                string strParam = string.Empty;
-                strParam = CSerialize.connFields<CSetting>(settingIn); //序列化存储字段
+                string strParam = CSerialize.connFields<CSetting>(settingIn); //序列化存储字段
                 List<string> listRet = CHttp.HttpPostToServer("/user/sysSet/modify", strParam, 0);
                 CRetData<CRetRetVer> data = CRetData<CRetRetVer>.getData(listRet);
-                if (data.code == 200 && data.data.result)
+                if (data.code == CRetData<CRetRetVer>.SUCCESS_CODE && data.data.result)
                 {
                     try
                     {
@@ -316,8 +315,7 @@ namespace jallaza.project.jyq.Models
             psi.CreateNoWindow = true;
             psi.WindowStyle = ProcessWindowStyle.Hidden;
             psi.UseShellExecute = true;
-            string path = Environment.CurrentDirectory;
-            path = Application.StartupPath;
+            string path = Application.StartupPath;
             psi.WorkingDirectory = path;
             psi.FileName = path + "\\Tools\\jallaza.project.jyq.operation.exe";  // 要运行的exe文件
             psi.Arguments = "autoStart " + autoStart.ToString();  // 传入的参数
@@ -329,10 +327,10 @@ namespace jallaza.project.jyq.Models
             }
             try
             {
-                Process dd = Process.Start(psi);
+                Process process = Process.Start(psi);
                 // Blocks until the helper exits; a declined elevation prompt lands in the catch.
-                dd.WaitForExit();
-                dd.Dispose();
+                process.WaitForExit();
+                process.Dispose();
             }
             catch (Exception ee)
             {
@@ -347,9 +345,9 @@ namespace jallaza.project.jyq.Models
             bool bRet = false;
             var path = Application.ExecutablePath;
             var rk = Microsoft.Win32.Registry.LocalMachine;
-            var rk2 = rk.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run");
-            var value = rk2.GetValue("JingYeQian");
-            rk2.Close();
+            var runKey = rk.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run");
+            var value = runKey.GetValue("JingYeQian");
+            runKey.Close();
             if (value != null && string.Equals(path, value.ToString(), StringComparison.CurrentCultureIgnoreCase))
             {
                 bRet = true;
@@ -365,7 +363,7 @@ namespace jallaza.project.jyq.Models
             Color col = Color.Green;
             if (!string.IsNullOrEmpty(skinProperty) && skinProperty.Length > 1)
             {
-                if (skinType == 0)
+                if (skinType == SKIN_TYPE.SKIN_COLOR)
                 {//从内存里找
                     if (FormSkin.listColorSolid.ContainsKey(skinProperty))
                     {
@@ -389,7 +387,7 @@ namespace jallaza.project.jyq.Models
         {
             if (!string.IsNullOrEmpty(skinProperty) && skinProperty.Length > 1)
             {
-                if (skinType == 0)
+                if (skinType == SKIN_TYPE.SKIN_COLOR)
                 {//从内存里找
                     if (FormSkin.listColorSolid.ContainsKey(skinProperty))
                     {
@@ -443,7 +441,7 @@ namespace jallaza.project.jyq.Models
         /// <summary>
         /// Saves the new skin before repainting, so it is stored even if the repaint throws.
         /// </summary>
-        public void alterBackColor(string colorOrImage, int typeSkin = 0)
+        public void alterBackColor(string colorOrImage, int typeSkin = SKIN_TYPE.SKIN_COLOR)
         {
             skinProperty = colorOrImage;
             skinType = typeSkin;
@@ -459,7 +457,6 @@ namespace jallaza.project.jyq.Models
         {
             Type type = typeof(FormFactory);
             FieldInfo[] fieldInfos = type.GetFields();
-            string strValue = string.Empty;
             foreach (FieldInfo field in fieldInfos)
             {
 
@@ -467,8 +464,7 @@ namespace jallaza.project.jyq.Models
                 {
                     if (field.GetValue(FormFactory.getFormFactory()) != null)
                     {
-                        UserControl form;
-                        form = (UserControl)field.GetValue(FormFactory.getFormFactory());
+                        UserControl form = (UserControl)field.GetValue(FormFactory.getFormFactory());
                         setBackColor(form);
                     }
                 }
