@@ -30,7 +30,7 @@ namespace jallaza.project.jyq.Models
                 appConf = CAppConf.readFromFile();
             }
             userConf = CUserConf.readFromFile();
-            CSetting.updateSetting(1);
+            CSetting.updateSetting((int)SETTING_UPDATE_FLAG.FROM_FILE);
 
             // 本地用户只保存 mainDataOri，登录用户保存 mainDataCur 和 mainAlter
             modelMain = ModelMain.getDataFromFile(appConf.isLocalUser() ? 0 : 1);
