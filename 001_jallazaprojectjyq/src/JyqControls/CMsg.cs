@@ -166,22 +166,22 @@ namespace jallaza.project.jyq.JyqControls
 
             m_cmsDelay = new ContextMenuStrip();
             ToolStripMenuItem it;
-            foreach(var it1 in m_dicDelay)
+            foreach(var entry in m_dicDelay)
             {
                 it = new ToolStripMenuItem();
-                it.Text = it1.Value;
+                it.Text = entry.Value;
                 it.Click += buttonDelay_Sel;
-                it.Tag = it1.Key;
+                it.Tag = entry.Key;
                 m_cmsDelay.Items.Add(it);
             }
 
             m_cmsMore = new ContextMenuStrip();
-            foreach (var it1 in m_dicMore)
+            foreach (var entry in m_dicMore)
             {
                 it = new ToolStripMenuItem();
-                it.Text = it1.Value;
+                it.Text = entry.Value;
                 it.Click += buttonMore_Sel;
-                it.Tag = it1.Key;
+                it.Tag = entry.Key;
                 m_cmsMore.Items.Add(it);
             }
             #endregion
@@ -575,12 +575,12 @@ namespace jallaza.project.jyq.JyqControls
 
         public void reminderChanged( List<CUpdateWinNoMain.CRemider> listRemiders)
         {
-            foreach(var tem in listRemiders)
+            foreach(var reminder in listRemiders)
             {
                 // The old entry is removed before the alarm is re-added. A changed reminder
                 // therefore replaces the old one instead of adding a second.
-                removeById(tem.item.id, true);
-                m_alarm.Add(tem.item, tem.idClass, tem.textClass);
+                removeById(reminder.item.id, true);
+                m_alarm.Add(reminder.item, reminder.idClass, reminder.textClass);
             }
         }
 
@@ -672,9 +672,9 @@ namespace jallaza.project.jyq.JyqControls
                 DateTime dtTimeHas = DateTime.Now.AddMilliseconds(500);
                 if (ModelData.modelMain != null && ModelData.modelMain.data.Count() > 0)
                 {
-                    foreach (var it1 in ModelData.modelMain.data)
+                    foreach (var tagData in ModelData.modelMain.data)
                     {
-                        List<DataLine> listLine = it1.data.listLines.Where(m => m.remindSetting != null && m.remindSetting.actionType != (int)CHttp.eActionType.delete &&
+                        List<DataLine> listLine = tagData.data.listLines.Where(m => m.remindSetting != null && m.remindSetting.actionType != (int)CHttp.eActionType.delete &&
                         !string.IsNullOrEmpty(m.remindSetting.remindRealDateTime)).ToList();
                         foreach (var it in listLine)
                         {
@@ -686,8 +686,8 @@ namespace jallaza.project.jyq.JyqControls
                                 if (dtdelay == DateTime.MinValue || dtdelay < dtTimeHas)
                                 {
                                     CMsgData msgData = new CMsgData();
-                                    msgData.idClass = it1.tag.id;
-                                    msgData.textClass = it1.tag.text;
+                                    msgData.idClass = tagData.tag.id;
+                                    msgData.textClass = tagData.tag.text;
                                     msgData.id = it.id;
                                     msgData.text = it.text;
                                     msgData.dtAlarm = DateTime.Parse(it.remindSetting.remindRealDateTime);
@@ -698,13 +698,13 @@ namespace jallaza.project.jyq.JyqControls
                         // This second pass adds reminders tied to a network connection whose wifi
                         // status is 1. If remindWifiDateTime does not parse, dtAlarm is MinValue,
                         // which sorts such items first.
-                        listLine = it1.data.listLines.Where(m => m.remindSetting != null && m.remindSetting.actionType != (int)CHttp.eActionType.delete &&
+                        listLine = tagData.data.listLines.Where(m => m.remindSetting != null && m.remindSetting.actionType != (int)CHttp.eActionType.delete &&
                         !string.IsNullOrEmpty(m.remindSetting.connectWifiIds) && m.remindSetting.remindWifiStatus == 1).ToList();
                         foreach (var it in listLine)
                         {
                             CMsgData msgData = new CMsgData();
-                            msgData.idClass = it1.tag.id;
-                            msgData.textClass = it1.tag.text;
+                            msgData.idClass = tagData.tag.id;
+                            msgData.textClass = tagData.tag.text;
                             msgData.id = it.id;
                             msgData.text = it.text;
                             msgData.dtAlarm = DateTime.MinValue;
