@@ -1,4 +1,5 @@
 using jallaza.project.jyq.Bussiness;
+using jallaza.project.jyq.Core;
 using jallaza.project.jyq.Models;
 using jallaza.project.jyq.JyqControls;
 using jallaza.project.jyq.Resources;
@@ -699,7 +700,7 @@ namespace jallaza.project.jyq.JyqControls
                         // status is 1. If remindWifiDateTime does not parse, dtAlarm is MinValue,
                         // which sorts such items first.
                         listLine = tagData.data.listLines.Where(m => m.remindSetting != null && m.remindSetting.actionType != (int)CHttp.eActionType.delete &&
-                        !string.IsNullOrEmpty(m.remindSetting.connectWifiIds) && m.remindSetting.remindWifiStatus == 1).ToList();
+                        !string.IsNullOrEmpty(m.remindSetting.connectWifiIds) && m.remindSetting.remindWifiStatus == CRetUserItemDetail.RM_WF_ST_RM).ToList();
                         foreach (var it in listLine)
                         {
                             CMsgData msgData = new CMsgData();
