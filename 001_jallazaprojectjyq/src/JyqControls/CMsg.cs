@@ -499,7 +499,6 @@ namespace jallaza.project.jyq.JyqControls
                 case "compDel":
                     if (m_index < m_data.Count())
                     {
-                        string id = m_data[m_index].id;
                         ModelData.modelMain.addCompOfDelItem(m_data[m_index].idClass, m_data[m_index].id);
                     }
                     // This records completion first, then runs the normal delete. The null
@@ -626,7 +625,6 @@ namespace jallaza.project.jyq.JyqControls
                     && ModelData.setting.remindTypes.Contains("2") && !m_bOnInit)
                 {
                     //音频路径
-                    string strPath = ModelData.setting.remindSoundName;
                     CPlayMusic.play(ModelData.setting.getRemindMusicPath(),
                         ModelData.setting.remindSoundVolume, ModelData.setting.remindSoundKeepSecond);
                     initTimerStopMus();
@@ -652,7 +650,6 @@ namespace jallaza.project.jyq.JyqControls
                     && ModelData.setting.remindTypes.Contains("2") && !m_bOnInit)
                 {
                     //音频路径
-                    string strPath = ModelData.setting.remindSoundName;
                     CPlayMusic.play(ModelData.setting.getRemindMusicPath(), ModelData.setting.remindSoundVolume, ModelData.setting.remindSoundKeepSecond);
                     initTimerStopMus();
                 }
