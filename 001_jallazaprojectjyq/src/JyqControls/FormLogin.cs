@@ -330,14 +330,14 @@ namespace jallaza.project.jyq.JyqControls
                     ModelData.appConf.accessToken = cJson.data.accessToken;
                     ModelData.appConf.bLogin = true;
                     ModelData.appConf.lastLoginName = userName;
-                    CRetData<CRetUserInfo> o_json21 = CServFun.getUserInfo();
-                    if (o_json21.isSucc())
+                    CRetData<CRetUserInfo> retUserInfo = CServFun.getUserInfo();
+                    if (retUserInfo.isSucc())
                     {
                         FormFactory.s_showLogin = false;
                         FormFactory.getMainForm().mainEditor.Enabled = true;
                         ModelData.userConf = CUserConf.readFromFile();
                         ModelData.userConf.bAutoLanding = this.checkBox1.Checked;
-                        ModelData.userConf.cRetUserInfo = o_json21.data;
+                        ModelData.userConf.cRetUserInfo = retUserInfo.data;
                         ModelData.userConf.dtLastLanding = DateTime.Now;
                         ModelData.userConf.appId = ModelData.s_appId;
                         CAppConf.CInfoNoLogin item = new CAppConf.CInfoNoLogin();
@@ -379,9 +379,9 @@ namespace jallaza.project.jyq.JyqControls
                     }
                     else
                     {
-                        if (o_json21.forceUpdateVer() == false)
+                        if (retUserInfo.forceUpdateVer() == false)
                         {
-                            FormFactory.showMsg(this, "获取用户信息失败：" + o_json21.msg);
+                            FormFactory.showMsg(this, "获取用户信息失败：" + retUserInfo.msg);
                         }
                         ModelData.appConf.clear();
                     }
