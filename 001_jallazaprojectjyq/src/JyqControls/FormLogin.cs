@@ -687,8 +687,7 @@ namespace jallaza.project.jyq.JyqControls
         {
             Graphics g = e.Graphics;
             g.SmoothingMode = SmoothingMode.AntiAlias;
-            Color color = Color.Blue;
-            color = Color.FromArgb(-6448742);
+            Color color = Color.FromArgb(-6448742);
             Pen pen = new Pen(color, 1f);
             pen.DashStyle = DashStyle.Custom;
             pen.DashPattern = new float[] { 3f, 2f };
