@@ -137,15 +137,15 @@ namespace jallaza.project.jyq.JyqControls
                        , System.Drawing.Imaging.ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 
                 int* p1 = (int*)bmpData.Scan0;
-                int* pp1 = (int*)bmpDataAdd.Scan0;
+                int* pAdd = (int*)bmpDataAdd.Scan0;
                 int i = offset > 0 ? offset : 0;
                 for (; i < (offset > 0 ? addImg.Height : addImg.Height + offset); i++)
                 {
                     for (int j = 0; j < addImg.Width - 1; j++)
                     {
-                        if (pp1[i * result.Width + j] == 0)
+                        if (pAdd[i * result.Width + j] == 0)
                         {
-                            p1[(i - offset) * result.Width + j + 1] = pp1[i * result.Width + j];
+                            p1[(i - offset) * result.Width + j + 1] = pAdd[i * result.Width + j];
                         }
                     }
                 }
@@ -176,16 +176,16 @@ namespace jallaza.project.jyq.JyqControls
                        , System.Drawing.Imaging.ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 
                 int* p1 = (int*)bmpData.Scan0;
-                int* pp1 = (int*)bmpDataAdd.Scan0;
+                int* pAdd = (int*)bmpDataAdd.Scan0;
                 int i = offsetTop > 0 ? offsetTop : 0;
                 for (; i < (offsetTop > 0 ? addImg.Height : addImg.Height + offsetTop); i++)
                 {
                     int j = offsetLeft > 0 ? offsetLeft : 0;
                     for (; j < (offsetLeft > 0 ? addImg.Width : addImg.Width + offsetLeft - 1); j++)
                     {
-                        if (pp1[i * result.Width + j] == 0)
+                        if (pAdd[i * result.Width + j] == 0)
                         {
-                            p1[(i - offsetTop) * result.Width + j - offsetLeft + 1] = pp1[i * result.Width + j];
+                            p1[(i - offsetTop) * result.Width + j - offsetLeft + 1] = pAdd[i * result.Width + j];
                         }
                     }
                 }
