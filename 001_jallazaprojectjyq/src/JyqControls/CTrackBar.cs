@@ -27,12 +27,12 @@ namespace jallaza.project.jyq.JyqControls
         {
             base.OnPaint(e);
             Color colorBg = Color.FromArgb(161, 161, 161);
-            float percent = (float)(Value - this.Minimum) / (this.Maximum - this.Minimum);
+            float percent = (Value - this.Minimum) / (this.Maximum - this.Minimum);
             Graphics g = e.Graphics;
             g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
 
             // Example: width 110, radius 5, value 50 puts the knob center at 100 * 0.5 + 5 = 55.
-            float sliderPos = (float)((this.Width - this.radius * 2) * percent) + this.radius;
+            float sliderPos = (this.Width - this.radius * 2) * percent + this.radius;
             using (Brush brushFore = new SolidBrush(ForeColor))
                 g.FillRectangle(brushFore, 0, Height / 2 - 1, sliderPos, 2);
             using (Brush brushBg = new SolidBrush(colorBg))
