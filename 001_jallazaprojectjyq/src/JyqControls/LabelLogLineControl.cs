@@ -46,9 +46,9 @@ namespace jallaza.project.jyq.JyqControls
                         }
                     }
 
-                    // nPritcDiffIdx is the offset of the current wrapped line's first character in
+                    // nLineStartIdx is the offset of the current wrapped line's first character in
                     // the full text, because diff indexes refer to the unwrapped content.
-                    int nPritcDiffIdx = 0;
+                    int nLineStartIdx = 0;
                     // fCur is never reset per item or per line. A diff type other than 1 or 2
                     // reuses whichever font the previous segment picked.
                     System.Drawing.Font fCur = LabelLogLineControl.m_fontText;
@@ -64,22 +64,22 @@ namespace jallaza.project.jyq.JyqControls
                             // Once a diff starts at or past the end of this line, all later ones
                             // are taken to start there too, and the rest are left for the next
                             // line.
-                            if (nPritcDiffIdx + nPrtLength <= item.Key)
+                            if (nLineStartIdx + nPrtLength <= item.Key)
                             {
                                 break;
                             }
-                            if (nPritcDiffIdx < item.Key + item.Value.diffLength)
+                            if (nLineStartIdx < item.Key + item.Value.diffLength)
                             {
                                 // The start is local to the current line and then clamped to the
                                 // end of the previous segment. This keeps segments on a line in
                                 // order and non-overlapping, which the gap drawing in OnPaint
                                 // depends on.
-                                int nStartPos = nPritcDiffIdx > item.Key ? 0 : item.Key - nPritcDiffIdx;
+                                int nStartPos = nLineStartIdx > item.Key ? 0 : item.Key - nLineStartIdx;
                                 if (nStartPos < nItemLength)
                                 {
                                     nStartPos = nItemLength;
                                 }
-                                int nLength = Math.Min(nPrtLength, item.Key + item.Value.diffLength - nPritcDiffIdx) - nStartPos;
+                                int nLength = Math.Min(nPrtLength, item.Key + item.Value.diffLength - nLineStartIdx) - nStartPos;
                                 if (nLength > 0)
                                 {
                                     Color c = EditorLineControl.m_colorText;
@@ -97,7 +97,7 @@ namespace jallaza.project.jyq.JyqControls
                                 }
                             }
                         }
-                        nPritcDiffIdx += nPrtLength;
+                        nLineStartIdx += nPrtLength;
                     }
                 }
 
@@ -433,22 +433,22 @@ namespace jallaza.project.jyq.JyqControls
             // 20, icon 16 gives a left offset of (52-20-16)/2=8.
             int nPlateformLeft = (int)(m_leftEdgeWidth - sizePlatform.Width - imgSrc.Width) / 2;
             g.DrawImage(imgSrc, new Point(EditorLineControl.m_padding.Left + nPlateformLeft, nTextStart_y + (m_altTimeHeight - imgSrc.Height) / 2));
-            Brush b333 = new SolidBrush(Color.FromArgb(153,148,133));
-            g.DrawString(szTerminal, m_fontDate, b333, (EditorLineControl.m_padding.Left + nPlateformLeft + imgSrc.Width),nTextStart_y + (m_altTimeHeight - sizePlatform.Height) / 2);
+            Brush bPlatform = new SolidBrush(Color.FromArgb(153,148,133));
+            g.DrawString(szTerminal, m_fontDate, bPlatform, (EditorLineControl.m_padding.Left + nPlateformLeft + imgSrc.Width),nTextStart_y + (m_altTimeHeight - sizePlatform.Height) / 2);
 
             // 修改时间
             nTextStart_y += CWidgetScale.getScale(15);
-            Brush b = new SolidBrush(m_ColorDate);
-            g.DrawString(m_date, m_fontDate, b, EditorLineControl.m_padding.Left + m_leftEdgeWidth + CLineSearch.m_paddingText.Left, nTextStart_y + CWidgetScale.getScale(2));
+            Brush bDate = new SolidBrush(m_ColorDate);
+            g.DrawString(m_date, m_fontDate, bDate, EditorLineControl.m_padding.Left + m_leftEdgeWidth + CLineSearch.m_paddingText.Left, nTextStart_y + CWidgetScale.getScale(2));
 
             // label
             Brush bType = new SolidBrush(ms_listType[m_actionType].Item2);
             g.FillRectangle(bType, CWidgetScale.getScale(240), nTextStart_y - CWidgetScale.getScale(3), CWidgetScale.getScale(35), CWidgetScale.getScale(18));
-            Brush b1 = new SolidBrush(Color.White);
-            g.DrawString(ms_listType[m_actionType].Item1, m_fontDate, b1, CWidgetScale.getScale(245), nTextStart_y);
-            b333.Dispose();
-            b.Dispose();
-            b1.Dispose();
+            Brush bTypeText = new SolidBrush(Color.White);
+            g.DrawString(ms_listType[m_actionType].Item1, m_fontDate, bTypeText, CWidgetScale.getScale(245), nTextStart_y);
+            bPlatform.Dispose();
+            bDate.Dispose();
+            bTypeText.Dispose();
             bEdge.Dispose();
             bBack.Dispose();
             bText.Dispose();
