@@ -137,8 +137,7 @@ namespace jallaza.project.jyq.JyqControls
             {
                 // The wrapped lines are plain substrings of the assigned value, so joining them
                 // gives back the full content. Null is stored as empty.
-                String strContent = string.Concat(m_listText);
-                return strContent;
+                return string.Concat(m_listText);
             }
             set
             {
@@ -324,11 +323,9 @@ namespace jallaza.project.jyq.JyqControls
             int nTextStart_y = EditorLineControl.m_padding.Top + CLineSearch.m_paddingText.Top;
             // Delete entries draw their undiffed text struck out.
             Font curFont = m_actionType == (int)EAxisReminderType.U_DELETE ? m_fontTextInvalid : m_fontText;
-            int nPrtMaxLen = 0;
             Brush bText = new SolidBrush(EditorLineControl.m_colorText);
             for (int extNo = 0; extNo < m_listText.Count(); extNo++)
             {
-                int nPrtLength = m_listText[extNo].Count();
                 float measureX = 0;
                 if (null != m_diff)
                 {
@@ -397,7 +394,6 @@ namespace jallaza.project.jyq.JyqControls
                             measureX += sizePaddingContent.Width;
                         }
                     }
-                    nPrtMaxLen += nPrtLength;
                 }
                 // Lines with no segments are drawn whole in one call, without per-piece measuring.
                 if (null == m_diff || m_diff.listItems[extNo] == null || m_diff.listItems[extNo].Count() == 0)
