@@ -41,7 +41,7 @@ namespace jallaza.project.jyq.JyqControls
             this.cbClassify.SelectedValue = ModelData.modelMain.data[iClassify].tag.id;
             if(this.s_FormAddTimerWiFi!=null)
                 this.s_FormAddTimerWiFi.clearSel();
-            if (cRetMainContentTimer != null && cRetMainContentTimer.actionType != 3)
+            if (cRetMainContentTimer != null && cRetMainContentTimer.actionType != (int)CHttp.eActionType.delete)
             {
                 if (String.IsNullOrEmpty(cRetMainContentTimer.connectWifiIds))
                 {
@@ -108,7 +108,7 @@ namespace jallaza.project.jyq.JyqControls
             this.labelWifi.ForeColor = Color.White;
             this.ForeColor = Color.FromArgb(-10000538);
             this.panelRepeat.Hide();
-            this.labelWifi.BackColor = s_colorBack1;
+            this.labelWifi.BackColor = s_colorBackWifi;
             this.panelBottom.BackColor = Color.Transparent;
             panelRepeat.BackColor = Color.Empty;
             foreach (Control ctr in this.Controls)
@@ -217,7 +217,6 @@ namespace jallaza.project.jyq.JyqControls
             {
                 cRetMainContentTimer = new CRetMainContentTimer();
                 //提醒日期类型
-                string strErr = String.Empty;
                 cRetMainContentTimer.remindDateType = this.radioGregorian.Checked == true ? 0 : 1;
                 Int32 iInterval;
                 cRetMainContentTimer.remindCycleInterval = Int32.TryParse(textBoxRepeatInterval.Text, out iInterval) ?
@@ -794,7 +793,7 @@ namespace jallaza.project.jyq.JyqControls
         private System.Windows.Forms.Label label3;
         private CComboBox cbRepeat;
         public static Color s_colorBack = Color.Transparent;
-        public static Color s_colorBack1 = Color.FromArgb(0x80,86,147,160);
+        public static Color s_colorBackWifi = Color.FromArgb(0x80,86,147,160);
         public static Color s_colorFore = Color.FromArgb(225, 248, 248);
         private System.Windows.Forms.Panel panelRepeat;
         private System.Windows.Forms.TextBox textBoxRepeatInterval;
