@@ -253,8 +253,7 @@ namespace jallaza.project.jyq.JyqControls
 
 		private void Ctr_OnControlAdded(object sender, ControlEventArgs e)
 		{
-			Control control = e.Control;
-			AddCtrDelgate(control);
+			AddCtrDelgate(e.Control);
 		}
 
 		private void AddCtrDelgate(Control control)
