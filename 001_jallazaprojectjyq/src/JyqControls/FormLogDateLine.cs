@@ -171,7 +171,7 @@ namespace jallaza.project.jyq.JyqControls
                 foreach (DataLine line in tagData.data.listLines)
                 {
                     DateTime dt;
-                    if (line.remindSetting != null && line.remindSetting.actionType != 3 && !line.isCompleted
+                    if (line.remindSetting != null && line.remindSetting.actionType != (int)CHttp.eActionType.delete && !line.isCompleted
                         && !string.IsNullOrEmpty(line.remindSetting.remindDateTime)
                         && (DateTime.TryParse(line.remindSetting.remindRealDateTime, out dt) || DateTime.TryParse(line.remindSetting.remindDateTime, out dt)))
                     {

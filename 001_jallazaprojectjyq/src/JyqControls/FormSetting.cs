@@ -336,7 +336,7 @@ namespace jallaza.project.jyq.JyqControls
             {
                 return;
             }
-            CSetting.updateSetting(2);
+            CSetting.updateSetting((int)SETTING_UPDATE_FLAG.FROM_UI);
             m_timerUpload.Stop();
             m_timerUpload.Start();
         }
