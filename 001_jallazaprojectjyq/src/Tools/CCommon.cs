@@ -75,16 +75,16 @@ namespace jallaza.project.jyq.Tools
         {
             string info = null;
             System.Diagnostics.StackTrace frames = new System.Diagnostics.StackTrace(true);
-            System.Diagnostics.StackFrame[] mothod = frames.GetFrames();
+            System.Diagnostics.StackFrame[] stackFrames = frames.GetFrames();
 
-            for (int i = 0; i < mothod.Length; i++)
+            for (int i = 0; i < stackFrames.Length; i++)
 
             {
                 info = info + ("\r\n");
-                info = info + (" " + "FileName=" + mothod[i].GetFileName());
-                info = info + (" " + "fullname=" + mothod[i].GetMethod().DeclaringType.FullName);
-                info = info + (" " + "function=" + mothod[i].GetMethod().Name);
-                info = info + (" " + "FileLineNumber=" + mothod[i].GetFileLineNumber());
+                info = info + (" " + "FileName=" + stackFrames[i].GetFileName());
+                info = info + (" " + "fullname=" + stackFrames[i].GetMethod().DeclaringType.FullName);
+                info = info + (" " + "function=" + stackFrames[i].GetMethod().Name);
+                info = info + (" " + "FileLineNumber=" + stackFrames[i].GetFileLineNumber());
 
             }
             return info;
