@@ -87,9 +87,9 @@ namespace jallaza.project.jyq.Tools
                 // the response then overwrites retData[0].
                 if (ModelData.userConf.appId != ModelData.s_appId)
                 {
-                    CRetData<object> retDatx = new CRetData<object>();
-                    retDatx.code = 411;
-                    retData[0] = CRetData<object>.stringify(retDatx);
+                    CRetData<object> retError = new CRetData<object>();
+                    retError.code = 411;
+                    retData[0] = CRetData<object>.stringify(retError);
                 }
             }
             string strSecret = string.Empty;
@@ -137,11 +137,11 @@ namespace jallaza.project.jyq.Tools
             catch (Exception e)
             {
                 Log.Debug("HttpPostToServer", e);
-                CRetData<object> retDatx = new CRetData<object>();
-                retDatx.code = 900;
-                retDatx.msg = "无法连接到远程服务器";
+                CRetData<object> retError = new CRetData<object>();
+                retError.code = CRetData<object>.LOCAL_ERR_CODE;
+                retError.msg = "无法连接到远程服务器";
                 Log.Debug("HttpPostToServer", e.Message);
-                retData[0] = CRetData<object>.stringify(retDatx);
+                retData[0] = CRetData<object>.stringify(retError);
                 // Only network-level failures mark the connection as down. Every exception is
                 // still rethrown after logging, so the 900 result built here never reaches the
                 // caller.
@@ -294,7 +294,7 @@ namespace jallaza.project.jyq.Tools
             // Code 200 marks the connection as restored. Code 411 posts message 1299 to the main
             // thread, whatever the request was.
             CRetData<object> rt = CRetData<object>.getData(strVal);
-            if (rt.code == 200)
+            if (rt.code == CRetData<object>.SUCCESS_CODE)
             {
                 ModelData.appConf.setConn(true);
             }
@@ -305,9 +305,7 @@ namespace jallaza.project.jyq.Tools
         }
         public static string SaveImageFromWeb(string imgUrl, string path, string fileName)
         {
-            string name = string.Empty;
-            name = CTlsClient.SaveImageFromWeb(imgUrl, path, fileName);
-            return name;
+            return CTlsClient.SaveImageFromWeb(imgUrl, path, fileName);
         }
         public static string SaveImageFromWebP(string imgUrl, string path, string fileName)
         {
@@ -332,7 +330,6 @@ namespace jallaza.project.jyq.Tools
             if (formateIndex > 0)
             {
                 string formatn = imgUrl.ToString().Substring(formateIndex);
-                String str = "";
                 foreach (string t in formate)
                 {
                     // The loop reaches ".bmp" last. If no earlier entry matched, an unknown
@@ -389,10 +386,10 @@ namespace jallaza.project.jyq.Tools
                         {
                         while (imglength < 0 || startp < imglength)
                         {
-                            int temp = stream.Read(arrbyte, 0, 1024);
-                            if (temp <= 0) break;
-                            fstream.Write(arrbyte, 0, temp);
-                            startp += temp;
+                            int nRead = stream.Read(arrbyte, 0, 1024);
+                            if (nRead <= 0) break;
+                            fstream.Write(arrbyte, 0, nRead);
+                            startp += nRead;
                         }
                         fstream.Close();
                         }
@@ -400,8 +397,6 @@ namespace jallaza.project.jyq.Tools
                         res.Close();
 
                         tmpName = fileName + formatn;
-                        str = tmpName;
-                        tmpName = str;
                     }
                     }
                     }
