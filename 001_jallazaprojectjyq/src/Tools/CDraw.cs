@@ -85,7 +85,7 @@ namespace jallaza.project.jyq.Tools
             // The eight points are an outer frame and an inner frame. Even indices 0, 2, 4 and 6
             // run down the left side, odd indices 1, 3, 5 and 7 down the right, and the four bands
             // between the frames are filled separately.
-            Point[] temp = new Point[]{
+            Point[] points = new Point[]{
                new Point(rectangle.X - width2, rectangle.Y - width1),
                new Point(rectangle.X + rectangle.Width+width, rectangle.Y - width1),
                new Point(rectangle.X, rectangle.Y),
@@ -98,21 +98,21 @@ namespace jallaza.project.jyq.Tools
             // The gradient runs from the outer edge (transparent) to the box edge (endColor). The
             // one-pixel offset on the start point keeps the outermost column fully transparent.
             LinearGradientBrush brush = new LinearGradientBrush(
-                new Point(temp[1].X + 1, 0), new Point(temp[3].X, 0),
+                new Point(points[1].X + 1, 0), new Point(points[3].X, 0),
                 Color.Transparent,endColor);
-            g.FillPolygon(brush, new Point[] { temp[1], temp[7], temp[5], temp[3] });
+            g.FillPolygon(brush, new Point[] { points[1], points[7], points[5], points[3] });
             brush.Dispose();
 
-            brush = new LinearGradientBrush(new Point(temp[0].X - 1, 0), new Point(temp[2].X, 0), Color.Transparent, endColor);
-            g.FillPolygon(brush, new Point[] { temp[0], temp[6], temp[4], temp[2] });
+            brush = new LinearGradientBrush(new Point(points[0].X - 1, 0), new Point(points[2].X, 0), Color.Transparent, endColor);
+            g.FillPolygon(brush, new Point[] { points[0], points[6], points[4], points[2] });
             brush.Dispose();
             // The top band uses a vertical gradient, so only the y coordinates of the two points
             // matter.
-            brush = new LinearGradientBrush(new Point(0, temp[0].Y - 1), new Point(0, temp[3].Y), Color.Transparent, endColor);
-            g.FillPolygon(brush, new Point[] { temp[0], temp[1], temp[3], temp[2] });
+            brush = new LinearGradientBrush(new Point(0, points[0].Y - 1), new Point(0, points[3].Y), Color.Transparent, endColor);
+            g.FillPolygon(brush, new Point[] { points[0], points[1], points[3], points[2] });
             brush.Dispose();
-            brush = new LinearGradientBrush(new Point(0, temp[6].Y + 1), new Point(0, temp[4].Y), Color.Transparent, endColor);
-            g.FillPolygon(brush, new Point[] { temp[4], temp[5], temp[7], temp[6] });
+            brush = new LinearGradientBrush(new Point(0, points[6].Y + 1), new Point(0, points[4].Y), Color.Transparent, endColor);
+            g.FillPolygon(brush, new Point[] { points[4], points[5], points[7], points[6] });
             brush.Dispose();
         }
 
@@ -125,7 +125,7 @@ namespace jallaza.project.jyq.Tools
             // The radius parameter is never used, so this overload draws the same shadow as the
             // one above.
             int width1 = (int)(width*0.7), width2 = (int)(width*0.7);
-            Point[] temp = new Point[]{
+            Point[] points = new Point[]{
                new Point(rectangle.X - width2, rectangle.Y - width1),
                new Point(rectangle.X + rectangle.Width+width, rectangle.Y - width1),
                new Point(rectangle.X, rectangle.Y),
@@ -136,18 +136,18 @@ namespace jallaza.project.jyq.Tools
                new Point(rectangle.X + rectangle.Width+width, rectangle.Y + rectangle.Height + width)
             };
 
-            LinearGradientBrush brush = new LinearGradientBrush(new Point(temp[1].X + 1, 0), new Point(temp[3].X, 0), Color.Transparent, endColor);
-            g.FillPolygon(brush, new Point[] { temp[1], temp[7], temp[5], temp[3] });
+            LinearGradientBrush brush = new LinearGradientBrush(new Point(points[1].X + 1, 0), new Point(points[3].X, 0), Color.Transparent, endColor);
+            g.FillPolygon(brush, new Point[] { points[1], points[7], points[5], points[3] });
             brush.Dispose();
 
-            brush = new LinearGradientBrush(new Point(temp[0].X - 1, 0), new Point(temp[2].X, 0), Color.Transparent, endColor);
-            g.FillPolygon(brush, new Point[] { temp[0], temp[6], temp[4], temp[2] });
+            brush = new LinearGradientBrush(new Point(points[0].X - 1, 0), new Point(points[2].X, 0), Color.Transparent, endColor);
+            g.FillPolygon(brush, new Point[] { points[0], points[6], points[4], points[2] });
             brush.Dispose();
-            brush = new LinearGradientBrush(new Point(0, temp[0].Y - 1), new Point(0, temp[3].Y), Color.Transparent, endColor);
-            g.FillPolygon(brush, new Point[] { temp[0], temp[1], temp[3], temp[2] });
+            brush = new LinearGradientBrush(new Point(0, points[0].Y - 1), new Point(0, points[3].Y), Color.Transparent, endColor);
+            g.FillPolygon(brush, new Point[] { points[0], points[1], points[3], points[2] });
             brush.Dispose();
-            brush = new LinearGradientBrush(new Point(0, temp[6].Y + 1), new Point(0, temp[4].Y), Color.Transparent, endColor);
-            g.FillPolygon(brush, new Point[] { temp[4], temp[5], temp[7], temp[6] });
+            brush = new LinearGradientBrush(new Point(0, points[6].Y + 1), new Point(0, points[4].Y), Color.Transparent, endColor);
+            g.FillPolygon(brush, new Point[] { points[4], points[5], points[7], points[6] });
             brush.Dispose();
         }
 
@@ -157,7 +157,7 @@ namespace jallaza.project.jyq.Tools
             // from transparent at the brush boundary to alpha 50 at the centre, so the fill
             // darkens inward.
             GraphicsPath pathBrush = CDraw.GetFilletRect(rect, 20, 20, 20, 20);
-            PathGradientBrush path = new PathGradientBrush(pathBrush);
+            PathGradientBrush brush = new PathGradientBrush(pathBrush);
             Color[] colorArray = new Color[] { Color.Transparent, Color.FromArgb(10, 0, 0, 0), Color.FromArgb(30, 0, 0, 0), Color.FromArgb(50, 0, 0, 0) };
             // The positions must ascend from 0 to 1 and match colorArray in count. A mismatch
             // makes GDI+ reject the blend when it is assigned.
@@ -165,12 +165,12 @@ namespace jallaza.project.jyq.Tools
             ColorBlend blend = new ColorBlend();
             blend.Colors = colorArray;
             blend.Positions = relativePositions;
-            path.InterpolationColors = blend;
+            brush.InterpolationColors = blend;
             g.SmoothingMode = SmoothingMode.HighQuality;
             GraphicsPath pathFill = CDraw.GetFilletRect(rect, 3, 3, 3, 3);
-            g.FillPath(path, pathFill);
+            g.FillPath(brush, pathFill);
             pathFill.Dispose();
-            path.Dispose();
+            brush.Dispose();
             pathBrush.Dispose();
         }
         /// <summary>
