@@ -58,11 +58,11 @@ namespace jallaza.project.jyq.Tools
         /// </summary>
         public void SetCurrentVolume()
         {           
-            if (volumeSize < 0)
-                volumeSize = 0;
+            if (volumeSize < volumeMinScope)
+                volumeSize = volumeMinScope;
 
-            if (volumeSize > 100)
-                volumeSize = 100;
+            if (volumeSize > volumeMaxScope)
+                volumeSize = volumeMaxScope;
 
                 uint i;
              
@@ -73,9 +73,7 @@ namespace jallaza.project.jyq.Tools
                     i = 0;
                 if (i > 65535)
                     i = 65535;
-                uint k = i;
-                uint v = i;
-                waveOutSetVolume(0, ((k << 16) | v));
+                waveOutSetVolume(0, ((i << 16) | i));
             
         }
     }
