@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Linq;
 using jallaza.project.jyq.Core;
 using jallaza.project.jyq.Models;
+using jallaza.project.jyq.Tools;
 
 namespace jallaza.project.jyq.Bussiness
 {
@@ -152,7 +153,7 @@ namespace jallaza.project.jyq.Bussiness
 
         static bool isTimeRemind(DataLine item)
         {
-            return item.remindSetting != null && item.remindSetting.actionType != 3
+            return item.remindSetting != null && item.remindSetting.actionType != (int)CHttp.eActionType.delete
                 && !string.IsNullOrEmpty(item.remindSetting.remindDateTime);
         }
 

@@ -118,7 +118,7 @@ namespace jallaza.project.jyq.Bussiness
                 {
                     DataLine line = tag.data.listLines[j];
                     CRetMainContentTimer t = line.remindSetting;
-                    if (t == null || t.actionType == 3 || string.IsNullOrEmpty(t.connectWifiIds)
+                    if (t == null || t.actionType == (int)CHttp.eActionType.delete || string.IsNullOrEmpty(t.connectWifiIds)
                         || t.remindWifiStatus == CRetUserItemDetail.RM_WF_ST_WK || t.remindWifiStatus == CRetUserItemDetail.RM_WF_ST_OT)
                     {
                         continue;
