@@ -144,7 +144,7 @@ namespace jallaza.project.jyq
                 y += tag.Height;
             }
             // Gap after the last tab when the drop slot is past the end.
-            if (m_dragOnIndex == System.Linq.Enumerable.Count(listTags))
+            if (m_dragOnIndex == listTags.Count())
             {
                 y += 20;
             }
