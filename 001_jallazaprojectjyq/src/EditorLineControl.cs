@@ -946,7 +946,7 @@ namespace jallaza.project.jyq {
                     par.data.listLines[IndexInParent].strTimer = string.Empty;
                     // The remind setting stays on the line, with actionType 3. The stored line
                     // itself, not a copy, is passed to reminderAltered.
-                    par.data.listLines[IndexInParent].remindSetting.actionType = 3;
+                    par.data.listLines[IndexInParent].remindSetting.actionType = (int)CHttp.eActionType.delete;
                     bChanged = true;
                 }
                 this.strTimer = string.Empty;

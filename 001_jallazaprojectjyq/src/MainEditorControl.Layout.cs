@@ -251,7 +251,7 @@ namespace jallaza.project.jyq
                 strTimer = data.listLines[data.dataIndex + nI].strTimer;
                 bOutdate = data.listLines[data.dataIndex + nI].isOutdate();
                 if (data.listLines[data.dataIndex + nI].remindSetting != null
-                    && data.listLines[data.dataIndex + nI].remindSetting.actionType != 3)
+                    && data.listLines[data.dataIndex + nI].remindSetting.actionType != (int)CHttp.eActionType.delete)
                 {
                     strDelay = data.listLines[data.dataIndex + nI].getDelayStr();
                     bImportent = data.listLines[data.dataIndex + nI].remindSetting.remindRType == 1;

@@ -82,7 +82,7 @@ namespace jallaza.project.jyq.Models
             {
                 foreach (DataLine line in tag.data.listLines)
                 {
-                    if (line.remindSetting == null || line.remindSetting.actionType == 3 || string.IsNullOrEmpty(line.remindSetting.connectWifiIds))
+                    if (line.remindSetting == null || line.remindSetting.actionType == (int)CHttp.eActionType.delete || string.IsNullOrEmpty(line.remindSetting.connectWifiIds))
                     {
                         continue;
                     }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using jallaza.project.jyq.Bussiness;
 using jallaza.project.jyq.Core;
+using jallaza.project.jyq.Tools;
 
 namespace jallaza.project.jyq.Models
 {
@@ -25,7 +26,7 @@ namespace jallaza.project.jyq.Models
             {
                 if (remindSetting != null)
                 {
-                    remindSetting.actionType = 3;
+                    remindSetting.actionType = (int)CHttp.eActionType.delete;
                 }
             }
             else
@@ -46,7 +47,7 @@ namespace jallaza.project.jyq.Models
 
         bool isRemindActive()
         {
-            return remindSetting != null && remindSetting.actionType != 3;
+            return remindSetting != null && remindSetting.actionType != (int)CHttp.eActionType.delete;
         }
 
         bool isTimeRemind()

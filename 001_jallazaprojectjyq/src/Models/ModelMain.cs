@@ -1264,7 +1264,7 @@ namespace jallaza.project.jyq.Models
                 {
                     data[index].data.listLines[innerIndex].AddCompleteItem();
                     if (data[index].data.listLines[innerIndex].remindSetting != null
-                        && data[index].data.listLines[innerIndex].remindSetting.actionType != 3)
+                        && data[index].data.listLines[innerIndex].remindSetting.actionType != (int)CHttp.eActionType.delete)
                     {
                         if (!String.IsNullOrEmpty(data[index].data.listLines[innerIndex].remindSetting.remindDateTime))
                         {
